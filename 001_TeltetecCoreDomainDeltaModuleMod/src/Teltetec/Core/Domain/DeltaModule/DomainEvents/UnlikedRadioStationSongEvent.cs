@@ -1,0 +1,18 @@
+using Teltetec.Core.Infrastructure.Analytics;
+using Teltetec.Core.Infrastructure.Analytics.SchemaTypes;
+using Newtonsoft.Json.Linq;
+
+namespace Teltetec.Core.Domain.DeltaModule.DomainEvents
+{
+    /// <summary>
+    /// Reuses the Like event but reports it as an unlike.
+    /// </summary>
+    public class UnlikedRadioStationSongEvent : LikedRadioStationSongEvent
+    {
+        public UnlikedRadioStationSongEvent(AnalyticsPlayable playContext, int? offset, string provider, JObject itemDetails) : base(playContext, offset, provider, itemDetails){}
+
+        protected override string ActionText => "Unliked";
+
+        protected override void SetActionType(AnalyticsEvent analyticsEvent) => analyticsEvent.SetActionType(AnalyticsActionType.Unlike);
+    }
+}

@@ -1,0 +1,11 @@
+using Teltetec.Core.Infrastructure.CoreTypes;
+
+namespace Raldalia.Application.ViewModels
+{
+    /// <summary>
+    /// Marker type that stands in a list of artists as its "see all" entry.
+    /// </summary>
+    public class ArtistSeeAllPlaceholder : Artist
+    {
+    }
+}

@@ -1,0 +1,47 @@
+using Teltetec.Core.Domain.Account.Model;
+using Teltetec.Core.Infrastructure.CoreTypes;
+using Raldalia.Application.ViewModels.Details.SeeAll;
+using Raldalia.Application.ViewModels.SoundSettings;
+using Raldalia.Core.Domain.Strings;
+using MvvmCross.Core.ViewModels;
+using Newtonsoft.Json;
+
+namespace Raldalia.Application.ViewModels.Personas
+{
+    /// <summary>
+    /// Offers attaching a just-named profile to a sound preset or skipping to the mix page.
+    /// </summary>
+    public class AddPersonaToPresetViewModel : ViewModelBase
+    {
+        private string _profileJson;
+        private Persona _persona;
+        private MvxCommand _navigateToPresetsCommand;
+        private MvxCommand _navigateToPlayMePageCommand;
+
+        /// <summary>
+        /// Reads _persona, so binding before Init has run throws.
+        /// </summary>
+        public string TitleText => string.Format((string) Translation.persona_add_to_preset_title, new object[1]
+        {
+            (object) this._persona.FullName
+        });
+
+        public MvxCommand SetPersonaAsPresetCommand => this._navigateToPresetsCommand ?? (this._navigateToPresetsCommand = new MvxCommand(new System.Action(this.DoSetPersonaAsPresetCommand)));
+
+        public MvxCommand NavigateToPlayMePageCommand => this._navigateToPlayMePageCommand ?? (this._navigateToPlayMePageCommand = new MvxCommand(new System.Action(this.DoNavigateToPlayMePageCommand)));
+
+        public void Init(string profileJson)
+        {
+            this._profileJson = profileJson;
+            this._persona = JsonConvert.DeserializeObject<Persona>(profileJson);
+        }
+
+        /// <summary>
+        /// Opens presets as a new root for the mix content, scoped to this profile's user id.
+        /// </summary>
+        private void DoSetPersonaAsPresetCommand() =>
+            this.ShowViewModel<PresetsViewModel>(PresetsViewModel.GetParameters(null, new MyMix(), person: this._persona.ProfileUserId, isRoot: true));
+
+        private void DoNavigateToPlayMePageCommand() => this.ShowViewModel<AllPlayMeViewModel>();
+    }
+}

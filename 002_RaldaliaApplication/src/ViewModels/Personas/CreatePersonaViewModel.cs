@@ -1,0 +1,66 @@
+using System;
+using System.Threading;
+using Teltetec.Core.Domain.Account.Api;
+using Teltetec.Core.Domain.Account.Model;
+using Teltetec.Core.Infrastructure.Api;
+using Teltetec.Core.Infrastructure.CoreTypes;
+using Raldalia.Application.Services;
+using Raldalia.Application.ViewModels.Personalisation;
+using Raldalia.Core.Domain.Strings;
+using MvvmCross.Core.ViewModels;
+using Newtonsoft.Json;
+
+namespace Raldalia.Application.ViewModels.Personas
+{
+    /// <summary>
+    /// Creates a new listening profile named from the value passed to Init, then continues to
+    /// artist selection with that profile.
+    /// </summary>
+    public class CreatePersonaViewModel : ViewModelBase
+    {
+        private readonly IApi _api;
+        private string _defaultName;
+        private MvxAsyncCommand _createProfileCommand;
+
+        public CreatePersonaViewModel(IApi api)
+        {
+            this._api = api;
+        }
+
+        public MvxAsyncCommand CreateProfileCommand => this._createProfileCommand ?? (this._createProfileCommand = new MvxAsyncCommand((Func<System.Threading.Tasks.Task>) (async () =>
+        {
+            this.IsBusy = true;
+            // A fresh token source is made per call and never cancelled, so the request runs until
+            // the API returns.
+            Persona persona = await this._api.MakeRequest<CreateUserProfileApiRequest, Persona>((Action<CreateUserProfileApiRequest>) (req =>
+            {
+                this.SetupRequest(req);
+            }), new CancellationTokenSource().Token);
+            this.IsBusy = false;
+            // A null result is treated as failure and shows the error dialog instead of
+            // navigating.
+            if (persona != null)
+                this.ShowViewModel<ArtistSelectionViewModel>((object) new
+                {
+                    // The profile is passed as JSON because navigation parameters here are simple
+                    // values; the next page deserializes it.
+                    addFlow = JsonConvert.SerializeObject((object) persona),
+                    enablePreviousProfiles = true
+                });
+            else
+                this.Dialog.Show((string) Translation.persona_create_error_title, (string) Translation.persona_create_error_body, (string) Translation.general_ok);
+        })));
+
+        public override bool SupportsMiniPlayer => false;
+
+        public override bool SupportsUpdatePrompt => false;
+
+        /// <summary>
+        /// Init must run before the command executes, or FirstName is sent as null.
+        /// </summary>
+        public void Init(string defaultName) => this._defaultName = defaultName;
+
+        private void SetupRequest(CreateUserProfileApiRequest req) => req.FirstName = this._defaultName;
+    }
+
+}

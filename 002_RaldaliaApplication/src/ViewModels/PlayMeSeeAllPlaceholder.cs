@@ -1,0 +1,8 @@
+using Teltetec.Core.Infrastructure.CoreTypes;
+
+namespace Raldalia.Application.ViewModels
+{
+    public class PlayMeSeeAllPlaceholder : MyMix
+    {
+    }
+}

@@ -1,0 +1,106 @@
+using System;
+using System.Threading.Tasks;
+
+using MvvmCross.Core.ViewModels;
+using MvvmCross.Plugins.WebBrowser;
+
+using Raldalia.Core.Domain.Support.Model;
+using Raldalia.Core.Domain.Strings;
+
+using Teltetec.Core.Infrastructure.Logging;
+
+using Raldalia.Application.ViewModels.FTU;
+
+namespace Raldalia.Application.ViewModels.Support
+{
+    public partial class SupportViewModel : ViewModelBase
+    {
+        private readonly ISupportLibrary _supportLibrary;
+        private readonly IMvxWebBrowserTask _webBrowser;
+
+        private MvxCommand<object> _itemSelectedCommand;
+        private MvxAsyncCommand _reloadViewCommand;
+
+        private bool _showError;
+
+        public MvxObservableCollection<SupportItem> Items { get; } = new MvxObservableCollection<SupportItem>();
+
+        public SupportViewModel(ISupportLibrary supportLibrary, IMvxWebBrowserTask webBrowser)
+        {
+            _supportLibrary = supportLibrary;
+            _webBrowser = webBrowser;
+
+            ViewTitle = Translation.menu_help;
+        }
+
+        public MvxCommand<object> ItemSelectedCommand => _itemSelectedCommand ?? (_itemSelectedCommand = new MvxCommand<object>(OnItemSelectedCommand));
+
+        public MvxAsyncCommand ReloadViewCommand => _reloadViewCommand ?? (_reloadViewCommand = new MvxAsyncCommand(OnReloadViewCommand));
+
+        public bool ShowError
+        {
+            get { return _showError; }
+            set { SetProperty(ref _showError, value); }
+        }
+
+        /// <summary>
+        /// Items load only once; later appearances keep the loaded list.
+        /// </summary>
+        public override async Task OnAppearing()
+        {
+            await base.OnAppearing();
+
+            if (Items?.Count > 0)
+            {
+                return;
+            }
+
+            await OnReloadViewCommand();
+        }
+
+        private void OnItemSelectedCommand(object item)
+        {
+            // One specific question opens the guide screen instead of the answer page, and the
+            // match needs the exact question text.
+            if (item is SupportQuestion question)
+            {
+                if (((SupportQuestion)item).Question == "Raldalia Music的基本操作是什么？")
+                {
+                    Logger.Debug("open  --  guider");
+                    ShowViewModel<GuiderViewModel>(new { showCancel = false, showSkip = false });
+                }
+                else
+                {
+                    // GetParameters' property names must match the parameters of
+                    // SupportQuestionViewModel.Init.
+                    ShowViewModel<SupportQuestionViewModel>(SupportQuestionViewModel.GetParameters(question));
+                }
+            }
+            else if (item is SupportLastResort lastResort)
+            {
+                _webBrowser.ShowWebPage("https://www.speaker-support.example/support");
+            }
+        }
+    }
+
+    /// <summary>
+    /// Shows one question and its answer, passed in through navigation.
+    /// </summary>
+    public class SupportQuestionViewModel : ViewModelBase
+    {
+        public string Question { get; set; }
+        public string Answer { get; set; }
+
+        /// <summary>
+        /// The anonymous object's property names must match Init's parameter names, or MvvmCross
+        /// won't fill them in.
+        /// </summary>
+        public static object GetParameters(SupportQuestion question) => new { question = question.Question, answer = question.Answer }; 
+
+        public void Init(string question, string answer)
+        {
+            Question = question;
+            Answer = answer;
+        }
+    }
+}

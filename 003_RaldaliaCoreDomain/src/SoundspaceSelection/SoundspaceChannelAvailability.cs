@@ -1,0 +1,14 @@
+namespace Raldalia.Core.Domain.SoundspaceSelection
+{
+	/// <summary>
+	/// Selection state of a soundspace channel.
+	/// </summary>
+	public enum SoundspaceChannelAvailability
+	{
+		NotSet,
+		Default,
+		Available,
+		Unavailable,
+		Selected
+	}
+}

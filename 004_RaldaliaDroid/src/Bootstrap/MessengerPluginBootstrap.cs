@@ -1,0 +1,8 @@
+using MvvmCross.Platform.Plugins;
+
+namespace Raldalia.Droid.Bootstrap
+{
+    public class MessengerPluginBootstrap : MvxPluginBootstrapAction<MvvmCross.Plugins.Messenger.PluginLoader>
+    {
+    }
+}
