@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Teltetec.Core.Domain.DeltaModule.Api;
 using Teltetec.Core.Domain.DeltaModule.Model.Messages;
-using Teltetec.Core.Infrastructure;
 using Teltetec.Core.Infrastructure.Api;
 using Teltetec.Core.Infrastructure.Logging;
 using Teltetec.Core.Infrastructure.Utilities.Extensions;

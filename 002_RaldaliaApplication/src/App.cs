@@ -23,7 +23,6 @@ using Raldalia.Application.Services;
 using Raldalia.Application.Services.Views;
 using Raldalia.Application.ViewModels;
 using Raldalia.Application.ViewModels.FTU;
-using Raldalia.Core.Domain.Presets;
 using Raldalia.Core.Domain.Strings;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;

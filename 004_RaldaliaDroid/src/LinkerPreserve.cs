@@ -1,6 +1,4 @@
 using System;
-using Teltetec.Core.Infrastructure.Utilities.WeakSubscription;
-using Raldalia.Core.Domain.Discovery.Model;
 using Akavache.Sqlite3;
 
 namespace Raldalia.Droid

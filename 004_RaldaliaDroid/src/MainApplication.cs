@@ -15,12 +15,10 @@ using MvvmCross.Platform;
 using MvvmCross.Droid.Platform;
 using MvvmCross.Droid.Views;
 using Android.Text;
-using Teltetec.Core.Infrastructure.Utilities.WeakSubscription;
 using Teltetec.DroidHelpers.Controls;
 using Teltetec.Core.Infrastructure.Logging;
 using Raldalia.Application.Services;
 using Teltetec.Core.Infrastructure.Utilities;
-using Raldalia.Core.Domain.Discovery.Model;
 
 namespace Raldalia.Droid
 {

@@ -4,7 +4,6 @@ using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands.Raldalia;
 using Teltetec.Core.Domain.DeltaModule.Model.Messages.Raldalia;
 using Teltetec.Core.Domain.DeltaModule.Model.Messages.FirmwareUpdate;
 using Teltetec.Core.Domain.DeltaModule.Model.Settings;
-using Teltetec.Core.Infrastructure.Converter;
 using Teltetec.Core.Infrastructure.Logging;
 using MvvmCross.Plugins.Messenger;
 

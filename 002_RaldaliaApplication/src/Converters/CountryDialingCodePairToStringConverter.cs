@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using MvvmCross.Platform.Converters;
 using System.Globalization;
-using Teltetec.Core.Domain;
 
 namespace Raldalia.Application.Converters
 {

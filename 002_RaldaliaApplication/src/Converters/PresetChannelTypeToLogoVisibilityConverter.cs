@@ -2,7 +2,6 @@ using System;
 using MvvmCross.Platform.Converters;
 using System.Globalization;
 using MvvmCross.Platform.UI;
-using Teltetec.Core.Domain;
 
 namespace Raldalia.Application.Converters
 {

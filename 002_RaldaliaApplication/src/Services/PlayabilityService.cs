@@ -11,10 +11,8 @@ using Teltetec.Core.Domain.DeltaModule.Model.Messages;
 using Teltetec.Core.Domain.DeltaModule.Model.SettingStates;
 using Teltetec.Core.Domain.Playables.Api;
 using Teltetec.Core.Domain.Playables.Model;
-using Raldalia.Application.Utils.PlatformInterfaces;
 using Raldalia.Application.ViewModels.ChooseSpeaker;
 using Raldalia.Application.ViewModels.SoundSettings;
-using Teltetec.Core.Infrastructure;
 using Teltetec.Core.Infrastructure.Api;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Infrastructure.Logging;
@@ -26,7 +24,6 @@ using Raldalia.Core.Domain.Strings;
 using MvvmCross.Plugins.Messenger;
 using Teltetec.Core.Domain.SearchBrowse.SearchBrowse.Api;
 using Teltetec.Core.Domain.SearchBrowse.SearchBrowse.Model;
-using Teltetec.ApplicationHelpers.Services;
 
 namespace Raldalia.Application.Services
 {

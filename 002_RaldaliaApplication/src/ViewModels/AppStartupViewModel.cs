@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
-using Teltetec.Core.Infrastructure;
 using Raldalia.Application.Services;
 using Teltetec.Core.Infrastructure.Logging;
 

@@ -11,7 +11,6 @@ using Raldalia.Core.Domain.Content.Model;
 
 using Teltetec.Core.Infrastructure.Logging;
 
-using Raldalia;
 
 namespace Raldalia.Application.ViewModels
 {

@@ -15,7 +15,6 @@ using Raldalia.Application.ViewModels.Radio;
 using Teltetec.Core.Domain.Account.Model;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.SearchBrowse.Model;
-using Teltetec.Core.Infrastructure;
 using Teltetec.Core.Infrastructure.Api;
 using Teltetec.Core.Infrastructure.Config;
 using Teltetec.Core.Infrastructure.CoreTypes;

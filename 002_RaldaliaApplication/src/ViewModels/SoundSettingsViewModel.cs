@@ -2,9 +2,7 @@ using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.Messages;
 using Teltetec.Core.Domain.DeltaModule.Model.Radio;
 using Teltetec.Core.Infrastructure.CoreTypes;
-using Teltetec.Core.Infrastructure.Tasks;
 using Teltetec.Core.Infrastructure.Utilities;
-using Raldalia.Application.ViewModels.DevicePresets;
 using Raldalia.Application.ViewModels.FTU;
 using Raldalia.Application.ViewModels.SoundSettings;
 using Raldalia.Core.Domain;
@@ -19,8 +17,6 @@ using System.Linq;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Newtonsoft.Json;
-using Teltetec.ApplicationHelpers;
-using Teltetec.Core.Domain.Account;
 using Teltetec.Core.Domain.DeltaModule.Model.FirmwareUpdate;
 
 namespace Raldalia.Application.ViewModels

@@ -4,12 +4,10 @@ using Newtonsoft.Json;
 using Teltetec.ApplicationHelpers.ViewModels;
 using Teltetec.Core.Infrastructure.Logging;
 using Teltetec.Core.Infrastructure.Utilities;
-using Teltetec.Core.Infrastructure;
 using Teltetec.Core.Infrastructure.Config;
 using Teltetec.Core.Infrastructure.Api;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Infrastructure.Environment;
-using Teltetec.Core.Domain.Radio;
 using Raldalia.Core.Domain.Player.Model;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;
@@ -26,8 +24,6 @@ using Raldalia.Core.Domain.Strings;
 using Raldalia.Core.Domain;
 using Raldalia.Core.Domain.Ftu.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.FirmwareUpdate;
-using Teltetec.Core.Domain.DeltaModule;
-using Raldalia.Core.Domain.Ftu.Db;
 using System.Linq;
 
 namespace Raldalia.Application.ViewModels

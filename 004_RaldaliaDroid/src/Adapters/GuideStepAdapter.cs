@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Support.V4.App;
 using Android.Util;
 using Raldalia.Core.Domain;
-using Raldalia.Core.Domain.Ftu;
 using Raldalia.Droid.Views.FTU;
 
 namespace Raldalia.Droid.Adapters

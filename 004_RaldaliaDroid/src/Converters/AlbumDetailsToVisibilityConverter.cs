@@ -2,7 +2,6 @@ using MvvmCross.Platform.Converters;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using System;
 using Android.Views;
-using Teltetec.Core.Infrastructure.ApplicationTypes;
 using System.Globalization;
 
 namespace Raldalia.Droid.Converters

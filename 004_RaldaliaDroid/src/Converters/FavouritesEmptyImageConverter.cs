@@ -1,7 +1,6 @@
 using MvvmCross.Platform.Converters;
 using System;
 using System.Globalization;
-using Raldalia.Application.ViewModels.Favourites.Category;
 
 namespace Raldalia.Droid.Converters
 {

@@ -2,7 +2,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Support.V7.App;
 using Raldalia.Application.Services;
-using Raldalia.Core.Domain.Discovery.Model;
 using Raldalia.Droid.Views.Base;
 using MvvmCross.Platform;
 using System;

@@ -29,7 +29,6 @@ using MvvmCross.Droid.Support.V7.AppCompat;
 using MvvmCross.Platform;
 using Android.Support.V7.App;
 using Android.Content;
-using Raldalia.Application.Extensions;
 
 namespace Raldalia.Droid.PlatformSpecific
 {

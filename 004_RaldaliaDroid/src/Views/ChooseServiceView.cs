@@ -10,8 +10,6 @@ using Teltetec.DroidHelpers.Controls.RecyclerView;
 using Teltetec.DroidHelpers.Controls.RecyclerView.ItemDecorations;
 using Raldalia.Droid.Adapters;
 using MvvmCross.Droid.Support.V7.RecyclerView;
-using Raldalia.Core.Domain.Speaker.Enums;
-using Raldalia.Core.Domain.Speaker.Models;
 using Raldalia.Droid.Controls.RecyclerView.ItemDecorations;
 using Android.Support.V7.Widget;
 

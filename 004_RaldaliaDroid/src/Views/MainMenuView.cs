@@ -1,5 +1,3 @@
-using Teltetec.Core.Domain.DeltaModule.Item;
-using Teltetec.Core.Domain.DeltaModule.Item.Base;
 using Teltetec.Core.Infrastructure.Logging;
 using Teltetec.DroidHelpers.Controls.RecyclerView;
 using Teltetec.DroidHelpers.Controls.RecyclerView.ItemDecorations;

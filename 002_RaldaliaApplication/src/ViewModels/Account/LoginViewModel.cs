@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using Teltetec.ApplicationHelpers.Plugins;
 using Teltetec.Core.Domain.Account.Api;
 using Teltetec.Core.Domain.Account.Model;
 using Teltetec.Core.Domain.Account.Model.FederatedLogin;

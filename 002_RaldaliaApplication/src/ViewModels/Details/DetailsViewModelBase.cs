@@ -12,7 +12,6 @@ using Teltetec.Core.Infrastructure.Api;
 using Teltetec.Core.Infrastructure.Config;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Infrastructure.Logging;
-using Raldalia.Application.Analytics.Events.Details;
 using Raldalia.Core.Domain.CoreTypes;
 using Raldalia.Core.Domain.Details.Model;
 using Raldalia.Core.Domain.Strings;

@@ -9,7 +9,6 @@ using Raldalia.Application.Converters;
 using Raldalia.Application.Services;
 using Raldalia.Application.ViewModels.SoundSettings;
 using Raldalia.Core.Domain.Content;
-using Raldalia.Core.Domain.SettingsProfile.Model;
 using Raldalia.Core.Domain.Strings;
 using Raldalia.Core.Domain.Details.Model;
 using MvvmCross.Core.ViewModels;

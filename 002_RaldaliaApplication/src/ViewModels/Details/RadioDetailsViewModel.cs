@@ -1,7 +1,6 @@
 using Teltetec.Core.Domain.DeltaModule.Api;
 using Teltetec.Core.Domain.SearchBrowse.Model;
 using Teltetec.Core.Domain.TasteProfile.Model;
-using Teltetec.Core.Domain.Browse.Model;
 using Teltetec.Core.Infrastructure.Config;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Infrastructure.Utilities;
@@ -9,7 +8,6 @@ using Raldalia.Application.Services;
 using Raldalia.Application.ViewModels.SoundSettings;
 using Raldalia.Core.Domain.CoreTypes;
 using Raldalia.Core.Domain.Details.Model;
-using Raldalia.Core.Domain.SettingsProfile.Model;
 using Raldalia.Core.Domain.Strings;
 using MvvmCross.Core.ViewModels;
 using Newtonsoft.Json;

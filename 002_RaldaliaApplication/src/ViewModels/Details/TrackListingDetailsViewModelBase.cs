@@ -1,6 +1,5 @@
 using MvvmCross.Core.ViewModels;
 using System.Linq;
-using Teltetec.Core.Domain.CoreTypes;
 using System;
 using Raldalia.Core.Domain.Strings;
 using Teltetec.Core.Domain.SearchBrowse.Api;

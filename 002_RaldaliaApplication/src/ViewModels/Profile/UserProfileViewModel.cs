@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Teltetec.Core.Domain.Account.Model;
-using Teltetec.Core.Domain.SearchBrowse.Interfaces;
 using Teltetec.Core.Domain.TasteProfile.Model;
 using Teltetec.Core.Infrastructure.Api;
 using Teltetec.Core.Infrastructure.Logging;

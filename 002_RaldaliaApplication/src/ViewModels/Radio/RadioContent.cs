@@ -3,7 +3,6 @@
 using Newtonsoft.Json;
 using System.ComponentModel;
 using Teltetec.Core.Domain.SearchBrowse.Model;
-using Teltetec.Core.Infrastructure;
 using Teltetec.Core.Infrastructure.CoreTypes;
 
 #endregion

@@ -7,7 +7,6 @@ using Teltetec.Core.Infrastructure.Api;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Infrastructure.Logging;
 using Raldalia.Application.ViewModels.Details;
-using Raldalia.Core.Domain.Extensions;
 using Raldalia.Core.Domain.Strings;
 using MvvmCross.Core.ViewModels;
 using Newtonsoft.Json;

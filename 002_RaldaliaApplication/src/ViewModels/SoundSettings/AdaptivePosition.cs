@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands.Raldalia;
-using Teltetec.Core.Infrastructure;
 using Raldalia.Core.Domain.Strings;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Messenger;

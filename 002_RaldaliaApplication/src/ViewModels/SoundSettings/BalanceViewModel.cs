@@ -2,7 +2,6 @@ using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands;
 using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands.Raldalia;
 using Teltetec.Core.Infrastructure.Logging;
-using Raldalia.Application.Services.Notifications;
 using Raldalia.Core.Domain.Strings;
 using MvvmCross.Core.Navigation;
 using System.Threading.Tasks;

@@ -4,7 +4,6 @@ using MvvmCross.Core.ViewModels;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Raldalia.Core.Domain.Strings;
 using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands;
-using Teltetec.Core.Infrastructure;
 using MvvmCross.Plugins.Messenger;
 
 namespace Raldalia.Application.ViewModels.SoundSettings

@@ -3,7 +3,6 @@ using System.Windows.Input;
 using MvvmCross.Core.ViewModels;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands.Raldalia;
-using Teltetec.Core.Infrastructure;
 
 namespace Raldalia.Application.ViewModels.SoundSettings
 {

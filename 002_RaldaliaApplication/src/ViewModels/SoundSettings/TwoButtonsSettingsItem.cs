@@ -1,7 +1,6 @@
 using System.Windows.Input;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands.Raldalia;
-using Teltetec.Core.Infrastructure;
 using Raldalia.Core.Domain.Strings;
 using MvvmCross.Core.ViewModels;
 

@@ -4,7 +4,6 @@ using Android.Views;
 using Teltetec.DroidHelpers.Extensions;
 using MvvmCross.Platform.WeakSubscription;
 using Raldalia.Application.ViewModels;
-using Raldalia.Application.ViewModels.Base;
 using Raldalia.Droid.Extensions;
 using Raldalia.Droid.Styles;
 

@@ -6,7 +6,6 @@ using Android.Views;
 using Android.Widget;
 using Teltetec.DroidHelpers.Views.BaseInterfaces;
 using Raldalia.Application;
-using Raldalia.Development;
 using Raldalia.Droid.ExtensionMethods;
 using MvvmCross.Binding.BindingContext;
 using System;

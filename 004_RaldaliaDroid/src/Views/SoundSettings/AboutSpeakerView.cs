@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Runtime;
 using Android.Views;
-using Teltetec.Core.Infrastructure.Platform;
 using Raldalia.Application.ViewModels;
 using Raldalia.Droid.Adapters;
 using Raldalia.Droid.Views.Base;

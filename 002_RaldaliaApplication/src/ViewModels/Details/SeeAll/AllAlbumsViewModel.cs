@@ -3,7 +3,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 
-using Teltetec.Core.Domain.Account.Model.User;
 using Teltetec.Core.Domain.SearchBrowse;
 using Teltetec.Core.Domain.SearchBrowse.Model;
 using Teltetec.Core.Domain.SearchBrowse.SearchBrowse.Api;
@@ -13,9 +12,6 @@ using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Infrastructure.Utilities.Extensions;
 using Raldalia.Core.Domain.Content.Model;
 using Raldalia.Core.Domain.CoreTypes;
-using Raldalia.Core.Domain.Library;
-using Raldalia.Core.Domain.Logging;
-using Raldalia.Core.Domain.Message;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Messenger;
 using Newtonsoft.Json;

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Teltetec.Core.Domain.TasteProfile.Model;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Infrastructure.Utilities.Extensions;
-using Raldalia.Core.Domain.Extensions;
 using MvvmCross.Core.ViewModels;
 using Newtonsoft.Json;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
-using Teltetec.Core.Domain.SearchBrowse.SearchBrowse;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Domain.SearchBrowse.SearchBrowse.Api;
 using Raldalia.Application.ViewModels.Personas;

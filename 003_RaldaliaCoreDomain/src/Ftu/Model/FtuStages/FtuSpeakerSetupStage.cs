@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.Configuration;
 using Teltetec.Core.Domain.DeltaModule.Services;
-using Teltetec.Core.Domain.Ftu.Model.Messages;
 using Teltetec.Core.Infrastructure.Environment;
 using Teltetec.Core.Infrastructure.Logging;
 using Teltetec.Core.Infrastructure.Logging.SendLogs;
