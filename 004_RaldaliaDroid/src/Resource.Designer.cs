@@ -19,7 +19,7 @@ namespace Raldalia.Droid {
 			}
 		}
 		
-		public class Id {
+		public partial class Id {
 			
 			public const int MvvmCrossTagId = 2131558415;
 			
@@ -685,7 +685,7 @@ namespace Raldalia.Droid {
 			}
 		}
 		
-		public class Integer {
+		public partial class Integer {
 			
 			public const int abc_config_activityDefaultDur = 2131427332;
 			
@@ -737,7 +737,7 @@ namespace Raldalia.Droid {
 			}
 		}
 		
-		public class Layout {
+		public partial class Layout {
 			
 			public const int abc_action_bar_title_item = 2130968576;
 			
