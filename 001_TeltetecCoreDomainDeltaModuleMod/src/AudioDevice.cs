@@ -539,7 +539,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
 				// An announcement from this address is returned without the name, id and ip checks
 				// below.
-				if (device.Ip == "192.168.6.1")
+				if (device.Ip == (System.Environment.GetEnvironmentVariable("RALDALIA_SETUP_ADDRESS") ?? "192.168.6.1"))
 					return device;
 
 				// && binds tighter than ||: a missing Name or Id always rejects the device, but a

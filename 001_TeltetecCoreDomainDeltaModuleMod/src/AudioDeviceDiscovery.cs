@@ -16,9 +16,9 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 		#region Constants
 
 		/// <summary>
-		/// The standard SSDP multicast group address.
+		/// The standard SSDP multicast group address (RALDALIA_DISCOVERY_ADDRESS overrides it).
 		/// </summary>
-		private const string Address = "239.255.255.250";
+		private static readonly string Address = System.Environment.GetEnvironmentVariable("RALDALIA_DISCOVERY_ADDRESS") ?? "239.255.255.250";
 
 		// Strictly, this should be 1900, but as an Apprentice device assumes the same port
 		// we're using 1800 to remain compatible with it in the event that it is still live.

@@ -164,7 +164,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
         /// </summary>
         public void ExitPairingMode()
         {
-            var pairingDevice = _deviceRepository.GetDeviceByIpAddress("192.168.6.1");
+            var pairingDevice = _deviceRepository.GetDeviceByIpAddress(System.Environment.GetEnvironmentVariable("RALDALIA_SETUP_ADDRESS") ?? "192.168.6.1");
             if (pairingDevice != null)
             {
                 _deviceRepository.RemoveDevice(pairingDevice);
@@ -272,7 +272,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
                 SendCommand(new GetPowerDeviceCommand(), device);
             }
 
-            if (device.WiFi == ConnectionStates.Unknown)
+            if (device.WiFi == WifiSignalState.Unknown)
             {
                 SendCommand(new GetWiFiDeviceCommand(), device);
             }

@@ -66,7 +66,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
         private void OnMessageReceived(AudioDeviceMessageBase message)
         {
-            if (message.Device.Ip == "192.168.6.1")
+            if (message.Device.Ip == (System.Environment.GetEnvironmentVariable("RALDALIA_SETUP_ADDRESS") ?? "192.168.6.1"))
             {
                 Logger.Debug("Ignoring device registration for speaker still in setup mode");
                 return;

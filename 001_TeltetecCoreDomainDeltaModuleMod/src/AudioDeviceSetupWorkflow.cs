@@ -285,7 +285,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             {
                 // Only the first alive message from the setup address starts configuration; the
                 // lock stops a second one from starting it again.
-                if (_waitingForDevice && message.Device.Ip == "192.168.6.1")
+                if (_waitingForDevice && message.Device.Ip == (System.Environment.GetEnvironmentVariable("RALDALIA_SETUP_ADDRESS") ?? "192.168.6.1"))
                 {
                     _waitingForDevice = false;
                     _device = message.Device;
@@ -313,7 +313,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
                 {
                     // A speaker that still has its setup address has not moved yet, so it does not
                     // count as a success.
-                    if (dev?.Ip != "192.168.6.1")
+                    if (dev?.Ip != (System.Environment.GetEnvironmentVariable("RALDALIA_SETUP_ADDRESS") ?? "192.168.6.1"))
                     {
                         Logger.Debug($"Device '{dev.Name}' found at IP {dev.Ip} - setup successful!");
 
@@ -342,7 +342,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
             lock (_waitingForDevicedConfiguredLock)
             {
-                if (_waitingForDeviceConfigured && message.Succeeded && (message.Device.Ip == "192.168.6.1"))
+                if (_waitingForDeviceConfigured && message.Succeeded && (message.Device.Ip == (System.Environment.GetEnvironmentVariable("RALDALIA_SETUP_ADDRESS") ?? "192.168.6.1")))
                 {
                     _waitingForDeviceConfigured = false;
                 }

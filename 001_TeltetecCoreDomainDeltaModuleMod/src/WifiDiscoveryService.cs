@@ -1,10 +1,8 @@
 using Android.App;
 using Android.Content;
 using Android.Content.PM;
-using Android.Locations;
 using Android.Net.Wifi;
 using Android.Runtime;
-using Android.Telephony;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.Configuration;
 using Teltetec.Core.Domain.DeltaModule.Services;

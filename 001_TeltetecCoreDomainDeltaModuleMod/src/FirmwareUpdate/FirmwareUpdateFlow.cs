@@ -217,11 +217,11 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.FirmwareUpdate
                     Unsubscribe();
                     break;
                 // Any of these states in a reply cancels the update through Error.
-                case FirmwareUpdateState.DownloadingDtsFile:
-                case FirmwareUpdateState.Downloading:
-                case FirmwareUpdateState.Upgrading:
-                case FirmwareUpdateState.FileValidating:
-                case FirmwareUpdateState.FileTransferring:
+                case FirmwareUpdateState.UploadFail:
+                case FirmwareUpdateState.DownloadFail:
+                case FirmwareUpdateState.PackageBroken:
+                case FirmwareUpdateState.VersionLow:
+                case FirmwareUpdateState.DownloadListFail:
                     Error(message.Device);
                     break;
                 default:

@@ -321,7 +321,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
             {
                 msg = Encoding.UTF8.GetBytes(message.MessageData);
             }
-            if (message.SubCommand != AudioDeviceSubCommand.None)
+            if (message.SubCommand != 0)
             {
                 if (!string.IsNullOrEmpty(message.MessageData))
                 {

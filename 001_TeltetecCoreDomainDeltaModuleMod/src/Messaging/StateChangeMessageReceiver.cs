@@ -33,12 +33,6 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
                 return;
             }
 
-            // BalanceZero notices are ignored: they are neither published nor confirmed.
-            if (command.MessageType == AudioDeviceMessageType.BalanceZero)
-            {
-                return;
-            }
-
             var device = DeviceRepository.GetDeviceByIpAddress(args.RemoteAddress);
             if (device != null)
             {

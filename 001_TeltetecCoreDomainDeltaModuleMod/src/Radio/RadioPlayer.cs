@@ -1,4 +1,5 @@
 using System;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Akavache;
 using Teltetec.Core.Domain.DeltaModule.DomainEvents;
@@ -450,11 +451,11 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Radio
                 return;
 
             Logger.Debug($"External source info: {msg.AudioSourceInfo.Source} {msg.AudioSourceInfo.State}");
-            // For external input Connectable is treated as playing; for Bluetooth Connected means
-            // paused and A2DP streaming means playing.
+            // For external input Connectable is treated as playing and Connected as paused; for
+            // Bluetooth Connected means paused and A2DP streaming means playing.
             if (msg.AudioSourceInfo.Source == AudioSource.External)
             {
-                if (msg.AudioSourceInfo.State == AudioSourceState.Paused)
+                if (msg.AudioSourceInfo.State == AudioSourceState.Connected)
                 {
                     _pendingPlayerState = PlayerState.Paused;
                     UpdatePlayerState(true);
@@ -540,7 +541,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Radio
             {
                 // Only these source states count as active for restore; external mode is set
                 // before SetCurrentDevice so later controls go through source commands.
-                if (msg.AudioSourceInfo.State == AudioSourceState.Paused || msg.AudioSourceInfo.State == AudioSourceState.Connectable)
+                if (msg.AudioSourceInfo.State == AudioSourceState.Connected || msg.AudioSourceInfo.State == AudioSourceState.Connectable)
                 {
                     _externalMode = true;
                     SetCurrentDevice(msg.Device, true);
