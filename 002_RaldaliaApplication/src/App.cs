@@ -83,14 +83,12 @@ namespace Raldalia.Application
             EventBus.EventBus.RegisterEventHandler<ConfigChangeHandler, UserSignedInEvent>();
             EventBus.EventBus.RegisterEventHandler<ForceSignOutIfTokenRefreshFailsHandler, TokenCouldNotBeRefreshedEvent>();
             EventBus.EventBus.RegisterEventHandler<ShowSignInIfUserSignedOutHandler, UserSignedOutEvent>();
-            // The same handler type is registered for both sign-out and sign-in, so config is
-            // refreshed on either change.
             EventBus.EventBus.RegisterEventHandler<RefreshConfigIfUserSignedOutHandler, UserSignedOutEvent>();
-            EventBus.EventBus.RegisterEventHandler<RefreshConfigIfUserSignedOutHandler, UserSignedInEvent>();
-            // The cache is cleared on every sign-in and sign-out, so no cached data carries over
-            // between accounts.
+            // The cache is cleared on every sign-in (of the user or to a service) and sign-out, so
+            // no cached data carries over between accounts.
             EventBus.EventBus.RegisterEventHandler<ClearCacheHandler, UserSignedInEvent>();
             EventBus.EventBus.RegisterEventHandler<ClearCacheHandler, UserSignedOutEvent>();
+            EventBus.EventBus.RegisterEventHandler<ClearCacheHandler, ServiceSignedInEvent>();
             EventBus.EventBus.RegisterEventHandler<AudioDeviceFocusHandler, AudioDeviceFocusEvent>();
             EventBus.EventBus.RegisterEventHandler<SignOutFederatedLoginProvidersHandler, UserSignedOutEvent>();
             EventBus.EventBus.RegisterEventHandler<ClearCacheAndConfigOnLanguageChangeHandler, UserLanguageChangedEvent>();

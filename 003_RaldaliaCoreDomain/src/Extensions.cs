@@ -25,24 +25,24 @@ namespace Raldalia.Core.Domain
         }
 
         /// <summary>
-        /// What counts as active depends on the source: Airable when Inactive or Loading,
-        /// SpotifyConnect when Playing or Browsing, DlnaContainer only when Inactive. Any other
+        /// What counts as active depends on the source: Tune_IN when Limbo or Connectable,
+        /// Spotify when A2DPStreaming or Connected, DMP only when Limbo. Any other
         /// source or a null info gives false.
         /// </summary>
         public static bool IsExternalSourceActive(this AudioSourceInfo sourceInfo)
         {
             if (sourceInfo == null)
                 return false;
-            if (sourceInfo.Source == AudioSource.Airable)
+            if (sourceInfo.Source == AudioSource.Tune_IN)
                 return
-                    sourceInfo.State == AudioSourceState.Inactive ||
-                    sourceInfo.State == AudioSourceState.Loading;
-            if (sourceInfo.Source == AudioSource.SpotifyConnect)
+                    sourceInfo.State == AudioSourceState.Limbo ||
+                    sourceInfo.State == AudioSourceState.Connectable;
+            if (sourceInfo.Source == AudioSource.Spotify)
                 return
-                    sourceInfo.State == AudioSourceState.Playing ||
-                    sourceInfo.State == AudioSourceState.Browsing;
-        	 return sourceInfo.Source == AudioSource.DlnaContainer &&
-        	 	sourceInfo.State == AudioSourceState.Inactive;
+                    sourceInfo.State == AudioSourceState.A2DPStreaming ||
+                    sourceInfo.State == AudioSourceState.Connected;
+        	 return sourceInfo.Source == AudioSource.DMP &&
+        	 	sourceInfo.State == AudioSourceState.Limbo;
             
         }
 

@@ -23,9 +23,9 @@ namespace Raldalia.Application.Converters
                     return Translation.audio_source_bluetooth;
                 case RaldaliaAudioSource.Optical:
                     return Translation.audio_source_optical;
-                case RaldaliaAudioSource.Hdmi:
+                case RaldaliaAudioSource.HDMI:
                     return Translation.audio_source_hdmi;
-                case RaldaliaAudioSource.Usb:
+                case RaldaliaAudioSource.USB:
                     return Translation.audio_source_usb;
                 default:
                     return value.ToString();

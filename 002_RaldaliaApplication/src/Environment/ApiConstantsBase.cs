@@ -4,7 +4,10 @@ namespace Raldalia.Application.Environment
 {
 	public abstract class ApiConstantsBase :  IApiConstants
 	{
-		public virtual string BaseApiUrl { get { return "https://api.teltetec.com"; } }
+		/// <summary>
+		/// The cloud's address: the RALDALIA_API_URL setting when given, else the maker's server.
+		/// </summary>
+		public virtual string BaseApiUrl { get { return System.Environment.GetEnvironmentVariable("RALDALIA_API_URL") ?? "https://api.teltetec.com"; } }
 		/// <summary>
 		/// Empty by default; derived environments override these to supply real credentials.
 		/// </summary>

@@ -247,7 +247,7 @@ namespace Raldalia.Application.Services
 
             if (requiresDevice && deviceResult != PlayabilityResult.ResultOutcome.Ok)
             {
-                HandleDeviceResult(dynamicContent, profileId: profileId, allowDeviceSelection: allowDeviceSelection);
+                HandleDeviceResult(dynamicContent, userProfileId: profileId, allowDeviceSelection: allowDeviceSelection);
                 return new PlayabilityResult(deviceResult);
             }
 
@@ -484,7 +484,7 @@ namespace Raldalia.Application.Services
             // deserialise with matching settings.
             var playableContent = JsonConvert.SerializeObject(content, Formatting.None, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All });
             
-            ShowViewModel<PresetsViewModel>(new { mediaId, playableContent = playableContent, startIndex = startIndex ?? -1, userProfileId = userProfileId });
+            ShowViewModel<PresetsViewModel>(new { deviceId = mediaId, objectJson = playableContent, startIndex = startIndex ?? -1, userProfileId = userProfileId });
         }
 
         /// <summary>
@@ -501,9 +501,9 @@ namespace Raldalia.Application.Services
             var playableContent = JsonConvert.SerializeObject(content, Formatting.None, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All });
             ShowViewModel<ChooseSpeakerPopupViewModel>(new
             {
-                playableContent = playableContent,
+                objectJson = playableContent,
                 startIndex = startIndex ?? -1,
-                userProfileId = userProfileId,
+                userProfile = userProfileId,
                 service = service
             });
         }
@@ -513,9 +513,9 @@ namespace Raldalia.Application.Services
             var playableContent = JsonConvert.SerializeObject(content, Formatting.None, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.All });
             ShowViewModel<ChooseRemoteSpeakerPopupViewModel>(new
             {
-                playableContent = playableContent,
+                objectJson = playableContent,
                 startIndex = startIndex ?? -1,
-                userProfileId = userProfileId,
+                userProfile = userProfileId,
                 service = service
             });
         }
@@ -549,10 +549,9 @@ namespace Raldalia.Application.Services
                 return new PlayabilityResult(PlayabilityResult.ResultOutcome.Ok, serviceAccount);
             }
 
-            // Raldalia speakers on any source other than WIFI or AIRPLAY must first be switched to
-            // WIFI before a station can be played; other vendors and those two sources get the
-            // command straight away.
-            if (audioDevice.Vendor == "RALDALIA" && audioDevice.Source != RaldaliaAudioSource.WIFI && audioDevice.Source != RaldaliaAudioSource.AIRPLAY)
+            // Raldalia speakers on any source other than WiFi must first be switched to WiFi before
+            // a station can be played; other vendors and that source get the command straight away.
+            if (audioDevice.Vendor == "RALDALIA" && audioDevice.Source != RaldaliaAudioSource.WiFi)
             {
                 // The subscription is stored in a field so the handler can dispose it after the
                 // first WIFI source message; the play command is sent only once the speaker
@@ -560,23 +559,23 @@ namespace Raldalia.Application.Services
                 // wrong input.
                 _sourceChanged = _messenger.Subscribe<SourceMessage>(msg =>
                 {
-                    if (msg.Source == RaldaliaAudioSource.WIFI)
+                    if (msg.Source == RaldaliaAudioSource.WiFi)
                     {
                         _sourceChanged?.Dispose();
                         _sourceChanged = null;
                         _deviceManager.SendCommand(PlayChannelDeviceCommand.CreatePlayRadioStationCommand(playable.Id, playable.Name, "teltetec", string.Empty, startIndex), audioDevice);
-                        _radioPlayer.SetCurrentDevice(audioDevice);
+                        _radioPlayer.SetCurrentDevice(audioDevice, true);
                     }
                 }, MvxReference.Weak);
 
                 // The source change is requested after subscribing, so a SourceMessage arriving
                 // quickly cannot be missed.
-                _deviceManager.SendCommand(new SetSourceCommand(RaldaliaAudioSource.WIFI), audioDevice);
+                _deviceManager.SendCommand(new SetSourceCommand(RaldaliaAudioSource.WiFi), audioDevice);
             }
             else
             {
                 _deviceManager.SendCommand(PlayChannelDeviceCommand.CreatePlayRadioStationCommand(playable.Id, playable.Name, "teltetec", string.Empty, startIndex), audioDevice);
-                _radioPlayer.SetCurrentDevice(audioDevice);
+                _radioPlayer.SetCurrentDevice(audioDevice, true);
             }
             return new PlayabilityResult(PlayabilityResult.ResultOutcome.Ok, serviceAccount);
         }
@@ -877,7 +876,7 @@ namespace Raldalia.Application.Services
 
                 if (deviceBase is AudioDevice device)
                 {
-                    _radioPlayer.SetCurrentDevice(device);
+                    _radioPlayer.SetCurrentDevice(device, true);
                 }
             }
         }

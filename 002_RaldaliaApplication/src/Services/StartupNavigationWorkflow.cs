@@ -130,7 +130,7 @@ namespace Raldalia.Application.Services
 
         public void NavigateToGuide()
         {
-            ShowViewModel<GuiderViewModel>(new { FtuFlag = _isFtu, IsNewUser = _isNewUser });
+            ShowViewModel<GuiderViewModel>(new { IsFtu = _isFtu, IsNewUser = _isNewUser });
         }        
 
         public void SetIsNewUser(bool IsNewUser)

@@ -43,11 +43,11 @@ namespace Raldalia.Application.ViewModels
                 // the getter; rows given a plain value keep it as it was when the list was built.
                 settingsItems = new List<SettingsItem>()
                 {
-                    new SettingsItem(Translation.speaker_settings_model, Device, () => Device.ModuleName?.DisplayName, nameof(Device.ModuleName)),
-                    new SettingsItem(Translation.speaker_settings_ip_address, Device.Ip),
-                    new SettingsItem(Translation.speaker_settings_serial_number, Device, () => Device.SerialNumber, nameof(Device.SerialNumber)),
-                    new SettingsItem(Translation.speaker_settings_package_number, Device, () => Device.PackageNumber, nameof(Device.PackageNumber)),
-                    new SettingsItem(Translation.speaker_settings_firmware_version, Device.SoftwareVersion) 
+                    new SettingsItem(Translation.speaker_settings_model, Device, () => Device.ModuleName?.DisplayName, nameof(Device.ModuleName), null),
+                    new SettingsItem(Translation.speaker_settings_ip_address, Device.Ip, null),
+                    new SettingsItem(Translation.speaker_settings_serial_number, Device, () => Device.SerialNumber, nameof(Device.SerialNumber), null),
+                    new SettingsItem(Translation.speaker_settings_package_number, Device, () => Device.PackageNumber, nameof(Device.PackageNumber), null),
+                    new SettingsItem(Translation.speaker_settings_firmware_version, Device.SoftwareVersion, null) 
                 };
             }
             else
@@ -56,10 +56,10 @@ namespace Raldalia.Application.ViewModels
                 // plain value.
                 settingsItems = new List<SettingsItem>()
                 {
-                    new SettingsItem(Translation.speaker_settings_model, Device, () => Device.ModuleName?.DisplayName, nameof(Device.ModuleName)),
-                    new SettingsItem(Translation.speaker_settings_ip_address, Device.Ip),
-                    new SettingsItem(Translation.speaker_settings_serial_number, Device.SerialNumber),
-                    new SettingsItem(Translation.speaker_settings_firmware_version, Device.SoftwareVersion)
+                    new SettingsItem(Translation.speaker_settings_model, Device, () => Device.ModuleName?.DisplayName, nameof(Device.ModuleName), null),
+                    new SettingsItem(Translation.speaker_settings_ip_address, Device.Ip, null),
+                    new SettingsItem(Translation.speaker_settings_serial_number, Device.SerialNumber, null),
+                    new SettingsItem(Translation.speaker_settings_firmware_version, Device.SoftwareVersion, null)
                 };
             }
 

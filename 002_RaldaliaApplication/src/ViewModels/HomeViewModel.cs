@@ -211,7 +211,7 @@ namespace Raldalia.Application.ViewModels
             // page is opened.
             if (playlist is PlaylistSeeAllPlaceholder)
             {
-                ShowViewModel<AllPlaylistsViewModel>(new {service = playlist.Service});
+                ShowViewModel<AllPlaylistsViewModel>(new {serviceId = playlist.Service});
                 return;
             }
 
@@ -240,7 +240,7 @@ namespace Raldalia.Application.ViewModels
             if (myMix is PlayMeSeeAllPlaceholder || myMix == null)
 				ShowViewModel<AllPlayMeViewModel>();
 			else
-				ShowViewModel<PlayMeDetailsViewModel>(new { j = JsonConvert.SerializeObject(myMix) });				
+				ShowViewModel<PlayMeDetailsViewModel>(new { mixJson = JsonConvert.SerializeObject(myMix) });				
         }
 
         private void OnNavigateToAddArtistsSelected()

@@ -79,15 +79,15 @@ namespace Raldalia.Application.ViewModels
                 new MenuItem(HomeViewIsRadioHome ? Translation.menu_music : Translation.menu_music, HomeViewIsRadioHome ? Translation.menu_radio_description : Translation.menu_music_description, NavigateToHomeCommand),
                 new MenuItem(Translation.menu_profiles, Translation.menu_profiles_description, NavigateToUserProfileCommand),
                 new MenuItem(Translation.menu_speakers, Translation.menu_speakers_description, NavigateToSoundSettingsCommand),
-                new MenuItem(string.Empty, string.Empty, null, isDivider: true),
-                new MenuItem(Translation.speakerregistration_link1, string.Empty, NavigateToSpeakerRegistrationCommand, isDivider: true),                
-                new MenuItem(Translation.menu_help, string.Empty, new MvxCommand(() => Navigate<SupportViewModel>()), isDivider: true),
-                new MenuItem(Translation.menu_raldalia_link, string.Empty, LaunchRaldaliaWebLinkCommand, isDivider: true),
+                new MenuItem(string.Empty, string.Empty, null, isSubmenuItem: true),
+                new MenuItem(Translation.speakerregistration_link1, string.Empty, NavigateToSpeakerRegistrationCommand, isSubmenuItem: true),                
+                new MenuItem(Translation.menu_help, string.Empty, new MvxCommand(() => Navigate<SupportViewModel>()), isSubmenuItem: true),
+                new MenuItem(Translation.menu_raldalia_link, string.Empty, LaunchRaldaliaWebLinkCommand, isSubmenuItem: true),
                 new MenuItem(Translation.about_app, string.Empty, new MvxCommand(() => 
                 {
                     ShowViewModel<AboutViewModel>();
                     Close(this);
-                }), isDivider: true),
+                }), isSubmenuItem: true),
             };
             
             // The list is built once in the constructor, so the menu text follows the translation

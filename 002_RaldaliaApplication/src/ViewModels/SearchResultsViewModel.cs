@@ -36,6 +36,9 @@ namespace Raldalia.Application.ViewModels
 
         bool _showRecents;
         MvxCommand _selectServiceFilterCommand;
+        MvxAsyncCommand<string> _searchTextUpdatedCommand;
+        MvxAsyncCommand<SearchResultGroup> _seeMoreCommand;
+        MvxAsyncCommand<SearchResultGroup> _loadMoreCommand;
 
         public MvxObservableCollection<SearchResult> RecentSearches { get; } = new MvxObservableCollection<SearchResult>();
 
@@ -67,6 +70,31 @@ namespace Raldalia.Application.ViewModels
             {
                 return _selectServiceFilterCommand ?? (_selectServiceFilterCommand = new MvxCommand(OnSelectServiceFilterCommand));
             }
+        }
+
+        /// <summary>
+        /// Runs a search for the typed text; runs may overlap, since a newer search cancels the
+        /// older one in the shared content search.
+        /// </summary>
+        public MvxAsyncCommand<string> SearchTextUpdatedCommand
+        {
+            get { return _searchTextUpdatedCommand ?? (_searchTextUpdatedCommand = new MvxAsyncCommand<string>(OnSearchTextUpdated, null, true)); }
+        }
+
+        /// <summary>
+        /// A group header tap narrows the search to that group's category.
+        /// </summary>
+        public MvxAsyncCommand<SearchResultGroup> SeeMoreCommand
+        {
+            get { return _seeMoreCommand ?? (_seeMoreCommand = new MvxAsyncCommand<SearchResultGroup>(OnSeeMore)); }
+        }
+
+        /// <summary>
+        /// Loads the next page of a group's results when the list is scrolled to its end.
+        /// </summary>
+        public MvxAsyncCommand<SearchResultGroup> LoadMoreCommand
+        {
+            get { return _loadMoreCommand ?? (_loadMoreCommand = new MvxAsyncCommand<SearchResultGroup>(Content.LoadMore)); }
         }
 
         public bool HasResults
@@ -136,6 +164,23 @@ namespace Raldalia.Application.ViewModels
             // Results are cleared on close so the next time this screen opens it starts with
             // recents rather than a stale search.
             this.Content.GroupedResults.Clear();
+        }
+
+        async Task OnSearchTextUpdated(string text)
+        {
+            await Content.Search(text);
+
+            // Clearing the text empties the results, so the recent searches are shown again.
+            if (string.IsNullOrWhiteSpace(text))
+            {
+                await LoadRecentSearches();
+            }
+        }
+
+        Task OnSeeMore(SearchResultGroup group)
+        {
+            Content.SeeMore(group);
+            return Task.CompletedTask;
         }
 
         void RaiseHasResultsChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -259,15 +304,15 @@ namespace Raldalia.Application.ViewModels
             {
                 if (isAlbum)
                 {
-                    ShowViewModel<AlbumDetailsViewModel>(new { serialisedItem = JsonConvert.SerializeObject(playlist) });
+                    ShowViewModel<AlbumDetailsViewModel>(new { playlistJson = JsonConvert.SerializeObject(playlist) });
                 }
                 else if(playlist.TrackCount > 0)
                 {
-                    ShowViewModel<PlaylistDetailsViewModel>(new { serialisedItem = JsonConvert.SerializeObject(playlist) });
+                    ShowViewModel<PlaylistDetailsViewModel>(new { playlistJson = JsonConvert.SerializeObject(playlist) });
                 }
                 else
                 {
-                    ShowViewModel<RadioDetailsViewModel>(new { serialisedItem = JsonConvert.SerializeObject(playlist) });
+                    ShowViewModel<RadioDetailsViewModel>(new { radioJson = JsonConvert.SerializeObject(playlist) });
                 }
                 Close(this);
             }
@@ -285,7 +330,7 @@ namespace Raldalia.Application.ViewModels
                 Type = result.Type
             };
 
-            ShowViewModel<RadioDetailsViewModel>(new { serialisedItem = JsonConvert.SerializeObject(radio) });
+            ShowViewModel<RadioDetailsViewModel>(new { radioJson = JsonConvert.SerializeObject(radio) });
             Close(this);
         }
 
@@ -298,7 +343,7 @@ namespace Raldalia.Application.ViewModels
                 ImageUrl = result.Images,
             };
 
-            ShowViewModel<ArtistDetailsViewModel>(new { serialisedItem = JsonConvert.SerializeObject(artist) });
+            ShowViewModel<ArtistDetailsViewModel>(new { artistJson = JsonConvert.SerializeObject(artist) });
             Close(this);
         }
 

@@ -1,6 +1,7 @@
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.Messages;
 using Teltetec.Core.Domain.DeltaModule.Model.Radio;
+using Teltetec.Core.Domain.DeltaModule.Model.SettingStates;
 using Teltetec.Core.Infrastructure.CoreTypes;
 using Teltetec.Core.Infrastructure.Utilities;
 using Raldalia.Application.ViewModels.FTU;
@@ -110,12 +111,12 @@ namespace Raldalia.Application.ViewModels
 		/// Power and charging are shown only for the two listed models. For power, a negative Power
 		/// value means none is reported.
 		/// </summary>
-		public bool HasPowerInfo => (Device.DisplayImage == AudioDeviceImage.Galsalix_M960D || Device.DisplayImage == AudioDeviceImage.Raldalia22S_eXcite_X24) && Device.Power >= 0;
+		public bool HasPowerInfo => (Device.DisplayImage == AudioDeviceImage.EvraniaZipp || Device.DisplayImage == AudioDeviceImage.EvraniaZippMini) && Device.Power >= 0;
 		/// <summary>
 		/// Wi-Fi state is shown only for a known, degraded signal. Ok and Unknown both hide it.
 		/// </summary>
-		public bool HasWifiInfo => Device.WiFi != WifiSignalState.Unknown && Device.WiFi != WifiSignalState.Ok;
-		public bool IsCharging => (Device.DisplayImage == AudioDeviceImage.Galsalix_M960D || Device.DisplayImage == AudioDeviceImage.Raldalia22S_eXcite_X24) && Device.ChargingState == ChargingState.Charging;
+		public bool HasWifiInfo => Device.WiFi != WifiSignalState.Unknown && Device.WiFi != WifiSignalState.OK;
+		public bool IsCharging => (Device.DisplayImage == AudioDeviceImage.EvraniaZipp || Device.DisplayImage == AudioDeviceImage.EvraniaZippMini) && Device.ChargingState == ChargingState.Charging;
 		public int DevicePower => Device.Power;
 		public WifiSignalState WifiStrength => Device.WiFi;
 
@@ -176,13 +177,13 @@ namespace Raldalia.Application.ViewModels
 			Task.Run(CheckFirmwareVersion);
 
 			// When a track name is already known, the device becomes the player's current device
-			// directly. Otherwise, for an ungrouped active device with a known source below
-			// External, the source info is requested so the handler can decide.
+			// directly. Otherwise, for an ungrouped device with a known source that is not a
+			// preset, the source info is requested so the handler can decide.
 			if (!string.IsNullOrEmpty(Device.PlayingTrackData?.Name))
 			{
 				_player.SetCurrentDevice(Device, false);
 			}
-			else if (Device.GroupState == GroupState.Active_Ungrouped && Device.Source != AudioSource.Unknown && Device.Source < AudioSource.External)
+			else if (Device.GroupState == GroupState.Free && Device.Source != RaldaliaAudioSource.Unknown && Device.Source < RaldaliaAudioSource.Preset1)
 			{
 				// in this case we need to retrieve source message to check whether an external source is selected
 				_sourceInfoToken = _sourceInfoToken ?? _messenger.Subscribe<SourceInfoMessage>(OnSourceInfoMessageReceived);
@@ -222,36 +223,36 @@ namespace Raldalia.Application.ViewModels
 			{
 				settings = new List<SettingsItem> {
 					new HeaderSettingsItem(Translation.speaker_settings_sound_settings_section),
-					new SettingsItem(Translation.speaker_settings_eq, Device, ()=> EQSoundSetting.FromId(Device.EQ?.ID).Name, nameof(Device.EQ), NavigateToEQSettings, isNavigable:true),
-					new SettingsItem(Translation.speaker_settings_basstreble, null, NavigateToTrebleAndBassSettings, isNavigable:true),
-					new SettingsItem(Translation.speaker_settings_adaptive_loudness, Device, ()=> LoudnessSetting.FromValue(Device.AdaptiveLoudness).Name, nameof(Device.AdaptiveLoudness), NavigateToLoudnessSettings, isNavigable:true),
-					new SettingsItem(Translation.speaker_settings_adaptive_position, Device, ()=> PositionSetting.FromValue(Device.AdaptivePosition).Name, nameof(Device.AdaptivePosition), NavigateToPositionSettings, isNavigable:true),
+					new SettingsItem(Translation.speaker_settings_eq, Device, ()=> EQSoundSetting.FromId(Device.EQ?.ID).Name, nameof(Device.EQ), NavigateToEQSettings, showDisclosure:true),
+					new SettingsItem(Translation.speaker_settings_basstreble, null, NavigateToTrebleAndBassSettings, showDisclosure:true),
+					new SettingsItem(Translation.speaker_settings_adaptive_loudness, Device, ()=> LoudnessSetting.FromValue(Device.AdaptiveLoudness).Name, nameof(Device.AdaptiveLoudness), NavigateToLoudnessSettings, showDisclosure:true),
+					new SettingsItem(Translation.speaker_settings_adaptive_position, Device, ()=> PositionSetting.FromValue(Device.AdaptivePosition).Name, nameof(Device.AdaptivePosition), NavigateToPositionSettings, showDisclosure:true),
 
 					new HeaderSettingsItem(Translation.speaker_settings_general_section),
-					new SettingsItem(Translation.speaker_settings_about_item, null, NavigateToAboutSpeakerCommand, isNavigable:true),
-					new SettingsItem(Translation.presets_header, null, NavigateToPresetsCommand, isNavigable:true),
+					new SettingsItem(Translation.speaker_settings_about_item, null, NavigateToAboutSpeakerCommand, showDisclosure:true),
+					new SettingsItem(Translation.presets_header, null, NavigateToPresetsCommand, showDisclosure:true),
 
 					new HeaderSettingsItem(Translation.speaker_settings_preferences_section),
 					new SwitchSettingsItem(Translation.speaker_settings_firmware_autoupdate, FirmwareUpdateModeCommand) { Value = Device.FirmwareAutoUpdate },
-					new SwitchSettingsItem(Translation.speaker_settings_auto_power_off, Device, ()=> Device.AutoPowerOff, nameof(Device.AutoPowerOff), AutoPowerOffCommand, isDeviceRelevant:false),
-					new SettingsItem(Translation.speaker_settings_led_brightness, Device, ()=> BrightnessSetting.FromValue(Device.Brightness).Name, nameof(Device.Brightness), NavigateToBrightnessSettings, isNavigable:true),
-					new SettingsItem(Translation.speaker_settings_wifi, Device, ()=> Device.SSID, nameof(Device.SSID), ChangeDeviceWifiCommand, isNavigable:true)
+					new SwitchSettingsItem(Translation.speaker_settings_auto_power_off, Device, ()=> Device.AutoPowerOff, nameof(Device.AutoPowerOff), AutoPowerOffCommand),
+					new SettingsItem(Translation.speaker_settings_led_brightness, Device, ()=> BrightnessSetting.FromValue(Device.Brightness).Name, nameof(Device.Brightness), NavigateToBrightnessSettings, showDisclosure:true),
+					new SettingsItem(Translation.speaker_settings_wifi, Device, ()=> Device.SSID, nameof(Device.SSID), ChangeDeviceWifiCommand, showDisclosure:true)
 				};
 			} 
 			else
             {
 				settings = new List<SettingsItem> {
 					new HeaderSettingsItem(Translation.speaker_settings_general_section),
-					new SettingsItem(Translation.presets_header, null, NavigateToPresetsCommand, isNavigable:true),
+					new SettingsItem(Translation.presets_header, null, NavigateToPresetsCommand, showDisclosure:true),
 
 					new HeaderSettingsItem(Translation.speaker_settings_about_section),
-					new SettingsItem(Translation.speaker_settings_model, Device, ()=> Device.ModuleName?.DisplayName, nameof(Device.ModuleName)),
-					new SettingsItem(Translation.speaker_settings_ip_address, Device.Ip),
-					new SettingsItem(Translation.speaker_settings_serial_number, Device.SerialNumber),
-					new SettingsItem(Translation.speaker_settings_firmware_version, Device.SoftwareVersion),
+					new SettingsItem(Translation.speaker_settings_model, Device, ()=> Device.ModuleName?.DisplayName, nameof(Device.ModuleName), null),
+					new SettingsItem(Translation.speaker_settings_ip_address, Device.Ip, null),
+					new SettingsItem(Translation.speaker_settings_serial_number, Device.SerialNumber, null),
+					new SettingsItem(Translation.speaker_settings_firmware_version, Device.SoftwareVersion, null),
 
 					new HeaderSettingsItem(Translation.speaker_settings_preferences_section),
-					new SettingsItem(Translation.speaker_settings_wifi, Device, ()=> Device.SSID, nameof(Device.SSID), ChangeDeviceWifiCommand, isNavigable:true)
+					new SettingsItem(Translation.speaker_settings_wifi, Device, ()=> Device.SSID, nameof(Device.SSID), ChangeDeviceWifiCommand, showDisclosure:true)
 				};
 			}
 
@@ -332,7 +333,7 @@ namespace Raldalia.Application.ViewModels
 		}
 		private void OnNavigateToDeviceConfigPage<T>() where T : ViewModelBase
 		{
-			ShowViewModel<T>(new { id = Device.Id });
+			ShowViewModel<T>(new { deviceId = Device.Id });
 		}
 
 		private void OnNavigateToFirmwareUpdatePage()
@@ -347,7 +348,7 @@ namespace Raldalia.Application.ViewModels
 			// this device, with the last URI received from an update event.
 			var _args = JsonConvert.SerializeObject(new FirmwareUpdateEventArgs(eventArgs));
 
-			ShowViewModel<FirmwareUpdateViewModel>(new { args = _args });
+			ShowViewModel<FirmwareUpdateViewModel>(new { jsonUpdates = _args });
 		}
 
 		private async Task OnRenameDeviceCommand()
@@ -385,15 +386,15 @@ namespace Raldalia.Application.ViewModels
 			// Wi-Fi change.
 			_wifiChangeStarted = true;
 			await _ftuState.ChangeSpeakerWifi(Device);
-			ShowViewModel<FtuHomeViewModel>(new { isChangeSpeakerWifiFlow = true });
+			ShowViewModel<FtuHomeViewModel>(new { reenteringFlowFromApp = true });
 		}
 
 		private Task CheckFirmwareVersion()
 		{
 			// Without a software version there is nothing to compare, so the check is skipped with
-			// a completed task. Otherwise it waits one second first, then checks with 24 and a
-			// prompt allowed.
-			return Device.SoftwareVersion == null ? Task.FromResult(0) : Task.Delay(1000).ContinueWith(t => _firmwareUpdateCheck.CheckForUpdates(Device, 24, showPrompt: true));
+			// a completed task. Otherwise it waits one second first, then checks with 24 hours
+			// between checks and a prompt allowed even when one was shown before.
+			return Device.SoftwareVersion == null ? Task.FromResult(0) : Task.Delay(1000).ContinueWith(t => _firmwareUpdateCheck.CheckForUpdates(Device, 24, onlyPromptOnce: false));
 		}
 
 		private void OnFirmwareUpdateAvailable(object sender, FirmwareCheckResponse update)
@@ -436,7 +437,7 @@ namespace Raldalia.Application.ViewModels
 			if (!_firmwareButtonAdded)
 			{
 				_firmwareButtonAdded = true;
-				_updateButton = new TwoButtonsSettingsItem(actionButtonText: Translation.speaker_settings_updatefirmware_button, actionButtonCommand: UpdateFirmwareCommand);
+				_updateButton = new TwoButtonsSettingsItem(Translation.speaker_settings_updatefirmware_button, UpdateFirmwareCommand, null, null);
 				InvokeOnMainThread(() => ConfigItemsList.Add(_updateButton));
 			}
 		}

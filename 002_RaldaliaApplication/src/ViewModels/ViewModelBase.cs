@@ -175,7 +175,7 @@ namespace Raldalia.Application.ViewModels
                 {
                     closeAction?.Invoke();
                     await Mvx.Resolve<IFtuState>().ResumeServiceSignIn();
-                    ShowViewModel<FtuHomeViewModel>(new { firstTimeSetup = true });
+                    ShowViewModel<FtuHomeViewModel>(new { reenteringFlowFromApp = true });
                 }
             }
 
@@ -308,17 +308,17 @@ namespace Raldalia.Application.ViewModels
         {
             // The detail screens receive their content as a JSON string, since navigation
             // parameters are passed as simple values.
-            ShowViewModel<ArtistDetailsViewModel>(new { artistSerializedStr = JsonConvert.SerializeObject(artist) });
+            ShowViewModel<ArtistDetailsViewModel>(new { artistJson = JsonConvert.SerializeObject(artist) });
         }
 
         protected void ShowRadioDetails(ServiceContent radioStation)
         {
-            ShowViewModel<RadioDetailsViewModel>(new { radioStationStr = JsonConvert.SerializeObject(radioStation) });
+            ShowViewModel<RadioDetailsViewModel>(new { radioJson = JsonConvert.SerializeObject(radioStation) });
         }
 
         protected void ShowPlaylistDetails(ServiceContent playlist)
         {
-            ShowViewModel<PlaylistDetailsViewModel>(new { playlistStr = JsonConvert.SerializeObject(playlist) });
+            ShowViewModel<PlaylistDetailsViewModel>(new { playlistJson = JsonConvert.SerializeObject(playlist) });
         }
 
         protected void ShowAlbumDetails(ServiceContent content)
@@ -335,7 +335,7 @@ namespace Raldalia.Application.ViewModels
                 ArtistName = album?.ArtistName,
                 Type = "album"
             };
-            ShowViewModel<AlbumDetailsViewModel>(new { playlistStr = JsonConvert.SerializeObject(albumContent) });
+            ShowViewModel<AlbumDetailsViewModel>(new { playlistJson = JsonConvert.SerializeObject(albumContent) });
         }
 
         private void ShowMiniPlayerIfPlaying()
@@ -344,7 +344,7 @@ namespace Raldalia.Application.ViewModels
 
             // A paused player counts as playing only when a current track exists, so a paused
             // player that is otherwise idle shows no mini player.
-            if (player.PlayerState == Teltetec.Core.Domain.DeltaModule.Model.Radio.PlayerState.Loading ||
+            if (player.PlayerState == Teltetec.Core.Domain.DeltaModule.Model.Radio.PlayerState.Transitioning ||
                 player.PlayerState == Teltetec.Core.Domain.DeltaModule.Model.Radio.PlayerState.Playing ||
                 (player.PlayerState == Teltetec.Core.Domain.DeltaModule.Model.Radio.PlayerState.Paused && player.GetCurrentPlayingTrack() != null))
             {
@@ -371,7 +371,7 @@ namespace Raldalia.Application.ViewModels
 					if (await Dialog.Confirm (Translation.firmware_update_updatedialog_title, Translation.firmware_update_updatesdialog_body, Translation.general_ok, Translation.general_cancel)) 
 					{
 						string serialized = JsonConvert.SerializeObject(updates);
-						ShowViewModel<FirmwareUpdateViewModel>(new { updates = serialized });
+						ShowViewModel<FirmwareUpdateViewModel>(new { jsonUpdates = serialized });
 					}
 				}
 				// Dialog.Confirm is awaited inside an async void local function, so the event

@@ -70,11 +70,11 @@ namespace Raldalia.Droid.Adapters
             {
                 switch (section.Type)
                 {
-                    case ArtistSelectionSectionType.MoreButton:
+                    case ArtistSelectionSectionType.SubtitleText:
                         return Resource.Layout.item_artist_selection_more_button;
-                    case ArtistSelectionSectionType.Suggestions:
+                    case ArtistSelectionSectionType.TitleText:
                         return Resource.Layout.item_artist_selection_suggestions_header;
-                    case ArtistSelectionSectionType.Profile:
+                    case ArtistSelectionSectionType.SelectedArtists:
                         return Resource.Layout.item_artist_selection_recyclerview;
                     default:
                         return Resource.Layout.item_artist_selection_more_button;
@@ -153,7 +153,7 @@ namespace Raldalia.Droid.Adapters
             {
                 ArtistSelectionSection section = checkedSource[i];
                 _flattenedList.Add(section);
-                if (section.Type == ArtistSelectionSectionType.SuggestedArtists)
+                if (section.Type == ArtistSelectionSectionType.ArtistRecommendations)
                 {
                     _suggestionsThreshold = i;
                     foreach (var item in section.Items)

@@ -45,14 +45,14 @@ namespace Raldalia.Droid.Adapters
 
             // Content blocks are checked first, so they win even when a station or service is also
             // set.
-            if (radioContent.Type == RadioContent.ContentType.ContentBlocks)
+            if (radioContent.Type == RadioContent.ContentType.Categories)
             {
                 return Resource.Layout.RadioContentBlockRow;
             }
 
             if (radioContent.RadioStation != null)
             {
-                if (radioContent.Type == RadioContent.ContentType.NowPlaying)
+                if (radioContent.Type == RadioContent.ContentType.RecommendedRadio)
                 {
                     return Resource.Layout.RadioNowPlayingRow;
                 }

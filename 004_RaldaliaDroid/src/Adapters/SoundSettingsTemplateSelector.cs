@@ -21,11 +21,11 @@ namespace Raldalia.Droid.Adapters
             {
                 case SettingsItemType.Header:
                     return Resource.Layout.item_sound_profile_header;
-                case SettingsItemType.Section:
+                case SettingsItemType.MusicProfile:
                     return Resource.Layout.item_sound_profile_section;
-                case SettingsItemType.SoundSetting:
+                case SettingsItemType.Switch:
                     return Resource.Layout.item_sound_profile_sound_setting;
-                case SettingsItemType.Button:
+                case SettingsItemType.TwoButtons:
                     return Resource.Layout.item_sound_profile_button;
                 default:
                     return Resource.Layout.item_sound_profile_setting;

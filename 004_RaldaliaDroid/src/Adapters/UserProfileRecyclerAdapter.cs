@@ -47,9 +47,9 @@ namespace Raldalia.Droid.Adapters
             {
                 case SettingsItemType.Header:
                     return Resource.Layout.item_sound_profile_header;
-                case SettingsItemType.Section:
+                case SettingsItemType.MusicProfile:
                     return Resource.Layout.item_sound_profile_section;
-                case SettingsItemType.Genres:
+                case SettingsItemType.Profile:
                     return Resource.Layout.item_sound_profile_genre;
                 default:
                     return Resource.Layout.item_sound_profile_setting;

@@ -1,7 +1,7 @@
 using System;
 using MvvmCross.Platform.Converters;
 using MvvmCross.Binding;
-using static Teltetec.Core.Domain.DeltaModule.Model.SettingStates;
+using Teltetec.Core.Domain.DeltaModule.Model.SettingStates;
 
 namespace Raldalia.Droid.Converters
 {
@@ -12,7 +12,7 @@ namespace Raldalia.Droid.Converters
 	{
 		public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
 		{
-			RaldaliaAudioSource audioSource = RaldaliaAudioSource.Undefined;
+			RaldaliaAudioSource audioSource = RaldaliaAudioSource.Unknown;
 
 			if (value is RaldaliaAudioSource)
 				audioSource = (RaldaliaAudioSource)value;
@@ -22,18 +22,17 @@ namespace Raldalia.Droid.Converters
             
 			switch (audioSource)
 			{ 
-				case RaldaliaAudioSource.Tv:
+				case RaldaliaAudioSource.Aux:
 					return Resource.Drawable.ic_input_analogue;
 
 				case RaldaliaAudioSource.Optical:
 					// Tv uses the analogue icon and Optical the digital one.
 					return Resource.Drawable.ic_input_digitall;
 
-				case RaldaliaAudioSource.Usb:
+				case RaldaliaAudioSource.USB:
 					return Resource.Drawable.ic_input_usb;
 
-				case RaldaliaAudioSource.Hdmi:
-				case RaldaliaAudioSource.Arc:
+				case RaldaliaAudioSource.HDMI:
 					return Resource.Drawable.ic_input_hdmi;
 
                 // Returns 0 for Undefined and unknown sources, meaning no icon.

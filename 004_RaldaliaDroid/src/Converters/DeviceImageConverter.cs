@@ -38,14 +38,14 @@ namespace Raldalia.Droid.Converters
 			// ignored.
 			switch (value)
 			{
-				case AudioDeviceImage.DeltaSoundBar:
+				case AudioDeviceImage.RaldaliaMusic1:
 					return isIcon
 						? isTransparentBackground
 							? Resource.Drawable.product_soundbar_graphic_transparent
 							: Resource.Drawable.soundbars_soundbar_on
 						: Resource.Drawable.product_soundbar_graphic;
 				// White takes priority over transparent when both are present.
-				case AudioDeviceImage.DeltaSoundBaseBlack:
+				case AudioDeviceImage.RaldaliaMusic3:
 					return isIcon
 						? isWhite
 							? Resource.Drawable.product_soundbase_black_on
@@ -53,7 +53,7 @@ namespace Raldalia.Droid.Converters
 								? Resource.Drawable.product_soundbase_black_transparent
 								: Resource.Drawable.soundbases_soundbase_black_on
 						: Resource.Drawable.product_soundbase_black;
-				case AudioDeviceImage.DeltaSoundBaseSilver:
+				case AudioDeviceImage.RaldaliaMusic5:
 					return isIcon
 						? isWhite
 							? Resource.Drawable.product_soundbase_silver_on
@@ -61,7 +61,7 @@ namespace Raldalia.Droid.Converters
 								? Resource.Drawable.product_soundbase_silver_transparent
 								: Resource.Drawable.soundbases_soundbase_silver_on
 						: Resource.Drawable.product_soundbase_silver;
-				case AudioDeviceImage.DeltaSoundBaseWhite:
+				case AudioDeviceImage.RaldaliaMusic7:
 					return isIcon
 						? isWhite
 							? Resource.Drawable.product_soundbase_white_on
@@ -69,7 +69,7 @@ namespace Raldalia.Droid.Converters
 								? Resource.Drawable.product_soundbase_white_transparent
 								: Resource.Drawable.soundbases_soundbase_white_on
 						: Resource.Drawable.product_soundbase_white;
-				case AudioDeviceImage.DeltaSoundBook:
+				case AudioDeviceImage.EvraniaZipp:
 					return isIcon
 						? isWhite
 							? Resource.Drawable.product_soundbook_on

@@ -19,17 +19,17 @@ namespace Raldalia.Droid.Converters
 			{
 				case AudioDeviceSetupWorkflow.State.Idle:
 					return "Idle...";
-				case AudioDeviceSetupWorkflow.State.InitialConnecting:
+				case AudioDeviceSetupWorkflow.State.ConnectingToDeviceWiFi:
 					return "Connecting to device wifi";
-				case AudioDeviceSetupWorkflow.State.InitialSetup:
+				case AudioDeviceSetupWorkflow.State.ConnectingToDevice:
 					return "Connecting to device";
-				case AudioDeviceSetupWorkflow.State.Connecting:
+				case AudioDeviceSetupWorkflow.State.ChangingDeviceWiFi:
 					return "Changing device wifi";
-				case AudioDeviceSetupWorkflow.State.WaitingForNetwork:
+				case AudioDeviceSetupWorkflow.State.WaitingForDevice:
 					return "Waiting for device to join network";
-				case AudioDeviceSetupWorkflow.State.Complete:
+				case AudioDeviceSetupWorkflow.State.Success:
 					return "Success";
-				case AudioDeviceSetupWorkflow.State.Failed:
+				case AudioDeviceSetupWorkflow.State.Failure:
 					return "Failed";
 				case AudioDeviceSetupWorkflow.State.Cancelling:
 					return "Cancelling...";

@@ -1,6 +1,7 @@
 using MvvmCross.Platform.Converters;
 using System;
 using System.Globalization;
+using static Raldalia.Application.ViewModels.Favourites.Category;
 
 namespace Raldalia.Droid.Converters
 {
@@ -15,22 +16,22 @@ namespace Raldalia.Droid.Converters
             int imageResourceId;
             switch (value)
             {
-                case CategoryType.Album:
+                case CategoryType.Albums:
                     imageResourceId = Resource.Drawable.fav_empty_album;
                     break;
-                case CategoryType.Artist:
+                case CategoryType.Artists:
                     imageResourceId = Resource.Drawable.fav_empty_artist;
                     break;
-                case CategoryType.Genre:
+                case CategoryType.Genres:
                     imageResourceId = Resource.Drawable.fav_empty_genre;
                     break;
-                case CategoryType.Playlist:
+                case CategoryType.Playlists:
                     imageResourceId = Resource.Drawable.fav_empty_playlist;
                     break;
-                case CategoryType.RadioChannel:
+                case CategoryType.RadioStations:
                     imageResourceId = Resource.Drawable.fav_empty_radiochannel;
                     break;
-                case CategoryType.Track:
+                case CategoryType.Tracks:
                     imageResourceId = Resource.Drawable.fav_empty_track;
                     break;
                 // Categories without their own image get the default empty image.

@@ -18,9 +18,9 @@ namespace Raldalia.Droid.Converters
 	{
 		protected override Drawable Convert(FtuActionType value, Type targetType, object parameter, CultureInfo culture)
 		{
-			Resources resources = Application.Context.Resources;
+			Resources resources = Android.App.Application.Context.Resources;
 
-			if (FtuActionType.SkipFtu == value || FtuActionType.SkipStore == value)
+			if (FtuActionType.Secondary == value)
 			{
 				return ResourcesCompat.GetDrawable(resources, Resource.Drawable.ftu_bubble_dismiss, null);
 			}

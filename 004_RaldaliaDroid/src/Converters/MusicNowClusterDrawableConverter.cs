@@ -22,27 +22,27 @@ namespace Raldalia.Droid.Converters
 			// A null group throws here, as ImageType is read without a check.
 			switch (value.ImageType)
 			{
-				case PlayMeClusterImageType.Cinema:
+				case PlayMeClusterImageType.Full:
 					drawableId = Resource.Drawable.community_cinema;
 					break;
 
-				case PlayMeClusterImageType.Entertainment:
+				case PlayMeClusterImageType.Discovery:
 					drawableId = Resource.Drawable.community_entertainment;
 					break;
 
-				case PlayMeClusterImageType.Game:
+				case PlayMeClusterImageType.Favourites:
 					drawableId = Resource.Drawable.community_gaming;
 					break;
 
-				case PlayMeClusterImageType.ActionAdventure:
+				case PlayMeClusterImageType.GenreDiscovery:
 					drawableId = Resource.Drawable.community_unroll;
 					break;
 
-				case PlayMeClusterImageType.Music:
+				case PlayMeClusterImageType.Genre:
 					drawableId = Resource.Drawable.community_music;
 					break;
 
-				case PlayMeClusterImageType.Sport:
+				case PlayMeClusterImageType.GenreFavourites:
 					drawableId = Resource.Drawable.community_sport;
 					break;
 

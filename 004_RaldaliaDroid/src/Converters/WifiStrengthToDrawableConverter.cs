@@ -17,7 +17,7 @@ namespace Raldalia.Droid.Converters
 			{
 				case WifiSignalState.Excellent: return Resource.Drawable.ic_wifi_4;
 				case WifiSignalState.Good: return Resource.Drawable.ic_wifi_3;
-				case WifiSignalState.Fair: return Resource.Drawable.ic_wifi_2;
+				case WifiSignalState.OK: return Resource.Drawable.ic_wifi_2;
 				case WifiSignalState.Weak: return Resource.Drawable.ic_wifi_1;
 				// Any other state, including states added later, shows the zero-bar icon.
 				default: return Resource.Drawable.ic_wifi_0;

@@ -7,10 +7,8 @@ using Raldalia.Droid.Views.Base;
 using Android.OS;
 using Teltetec.Droid.Extensions;
 using Teltetec.DroidHelpers.Controls.RecyclerView;
-using Teltetec.DroidHelpers.Controls.RecyclerView.ItemDecorations;
 using Raldalia.Droid.Adapters;
 using MvvmCross.Droid.Support.V7.RecyclerView;
-using Raldalia.Droid.Controls.RecyclerView.ItemDecorations;
 using Android.Support.V7.Widget;
 
 namespace Raldalia.Droid.Views

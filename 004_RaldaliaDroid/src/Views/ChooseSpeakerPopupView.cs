@@ -8,10 +8,8 @@ using MvvmCross.Platform;
 using MvvmCross.Platform.WeakSubscription;
 using Teltetec.Droid.Extensions;
 using Teltetec.DroidHelpers.Controls.RecyclerView;
-using Teltetec.DroidHelpers.Controls.RecyclerView.ItemDecorations;
 using Raldalia.Droid.Adapters;
 using MvvmCross.Droid.Support.V7.RecyclerView;
-using Raldalia.Droid.Controls.RecyclerView.ItemDecorations;
 using Android.Support.V7.Widget;
 using Teltetec.Core.Infrastructure.Logging;
 

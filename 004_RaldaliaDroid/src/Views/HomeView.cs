@@ -3,7 +3,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Support.V7.Widget;
 using Android.Views;
-using Teltetec.DroidHelpers.Interfaces;
 using Raldalia.Application.ViewModels;
 using Raldalia.Droid.Adapters;
 using Raldalia.Droid.Views.Base;

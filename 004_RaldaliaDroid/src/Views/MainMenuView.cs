@@ -1,8 +1,6 @@
 using Teltetec.Core.Infrastructure.Logging;
 using Teltetec.DroidHelpers.Controls.RecyclerView;
-using Teltetec.DroidHelpers.Controls.RecyclerView.ItemDecorations;
 using Teltetec.DroidHelpers.Views.BaseInterfaces;
-using Teltetec.DroidHelpers.Views.Delta.Templates.Recycler;
 using Raldalia.Application.ViewModels;
 using Raldalia.Droid.Adapters;
 using Raldalia.Droid.Views.Base;
@@ -11,7 +9,6 @@ using MvvmCross.Platform.WeakSubscription;
 using System.Reactive.Linq;
 using Android.Content.PM;
 using Android.OS;
-using Teltetec.DroidHelpers.Controls.Recycler;
 using Teltetec.DroidHelpers.Listeners;
 using Teltetec.Droid.Extensions;
 using System;

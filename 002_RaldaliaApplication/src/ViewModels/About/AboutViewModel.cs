@@ -99,7 +99,7 @@ namespace Raldalia.Application.ViewModels.About
                     InvokeOnMainThread(() =>
                     {
                         // Added on the main thread because the collection is bound to the view.
-                        SettingsItemsList.Add(new SettingsItem(Translation.diagnostics_sendlogs,
+                        SettingsItemsList.Add(new SettingsItem(Translation.diagnostics_sendlogs, null,
                             command: new MvxAsyncCommand(SendLogs)));
                     });
                 }
@@ -112,14 +112,14 @@ namespace Raldalia.Application.ViewModels.About
 
             // Shows the version inline, for example "Version 1.2.3" when the translation is
             // "Version".
-            settings.Add(new SettingsItem($"{Translation.about_app_version} {_clientInfo.Version}"));
-            settings.Add(new SettingsItem(Translation.about_app_termsandconditions, subtitleIcon: null, command: new MvxCommand(
-                () => OpenUrl(string.Format("{0}/v1/documents/raldalia/terms", _apiConstants.BaseApiUrl))), clickable: true));
+            settings.Add(new SettingsItem($"{Translation.about_app_version} {_clientInfo.Version}", null, null));
+            settings.Add(new SettingsItem(Translation.about_app_termsandconditions, subheader: null, command: new MvxCommand(
+                () => OpenUrl(string.Format("{0}/v1/documents/raldalia/terms", _apiConstants.BaseApiUrl))), showDisclosure: true));
 
-            settings.Add(new SettingsItem(Translation.about_app_privacy, subtitleIcon: null, command: new MvxCommand(
-                () => OpenUrl(string.Format("{0}/v1/documents/raldalia/privacy", _apiConstants.BaseApiUrl))), clickable: true));
+            settings.Add(new SettingsItem(Translation.about_app_privacy, subheader: null, command: new MvxCommand(
+                () => OpenUrl(string.Format("{0}/v1/documents/raldalia/privacy", _apiConstants.BaseApiUrl))), showDisclosure: true));
 
-            settings.Add(new SettingsItem(Translation.about_app_thirdparty, subtitleIcon: null, command: new MvxCommand(() => DoThirdPartySoftware()), clickable: false));
+            settings.Add(new SettingsItem(Translation.about_app_thirdparty, subheader: null, command: new MvxCommand(() => DoThirdPartySoftware()), showDisclosure: false));
 
             SettingsItemsList.ReplaceWith(settings);
         }

@@ -5,6 +5,8 @@ using System.Windows.Input;
 using Teltetec.Core.Domain.Account.Api;
 using Teltetec.Core.Domain.Account.Model;
 using Teltetec.Core.Domain.Account.Model.FederatedLogin;
+using Teltetec.Core.Domain.DeltaModule.Api;
+using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Infrastructure.Api;
 using Teltetec.Core.Infrastructure.Authentication;
 using Teltetec.Core.Infrastructure.Config;
@@ -434,7 +436,7 @@ namespace Raldalia.Application.ViewModels.Account
                 {
                     // The full number is the dialling code followed by the local number, with no
                     // separator. This is the same form sent in SetupLoginRequest.
-                    ShowViewModel<VerifyMobileNumberViewModel>(new { number = $"{CountryDialingCode}{PhoneNumber}" });
+                    ShowViewModel<VerifyMobileNumberViewModel>(new { mobileNumber = $"{CountryDialingCode}{PhoneNumber}" });
                 }
                 else
                 {
@@ -531,7 +533,7 @@ namespace Raldalia.Application.ViewModels.Account
 
                 ShowViewModel<ConfirmMobileNumberViewModel>(new
                 {
-                    userDetails = JsonConvert.SerializeObject(o)
+                    registerRequest = JsonConvert.SerializeObject(o)
                 });
             }
             else

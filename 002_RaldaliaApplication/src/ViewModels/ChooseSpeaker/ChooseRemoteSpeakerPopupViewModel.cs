@@ -165,7 +165,7 @@ namespace Raldalia.Application.ViewModels.ChooseSpeaker
                 _sourceSubscription.Dispose();
                 _sourceSubscription = null;
                 Logger.Debug($"Device '{msg.Device.DisplayName} is playing Spotify content, becoming active device");
-                _player.SetCurrentDevice(msg.Device);
+                _player.SetCurrentDevice(msg.Device, true);
                 Close(this);
             }
         }

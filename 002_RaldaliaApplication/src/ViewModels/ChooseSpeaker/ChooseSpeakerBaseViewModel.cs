@@ -7,6 +7,7 @@ using Raldalia.Application.Services;
 using Raldalia.Application.ViewModels;
 using MvvmCross.Core.ViewModels;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -65,8 +65,8 @@ namespace Raldalia.Application.ViewModels.Details
 			// can restore the concrete Playlist type.
 			ShowViewModel<PresetsViewModel>(new
 			{
-				intentstate = string.Empty,
-				playlist = JsonConvert.SerializeObject(Playlist, Formatting.None,
+				deviceId = string.Empty,
+				objectJson = JsonConvert.SerializeObject(Playlist, Formatting.None,
 					new JsonSerializerSettings
 					{
 						TypeNameHandling = TypeNameHandling.All

@@ -153,7 +153,7 @@ namespace Raldalia.Application.ViewModels.Details
 		protected override void OnAddToPresetCommand()
 		{
 			var json = JsonConvert.SerializeObject(Artist, Formatting.None, new JsonSerializerSettings {TypeNameHandling = TypeNameHandling.All});
-			ShowViewModel<PresetsViewModel>(new {ipPresetName = string.Empty, ipPresetContentJson = json});
+			ShowViewModel<PresetsViewModel>(new {deviceId = string.Empty, objectJson = json});
 		}
 
 		/// <summary>
@@ -179,7 +179,7 @@ namespace Raldalia.Application.ViewModels.Details
 
 		protected override async Task OnTrackSelected(ServiceContent content)
 		{
-			var result = await _playability.Play(content, sectionAccount: ServiceAccount);
+			var result = await _playability.Play(content, serviceAccount: ServiceAccount);
 			HandlePlayabilityResult(result);
 		}
 
@@ -220,10 +220,10 @@ namespace Raldalia.Application.ViewModels.Details
 			switch (group.GroupType)
 			{
 				case ItemResultType.Album:
-	                ShowViewModel<AllAlbumsViewModel>(new { ipService = group.Service, ipParentId = Artist.Id });
+	                ShowViewModel<AllAlbumsViewModel>(new { serviceId = group.Service, artistId = Artist.Id });
 					break;
 				case ItemResultType.Track:
-	                ShowViewModel<AllTracksViewModel>(new { ipService = group.Service, ipParentId = Artist.Id });
+	                ShowViewModel<AllTracksViewModel>(new { serviceId = group.Service, artistId = Artist.Id });
 					break;
 			}
 		}
@@ -238,7 +238,7 @@ namespace Raldalia.Application.ViewModels.Details
 	        // Trailing newlines are removed first so the text does not end in blank paragraphs;
 	        // each single newline then becomes a paragraph break, e.g. "a\nb\n" becomes "a", two
 	        // line breaks, "b".
-	        return bioText.TrimEnd('\n').Replace("\n", $"{Environment.NewLine}{Environment.NewLine}");
+	        return bioText.TrimEnd('\n').Replace("\n", $"{System.Environment.NewLine}{System.Environment.NewLine}");
 	    }
 
 	    private void OnExpandBiographyCommand(ArtistDetailsContentGroup bio)

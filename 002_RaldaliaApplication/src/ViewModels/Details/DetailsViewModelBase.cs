@@ -192,7 +192,7 @@ namespace Raldalia.Application.ViewModels.Details
 
 					// Send a play data request to any device that is playing at the moment.
 					// This will send a request only to the device that is playing, if no device playing no message is sent to device.
-					foreach (var device in DeviceManager.GetDevicesExcept(string.Empty).Where(d => d.PlayingState == PlayingState.Play))
+					foreach (var device in DeviceManager.GetDevicesExcept(string.Empty).Where(d => d.PlayingState == PlayingState.Playing))
 					    DeviceManager.SendCommand(new GetPlayDataCommand(), device);
 				}
 			}
@@ -365,7 +365,7 @@ namespace Raldalia.Application.ViewModels.Details
 				_playDataSubscription = null;
 
 				Logger.Debug($"Device '{msg.Device.DisplayName} is playing Spotify content '{msg.Title}'");
-				RadioPlayer.SetCurrentDevice(msg.Device);
+				RadioPlayer.SetCurrentDevice(msg.Device, false);
 			}
 	    }
 

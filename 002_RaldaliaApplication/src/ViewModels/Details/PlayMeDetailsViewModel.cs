@@ -126,7 +126,7 @@ namespace Raldalia.Application.ViewModels.Details
             // An empty mix is serialised when none was given, so the presets screen always gets
             // JSON; type names are included so the concrete type can be rebuilt.
             var json = JsonConvert.SerializeObject(_myMix ?? new MyMix(), Formatting.None, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Objects });
-            ShowViewModel<PresetsViewModel>(new { source = string.Empty, data = json, profile = _profileId });
+            ShowViewModel<PresetsViewModel>(new { deviceId = string.Empty, objectJson = json, userProfileId = _profileId });
         }
 
         bool CanPlay(MyMix myMix)

@@ -76,7 +76,7 @@ namespace Raldalia.Application.ViewModels.Details
 			// TypeNameHandling.All embeds the runtime type so the preset can deserialize it back
 			// to a Playlist.
 			var json = JsonConvert.SerializeObject(Playlist, Formatting.None, new JsonSerializerSettings {TypeNameHandling = TypeNameHandling.All});
-			ShowViewModel<PresetsViewModel>(new { ipPresetName = string.Empty, ipPresetContentJson = json });
+			ShowViewModel<PresetsViewModel>(new { deviceId = string.Empty, objectJson = json });
 		}
 
 		protected override async Task DoFavourite()

@@ -111,7 +111,7 @@ namespace Raldalia.Application.ViewModels.Details
             // Type names are written into the JSON so the presets screen can rebuild the concrete
             // type.
             var json = JsonConvert.SerializeObject(RadioStation, Formatting.None, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Objects });
-            ShowViewModel<PresetsViewModel>(new { source = string.Empty, data = json });
+            ShowViewModel<PresetsViewModel>(new { deviceId = string.Empty, objectJson = json });
         }
 
         protected async override Task DoFavourite()

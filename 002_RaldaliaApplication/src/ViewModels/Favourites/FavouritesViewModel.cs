@@ -279,7 +279,7 @@ namespace Raldalia.Application.ViewModels.Favourites
             }
             else
             {
-                ShowViewModel<ArtistSelectionViewModel>(new { personaJson = JsonConvert.SerializeObject(_persona), isFirstLoad = false });
+                ShowViewModel<ArtistSelectionViewModel>(new { profileJson = JsonConvert.SerializeObject(_persona), isCreatingProfile = false });
             }
 
             return Task.FromResult(0);
@@ -401,7 +401,7 @@ namespace Raldalia.Application.ViewModels.Favourites
                 result.Outcome == PlayabilityResult.ResultOutcome.Ok)
             {
                 // Plays on the service account that CanPlay picked.
-                result = await _playabilityService.Play(track, startImmediately: true, serviceAccount: result.ServiceAccount);
+                result = await _playabilityService.Play(track, serviceAccount: result.ServiceAccount);
             }
         }
 

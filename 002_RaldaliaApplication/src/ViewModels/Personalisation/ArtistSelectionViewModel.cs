@@ -334,7 +334,7 @@ namespace Raldalia.Application.ViewModels.Personalisation
             // closes.
             if (_isCreatingProfile)
             {
-                ShowViewModel<NamePersonaViewModel>(new { profile = JsonConvert.SerializeObject(_profile) });
+                ShowViewModel<NamePersonaViewModel>(new { profileJson = JsonConvert.SerializeObject(_profile) });
             }
             else
             {

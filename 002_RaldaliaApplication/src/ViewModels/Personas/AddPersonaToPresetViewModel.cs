@@ -37,10 +37,10 @@ namespace Raldalia.Application.ViewModels.Personas
         }
 
         /// <summary>
-        /// Opens presets as a new root for the mix content, scoped to this profile's user id.
+        /// Opens presets for the mix content as part of creating the persona, scoped to this profile's user id.
         /// </summary>
         private void DoSetPersonaAsPresetCommand() =>
-            this.ShowViewModel<PresetsViewModel>(PresetsViewModel.GetParameters(null, new MyMix(), person: this._persona.ProfileUserId, isRoot: true));
+            this.ShowViewModel<PresetsViewModel>(PresetsViewModel.GetParameters(null, new MyMix(), userProfileId: this._persona.ProfileUserId, asPartOfCreatingPersona: true));
 
         private void DoNavigateToPlayMePageCommand() => this.ShowViewModel<AllPlayMeViewModel>();
     }

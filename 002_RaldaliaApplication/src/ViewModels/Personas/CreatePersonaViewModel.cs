@@ -44,8 +44,8 @@ namespace Raldalia.Application.ViewModels.Personas
                 {
                     // The profile is passed as JSON because navigation parameters here are simple
                     // values; the next page deserializes it.
-                    addFlow = JsonConvert.SerializeObject((object) persona),
-                    enablePreviousProfiles = true
+                    profileJson = JsonConvert.SerializeObject((object) persona),
+                    isCreatingProfile = true
                 });
             else
                 this.Dialog.Show((string) Translation.persona_create_error_title, (string) Translation.persona_create_error_body, (string) Translation.general_ok);

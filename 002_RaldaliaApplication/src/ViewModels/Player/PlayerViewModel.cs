@@ -311,13 +311,8 @@ namespace Raldalia.Application.ViewModels.Player
 
             switch (audioSource)
             {
-                case RaldaliaAudioSource.VtunerA:
-                case RaldaliaAudioSource.NetworkUpnP:
-                case RaldaliaAudioSource.Spotify:
-                case RaldaliaAudioSource.DeezerKonnect:
-                case RaldaliaAudioSource.DeezerKonnectA:
-                case RaldaliaAudioSource.TidalConnect:
-                case RaldaliaAudioSource.TidalConnectA:
+                case RaldaliaAudioSource.Radio:
+                case RaldaliaAudioSource.WiFi:
                     // Within these sources, the menu is shown only when not on Spotify Connect and
                     // a track is playing.
                     ShowMenuButton = !Player.IsSpotifyConnect && Player.GetCurrentPlayingTrack() != null;
@@ -362,7 +357,7 @@ namespace Raldalia.Application.ViewModels.Player
             ShowViewModel<PresetsViewModel>(new
             {
                 deviceId = Player.CurrentDevice.Id,
-                contentJson = JsonConvert.SerializeObject(new Playlist
+                objectJson = JsonConvert.SerializeObject(new Playlist
                 {
                     Name = track.ArtistName,
                     Id= track.Id,

@@ -139,6 +139,24 @@ namespace Raldalia.Application.ViewModels.Player {
 		public string SourceName {
 			get { return Player.SourceName; }
 		}
+
+		public MvxCommand PlayCommand {
+			get { return _playCommand ?? (_playCommand = new MvxCommand(() => Player.Play())); }
+		}
+
+		public MvxCommand PauseCommand {
+			get { return _pauseCommand ?? (_pauseCommand = new MvxCommand(() => Player.Pause())); }
+		}
+
+		// Skipping is offered only while the player or the input allows it; the batched property
+		// notification raises CanExecuteChanged when that changes.
+		public MvxCommand SkipTrackCommand {
+			get { return _skipTrackCommand ?? (_skipTrackCommand = new MvxCommand(() => Player.SkipNext(), SkipTrackCommand_CanExecute)); }
+		}
+
+		public MvxCommand SkipPreviousTrackCommand {
+			get { return _skipPreviousTrackCommand ?? (_skipPreviousTrackCommand = new MvxCommand(() => Player.SkipPrevious(), SkipPreviousTrackCommand_CanExecute)); }
+		}
 		
 		public override Task OnAppearing() {
 			if (_trackChanged == null) {
@@ -212,7 +230,7 @@ namespace Raldalia.Application.ViewModels.Player {
 				case RaldaliaAudioSource.Unknown:
 				case RaldaliaAudioSource.Aux:
 				case RaldaliaAudioSource.Optical:
-				case RaldaliaAudioSource.Hdmi:
+				case RaldaliaAudioSource.HDMI:
 					// Fixed inputs cannot skip, so false overrides whatever the player reports.
 					// Null defers to the player.
 					_sourceSkipOverride = false;
@@ -305,9 +323,9 @@ namespace Raldalia.Application.ViewModels.Player {
 			switch (_source) {
 				case RaldaliaAudioSource.Aux:
 				case RaldaliaAudioSource.Bluetooth:
-				case RaldaliaAudioSource.Usb:
+				case RaldaliaAudioSource.USB:
 				case RaldaliaAudioSource.Optical:
-				case RaldaliaAudioSource.Hdmi:
+				case RaldaliaAudioSource.HDMI:
 					return true;
 				default:
 					return false;
@@ -367,7 +385,7 @@ namespace Raldalia.Application.ViewModels.Player {
 			Paused = state == PlayerState.Paused || (IsPlayingExternalSource() && state == PlayerState.Stopped);
 
 			if (!IsPlayingExternalSource() || IsBusy) {  //we should allow busy to update further so that spotify does not get stuck in a constantly buffering state
-				IsBusy = state == PlayerState.Buffering || state == PlayerState.Loading;
+				IsBusy = state == PlayerState.Transitioning;
 			}
 
 			RaisePlayerPropertyChanged().IgnoreResult();
@@ -387,9 +405,9 @@ namespace Raldalia.Application.ViewModels.Player {
 			switch (sourceToCheck) {
 				case RaldaliaAudioSource.Aux:
 					return Translation.audio_source_aux;
-				case RaldaliaAudioSource.Hdmi:
+				case RaldaliaAudioSource.HDMI:
 					return Translation.audio_source_hdmi;
-				case RaldaliaAudioSource.Usb:
+				case RaldaliaAudioSource.USB:
 					return Translation.audio_source_usb;
 				case RaldaliaAudioSource.Bluetooth:
 					return Translation.audio_source_bluetooth;

@@ -153,7 +153,7 @@ namespace Raldalia.Application.ViewModels.Profile
             // Services and taste are re-fetched on every load, but user details are fetched only
             // while UserInfo is null, so a forced reload has to clear UserInfo first.
             var taste = await _taste.Get(true);
-            UserTasteGenres = _profileImageGenerator.GenerateImage(taste.AffinityGenres);
+            UserTasteGenres = _profileImageGenerator.GenerateImage(taste.AffinityGenres, false);
             MusicProfileHeight = _profileImageGenerator.LastImageHeight;
 
             if (UserInfo == null)
@@ -263,7 +263,7 @@ namespace Raldalia.Application.ViewModels.Profile
         private async Task DoAddService()
         {
             await _ftuState.ResumeServiceSignIn();
-            ShowViewModel<FtuHomeViewModel>(new { showSocialMessage = true });
+            ShowViewModel<FtuHomeViewModel>(new { reenteringFlowFromApp = true });
         }
 
         private async Task OnSelectAccount(ServiceSettingsItem serviceItem)

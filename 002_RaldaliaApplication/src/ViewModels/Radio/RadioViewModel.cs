@@ -304,7 +304,7 @@ namespace Raldalia.Application.ViewModels.Radio
                     ShowViewModel<PlaylistDetailsViewModel>(
                         new
                         {
-                            SelectedItem = JsonConvert.SerializeObject(radioGroup)
+                            playlistJson = JsonConvert.SerializeObject(radioGroup)
                         }
                         );
                 }
@@ -313,7 +313,7 @@ namespace Raldalia.Application.ViewModels.Radio
                     ShowViewModel<RadioDetailsViewModel>(
                         new
                         {
-                            SelectedItem = JsonConvert.SerializeObject(radioGroup)
+                            radioJson = JsonConvert.SerializeObject(radioGroup)
                         }
                         );
                 }
@@ -350,7 +350,7 @@ namespace Raldalia.Application.ViewModels.Radio
             ShowViewModel<SearchResultsViewModel>(
                 new
                 {
-                    ItemResultType = ItemResultType.Stations
+                    initialFilter = ItemResultType.Stations
                 }
                 );
         }

@@ -170,10 +170,10 @@ namespace Raldalia.Application.ViewModels.Registration
                 }
                 else
                 {
-                    // Only AlreadyOwned gets its own message. Any other error, or a missing error,
+                    // Only DeviceAlreadyOwned gets its own message. Any other error, or a missing error,
                     // shows the generic text.
                     Dialog.Show(Translation.ftu_register_failed_messagetitle,
-                        error?.Error == OwnDeviceApiRequest.Error.AlreadyOwned ? Translation.speakerregistration_alreadyowned_body : Translation.ftu_register_unknownerror,
+                        error?.Error == OwnDeviceApiRequest.Error.DeviceAlreadyOwned ? Translation.speakerregistration_alreadyowned_body : Translation.ftu_register_unknownerror,
                         Translation.general_ok);
                 }
             }

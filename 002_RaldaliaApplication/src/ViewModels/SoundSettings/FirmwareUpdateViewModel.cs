@@ -74,7 +74,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 // The row is added before the flow starts, so a status event raised during Start
                 // finds its row.
                 FirmwareUpdates.Add(
-                    new FirmwareUpdateStatus(audioDevice, FirmwareUpdateState.WaitForControl, ControlResult.NoError));
+                    new FirmwareUpdateStatus(audioDevice, FirmwareUpdateState.WaitControl, ControlResult.Success));
                 Logger.Debug($"FirmwareUpdateViewModel {audioDevice.DisplayName}");
 
                 var flow = new FirmwareUpdateFlow(this, _audioDeviceManager, _messenger);
@@ -188,29 +188,29 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 _state = value;
                 Logger.Debug($"firmware state: {_state}");
 
-                // After an Updating state has been seen, a later WaitForControl counts as
-                // finished. For example, Updating then WaitForControl is shown as UpdateCompleted.
-                if (_updated && _state == FirmwareUpdateState.WaitForControl)
+                // After an Updating state has been seen, a later WaitControl counts as
+                // finished. For example, Updating then WaitControl is shown as Sucess.
+                if (_updated && _state == FirmwareUpdateState.WaitControl)
                 {
-                    _state = FirmwareUpdateState.UpdateCompleted;
+                    _state = FirmwareUpdateState.Sucess;
                 }
-                if (_state == FirmwareUpdateState.UpdateCompleted)
+                if (_state == FirmwareUpdateState.Sucess)
                 {
                     Completed = true;
                     Success = true;
                     InProgress = false;
                 }
-                else if (_state == FirmwareUpdateState.DownloadFailed ||
-                    _state == FirmwareUpdateState.DownloadListFailed ||
-                    _state == FirmwareUpdateState.FwmPackageBroken ||
-                    _state == FirmwareUpdateState.UploadFailed ||
-                    _state == FirmwareUpdateState.UserCannotUpdateWithCurrentVersion)
+                else if (_state == FirmwareUpdateState.DownloadFail ||
+                    _state == FirmwareUpdateState.DownloadListFail ||
+                    _state == FirmwareUpdateState.PackageBroken ||
+                    _state == FirmwareUpdateState.UploadFail ||
+                    _state == FirmwareUpdateState.VersionLow)
                 {
                     Error = true;
                     Completed = true;
                     InProgress = false;
                 }
-                else if (_state == FirmwareUpdateState.WaitForUpgrade && Result != ControlResult.NoError)
+                else if (_state == FirmwareUpdateState.WaitUpgrade && Result != ControlResult.Success)
                 {
                     Error = true;
                     Completed = true;
@@ -220,7 +220,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
                 switch (_state)
                 {
-                    case FirmwareUpdateState.DownloadFailed:
+                    case FirmwareUpdateState.DownloadFail:
                         DisplayState = Translation.firmware_update_state_downloadfail;
                         break;
                     case FirmwareUpdateState.DownloadingList:
@@ -229,29 +229,29 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                     case FirmwareUpdateState.DownloadingUpdate:
                         DisplayState = Translation.firmware_update_state_DownloadingUpdate;
                         break;
-                    case FirmwareUpdateState.DownloadListFailed:
+                    case FirmwareUpdateState.DownloadListFail:
                         DisplayState = Translation.firmware_update_state_downloadlistfail;
                         break;
-                    case FirmwareUpdateState.DownloadingListSuccessful:
+                    case FirmwareUpdateState.DownloadListSucess:
                         DisplayState = Translation.firmware_update_state_downloadlistsucess;
                         break;
                     case FirmwareUpdateState.FactoryReset:
                         DisplayState = Translation.firmware_update_state_factoryreset;
                         break;
-                    case FirmwareUpdateState.FwmPackageBroken:
+                    case FirmwareUpdateState.PackageBroken:
                         DisplayState = Translation.firmware_update_state_packagebroken;
                         break;
-                    case FirmwareUpdateState.UpdateCompleted:
+                    case FirmwareUpdateState.Sucess:
                         DisplayState = Translation.firmware_update_state_Sucess;
                         break;
                     case FirmwareUpdateState.Updating:
                         DisplayState = Translation.firmware_update_state_Updating;
                         _updated = true;
                         break;
-                    case FirmwareUpdateState.UpgradeRecoveryStart:
+                    case FirmwareUpdateState.UpgradeRecovery:
                         DisplayState = Translation.firmware_update_state_upgraderecovery;
                         break;
-                    case FirmwareUpdateState.UploadFailed:
+                    case FirmwareUpdateState.UploadFail:
                         DisplayState = Translation.firmware_update_state_uploadfail;
                         break;
                     case FirmwareUpdateState.UploadingPackage:
@@ -260,16 +260,14 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                     case FirmwareUpdateState.Verifying:
                         DisplayState = Translation.firmware_udpate_state_verifying;
                         break;
-                    case FirmwareUpdateState.UserCannotUpdateWithCurrentVersion:
+                    case FirmwareUpdateState.VersionLow:
                         DisplayState = Translation.firmware_update_state_versionlow;
                         break;
-                    case FirmwareUpdateState.WaitForControl:
+                    case FirmwareUpdateState.WaitControl:
                         DisplayState = Translation.firmware_update_status_waitcontrol;
                         break;
-                    case FirmwareUpdateState.WaitForUpgrade:
+                    case FirmwareUpdateState.WaitUpgrade:
                         DisplayState = Translation.firmware_update_state_waitupgrade;
-                        break;
-                    case FirmwareUpdateState.Unknown:
                         break;
                     default:
                         break;
@@ -280,7 +278,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 if (Error)
                 {
                     DisplayState = Translation.general_errordialog_title + ": " + DisplayState;
-                    if (Result != ControlResult.NoError)
+                    if (Result != ControlResult.Success)
                     {
                         DisplayState = DisplayState + " - " + Result;
                     }

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.Messages;
 using Teltetec.Core.Domain.DeltaModule.Model.Radio;
+using Teltetec.Core.Domain.DeltaModule.Model.SettingStates;
 using Raldalia.Core.Domain.Strings;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Plugins.Messenger;
@@ -159,10 +160,10 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
                 if (!string.IsNullOrEmpty(playingDevice.PlayingTrackData?.Name))
                 {
-                    _player.SetCurrentDevice(playingDevice);
+                    _player.SetCurrentDevice(playingDevice, false);
                 }
 
-                else if (playingDevice.PlayingState == PlayingState.Playing && playingDevice.Source != PlaybackSource.None && playingDevice.Source < PlaybackSource.RadioPlayList)
+                else if (playingDevice.PlayingState == PlayingState.Playing && playingDevice.Source != RaldaliaAudioSource.Unknown && playingDevice.Source < RaldaliaAudioSource.Radio)
                 {
                     _player.SetCurrentDevice(playingDevice, true);
                 }
@@ -221,7 +222,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
         private void OnDeviceSelected(SettingsItem item)
         {
-            this.ShowViewModel<SoundSettingsViewModel>(new { id = item.Data });
+            this.ShowViewModel<SoundSettingsViewModel>(new { deviceId = item.Data });
         }
 
         void OnDeviceLost(AudioDevice device)
@@ -248,7 +249,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
         {
             if (_deviceCount == 2)
             {
-                this.ShowViewModel<BalanceViewModel>(new { zoneName = Name });
+                this.ShowViewModel<BalanceViewModel>(new { soundspaceName = Name });
             }
         }
     }

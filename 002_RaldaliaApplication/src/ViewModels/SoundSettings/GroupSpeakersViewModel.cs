@@ -138,7 +138,8 @@ namespace Raldalia.Application.ViewModels.SoundSettings
             // If not finished dragging a candidate, don't show last placeholder
             for( int i = 0; i < GroupedDevices.Count - 1; i++ )
             {
-                SetAvailabilityOfAllChannels( GroupedDevices[i], SoundspaceChannelAvailability.OnlyCentreAvailable );
+                SetAvailabilityOfAllChannels( GroupedDevices[i], SoundspaceChannelAvailability.Unavailable );
+                GroupedDevices[i].CentreChannelAvailability = SoundspaceChannelAvailability.Available;
             }
         }
 
@@ -153,7 +154,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
             // channels.
             for( int i = 0; i < GroupedDevices.Count; i++ )
             {
-                SetAvailabilityOfAllChannels(GroupedDevices[i], SoundspaceChannelAvailability.NoChannelsAvailable);
+                SetAvailabilityOfAllChannels(GroupedDevices[i], SoundspaceChannelAvailability.Unavailable);
             }
         }
 
@@ -172,7 +173,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 {
                     GroupedDevices[i].IsDragging = false;
                 }
-                SetAvailabilityOfAllChannels( GroupedDevices[i], SoundspaceChannelAvailability.NoChannelsAvailable );
+                SetAvailabilityOfAllChannels( GroupedDevices[i], SoundspaceChannelAvailability.Unavailable );
             }
         }
 
@@ -192,14 +193,14 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
             switch ( channelType )
             {
-                case SoundspaceChannelType.Centre:
-                    GroupedDevices[index].CentreChannelAvailability = SoundspaceChannelAvailability.Selectable;
+                case SoundspaceChannelType.Center:
+                    GroupedDevices[index].CentreChannelAvailability = SoundspaceChannelAvailability.Selected;
                     break;
                 case SoundspaceChannelType.Right:
-                    GroupedDevices[index].RightChannelAvailability = SoundspaceChannelAvailability.Selectable;
+                    GroupedDevices[index].RightChannelAvailability = SoundspaceChannelAvailability.Selected;
                     break;
                 case SoundspaceChannelType.Left:
-                    GroupedDevices[index].LeftChannelAvailability = SoundspaceChannelAvailability.Selectable;
+                    GroupedDevices[index].LeftChannelAvailability = SoundspaceChannelAvailability.Selected;
                     break;
             } 
         }
@@ -219,7 +220,8 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 {
                     // While a grouped device is dragged, its own slot offers all channels and
                     // every other slot offers only the centre.
-                    SetAvailabilityOfAllChannels(GroupedDevices[i], SoundspaceChannelAvailability.OnlyCentreAvailable);
+                    SetAvailabilityOfAllChannels(GroupedDevices[i], SoundspaceChannelAvailability.Unavailable);
+                    GroupedDevices[i].CentreChannelAvailability = SoundspaceChannelAvailability.Available;
                 }
             }
         }

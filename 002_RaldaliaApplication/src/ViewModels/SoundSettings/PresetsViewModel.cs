@@ -194,7 +194,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
         private void SetCurrentSelectedSpeaker()
         {
-            var speaker = _radioPlayer.CurrentDevice;
+            AudioDeviceBase speaker = _radioPlayer.CurrentDevice;
 
             if (speaker is AudioDevice audioDevice)
             {
@@ -239,7 +239,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 {
                     Logger.Debug("PresetsViewModel - OnPresetsUpdated");
 
-                    var newDevicePresets = message.Presets.Select(x => PresetInfo.FromDevicePreset(x)).ToList();
+                    var newDevicePresets = message.Presets.Select(x => PresetInfo.FromDevicePreset(x, _objectSelected != null)).ToList();
 
                     if (newDevicePresets != null && newDevicePresets.Count > 0)
                     {
@@ -352,7 +352,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
         private async Task OnSourceSelected(object selected)
         {
-            if (selected is RaldaliaAudioSourceInfo selectedSource && selectedSource.Source < RaldaliaSource.Preset && !selectedSource.Connected)
+            if (selected is RaldaliaAudioSourceInfo selectedSource && selectedSource.Source < RaldaliaAudioSource.Preset1 && !selectedSource.Connected)
             {
                 // Do nothing if a source is not connected
                 return;
@@ -506,7 +506,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 {
                     Logger.Debug("PresetsViewModel - OnSourceUpdated");
 
-                    if (AudioSources.Count > 0 && source < RaldaliaSource.Preset)
+                    if (AudioSources.Count > 0 && source < RaldaliaAudioSource.Preset1)
                     {
                         for (var i = 0; i < 5 && i < AudioSources.Count; i++)
                         {
@@ -581,7 +581,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 // Setting a spotify playlist as preset requires a different method
                 if (string.Compare(playlist.Service, "spotify", StringComparison.OrdinalIgnoreCase) == 0)
                 {
-                    AudioDeviceManager.SendCommand(new SetFavouriteDeviceCommand(presetNumber, playlist.Id, playlist.Name, "spotify"), _audioDevice);
+                    AudioDeviceManager.SendCommand(new SetFavouriteDeviceCommand(presetNumber, playlist.Id, playlist.Name, "spotify", null, null), _audioDevice);
                     IsBusy = false;
                     return;
                 }

@@ -72,11 +72,10 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
         private void ShowSpeakerSettings(AudioDeviceBase device)
         {
-            // Speakers are opened by their Id, but groups pass their Name under the same
-            // SerialNumber key.
-            if (device is AudioDevice) ShowViewModel<SoundSettingsViewModel>(new { SerialNumber = (device as AudioDevice).Id });
+            // Speakers are opened by their Id, groups by their Name.
+            if (device is AudioDevice) ShowViewModel<SoundSettingsViewModel>(new { deviceId = (device as AudioDevice).Id });
 
-            if (device is SoundSpace) ShowViewModel<GroupDetailsViewModel>(new { SerialNumber = (device as SoundSpace).Name });
+            if (device is SoundSpace) ShowViewModel<GroupDetailsViewModel>(new { name = (device as SoundSpace).Name });
         }
 
         private void GroupSpeakerSelection()
@@ -94,7 +93,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
         private async System.Threading.Tasks.Task AddSpeaker()
         {
             await _ftuState.ResumeSpeakerSetup();
-            ShowViewModel<FtuHomeViewModel>(new { AutoSearch = true });
+            ShowViewModel<FtuHomeViewModel>(new { reenteringFlowFromApp = true });
         }
 
         private void OnDevicesChanged(object sender, NotifyCollectionChangedEventArgs e)

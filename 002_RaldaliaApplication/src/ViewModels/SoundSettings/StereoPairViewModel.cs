@@ -28,8 +28,8 @@ namespace Raldalia.Application.ViewModels.SoundSettings
         private MvxCommand<bool> _switchChannelsCommand;
         private MvxCommand<SoundspaceChannelType> _showChannelAsAvailableCommand;
 
-        private SoundspaceChannelAvailability _leftSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
-        private SoundspaceChannelAvailability _rightSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+        private SoundspaceChannelAvailability _leftSlotAvailability = SoundspaceChannelAvailability.Default;
+        private SoundspaceChannelAvailability _rightSlotAvailability = SoundspaceChannelAvailability.Default;
 
         public StereoPairViewModel(IAudioDeviceManager deviceManager) : base(deviceManager)
         {
@@ -129,10 +129,10 @@ namespace Raldalia.Application.ViewModels.SoundSettings
             base.OnCandidateDragComplete(deviceId);
 
             if (LeftSlot == null)
-                LeftSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+                LeftSlotAvailability = SoundspaceChannelAvailability.Default;
 
             if (RightSlot == null)
-                RightSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+                RightSlotAvailability = SoundspaceChannelAvailability.Default;
 
             RaiseDeviceInfoPropertyChanged();
         }
@@ -140,9 +140,9 @@ namespace Raldalia.Application.ViewModels.SoundSettings
         protected override void OnShowAsSelectable(SoundspaceChannelType channelType)
         {
             if (channelType == SoundspaceChannelType.Left)
-                LeftSlotAvailability = SoundspaceChannelAvailability.Selectable;
+                LeftSlotAvailability = SoundspaceChannelAvailability.Selected;
             else
-                RightSlotAvailability = SoundspaceChannelAvailability.Selectable;
+                RightSlotAvailability = SoundspaceChannelAvailability.Selected;
         }
 
         protected override void OnSelectedDeviceDragComplete(string deviceId)
@@ -152,14 +152,14 @@ namespace Raldalia.Application.ViewModels.SoundSettings
             // After a selected device is dragged, filled slots go back to Selectable and empty
             // slots to NoneSelected.
             if (LeftSlot == null)
-                LeftSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+                LeftSlotAvailability = SoundspaceChannelAvailability.Default;
             else
-                LeftSlotAvailability = SoundspaceChannelAvailability.Selectable;
+                LeftSlotAvailability = SoundspaceChannelAvailability.Selected;
 
             if (RightSlot == null)
-                RightSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+                RightSlotAvailability = SoundspaceChannelAvailability.Default;
             else
-                RightSlotAvailability = SoundspaceChannelAvailability.Selectable;
+                RightSlotAvailability = SoundspaceChannelAvailability.Selected;
         }
 
         protected override void OnDeviceCollectionChanged()
@@ -208,12 +208,12 @@ namespace Raldalia.Application.ViewModels.SoundSettings
             if (LeftSlot?.DeviceId == deviceId)
             {
                 LeftSlot = null;
-                LeftSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+                LeftSlotAvailability = SoundspaceChannelAvailability.Default;
             }
             else
             {
                 RightSlot = null;
-                RightSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+                RightSlotAvailability = SoundspaceChannelAvailability.Default;
             }
 
             var candidate = ConnectedSpeakers.FirstOrDefault(d => d.DeviceId == deviceId);
@@ -257,7 +257,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 LeftSlot = old;
                 // Only the source side's availability is reset here, even when the swap puts a
                 // device into it.
-                LeftSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+                LeftSlotAvailability = SoundspaceChannelAvailability.Default;
             }
             else
             {
@@ -266,7 +266,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 LeftSlot.ChannelType = SoundspaceChannelType.Left;
 
                 RightSlot = old;
-                RightSlotAvailability = SoundspaceChannelAvailability.NoneSelected;
+                RightSlotAvailability = SoundspaceChannelAvailability.Default;
             }
 
             RaiseDeviceInfoPropertyChanged();

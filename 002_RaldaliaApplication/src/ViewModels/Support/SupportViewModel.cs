@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Threading.Tasks;
 
 using MvvmCross.Core.ViewModels;
@@ -58,6 +59,39 @@ namespace Raldalia.Application.ViewModels.Support
             await OnReloadViewCommand();
         }
 
+        /// <summary>
+        /// Fetches the documentation (the cached copy when the fetch fails) and lists every
+        /// section's items, followed by the row that leads to the support site; shows the error
+        /// state, with its reload button, when nothing could be loaded.
+        /// </summary>
+        private async Task OnReloadViewCommand()
+        {
+            IsBusy = true;
+            ShowError = false;
+            try
+            {
+                var documentation = await _supportLibrary.GetDocumentation(false);
+                var items = documentation?.Sections?.Where(s => s?.Items != null).SelectMany(s => s.Items).ToList();
+                if (items == null || items.Count == 0)
+                {
+                    ShowError = true;
+                    return;
+                }
+
+                items.Add(new SupportLastResort());
+                InvokeOnMainThread(() => Items.ReplaceWith(items));
+            }
+            catch (Exception ex)
+            {
+                Logger.Error($"Loading support documentation failed: {ex}");
+                ShowError = true;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
+        }
+
         private void OnItemSelectedCommand(object item)
         {
             // One specific question opens the guide screen instead of the answer page, and the
@@ -67,7 +101,7 @@ namespace Raldalia.Application.ViewModels.Support
                 if (((SupportQuestion)item).Question == "Raldalia Music的基本操作是什么？")
                 {
                     Logger.Debug("open  --  guider");
-                    ShowViewModel<GuiderViewModel>(new { showCancel = false, showSkip = false });
+                    ShowViewModel<GuiderViewModel>(new { IsFtu = false, IsNewUser = false });
                 }
                 else
                 {

@@ -10,38 +10,6 @@ using System.Threading.Tasks;
 
 namespace Raldalia.Core.Domain.Ftu.Model
 {
-    public interface IFtuState
-    {
-        FtuStepCollection CompletedSteps { get; }
-
-        MvxObservableCollection<FtuAction> AvailableActions { get; }
-
-        bool HasRemainingSteps { get; }
-
-        bool IsFirstTimeUse { get; set; }
-
-        Type LastStageCompleted { get; }
-
-        Action HomeNavigateAction { get; set; }
-
-        event EventHandler<FtuInputRequestArgs> InputRequested;
-
-        ILoginUI ActiveLoginUI { get; set; }
-
-        Task Initialise();
-        Task<string> RequestInput(FtuInputType inputType = FtuInputType.None, object initialValue = null);
-        void ProvideInput(string input);
-        void UpdateFtuCompleteAction(Func<Task> onComplete);
-        void ClearCompleteAction();
-        Task Update();
-        void PassMessageToCurrentStage(object message);
-        Task SetFtuComplete();
-        Task ResumeSpeakerSetup();
-        Task ResumeServiceSignIn();
-        Task ChangeSpeakerWifi(AudioDevice device);
-        void CancelInput();
-    }
-
     /// <summary>
     /// Runs the FTU stages in order, sends completion between them, saves progress only during
     /// first-time use and passes user input between stages and the UI through a

@@ -11,6 +11,7 @@ namespace Raldalia.Core.Domain.Personalisation.Model
     public interface ISelectedGenresRepository : IRepository<List<ProfileCategory>>
     {
         Task Save(List<ProfileCategory> state, string userProfileId);
+        Task<List<ProfileCategory>> Load(string userProfileId);
     }
 
     public class SelectedGenresRepository : RepositoryBase<List<ProfileCategory>>, ISelectedGenresRepository

@@ -9,6 +9,7 @@ using Teltetec.Core.Infrastructure.Authentication;
 using System.Threading.Tasks;
 using System.Threading;
 using Teltetec.Core.Infrastructure.Caching;
+using Teltetec.Core.Domain.DeltaModule.Model;
 
 namespace Raldalia.Core.Domain.Presets.Model
 {

@@ -4,7 +4,6 @@ using Android.Views;
 using Teltetec.DroidHelpers.Extensions;
 using MvvmCross.Platform.WeakSubscription;
 using Raldalia.Application.ViewModels;
-using Raldalia.Droid.Extensions;
 using Raldalia.Droid.Styles;
 
 namespace Raldalia.Droid.Views.Base
@@ -49,7 +48,7 @@ namespace Raldalia.Droid.Views.Base
 
         protected virtual void OnMiniPlayerPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(MiniPlayerViewModel.IsVisible))
+            if (e.PropertyName == nameof(ViewModel.MiniPlayer.IsVisible))
             {
                 OnMiniPlayerVisibilityChanged(ViewModel.MiniPlayer.IsVisible);
             }

@@ -120,7 +120,7 @@ namespace Raldalia.Droid.Views.Base
 				View view = MiniPlayerAdjustingView;
 				// Like the fragment version, hiding adds zero rather than removing the earlier
 				// amount.
-				view?.SetPadding(view.PaddingLeft, view.PaddingTop, view.PaddingRight, view.PaddingBottom + (isVisible ? Dimension.MiniPlayerHeight.DpToPixels() : 0));
+				view?.SetPadding(view.PaddingLeft, view.PaddingTop, view.PaddingRight, view.PaddingBottom + (isVisible ? Styles.Dimension.MiniPlayerHeight.DpToPixels() : 0));
 				view?.RequestLayout();
 			});
 		}

@@ -154,7 +154,7 @@ namespace Raldalia.Droid.Views.FTU
                 // Buttons are added in reverse order of AvailableActions.
                 foreach (var action in ViewModel.AvailableActions.Reverse())
                 {
-                    int resourceId = (action.ActionType == FtuActionType.Selectable) ? Resource.Layout.FtuActionButtonDark : Resource.Layout.FtuActionButtonLight;
+                    int resourceId = (action.ActionType == FtuActionType.Primary) ? Resource.Layout.FtuActionButtonDark : Resource.Layout.FtuActionButtonLight;
                     var buttonView = new MvxFrameControl(resourceId, this, null)
                     {
                         LayoutParameters = new LinearLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent),
@@ -241,7 +241,7 @@ namespace Raldalia.Droid.Views.FTU
                 Input.Text = requestArgs.InitialValue as string;
 
                 // Decide on password or standard text box
-                if (requestArgs.InputType.HasFlag(FtuInputType.Private))
+                if (requestArgs.InputType.HasFlag(FtuInputType.Secure))
                 {
                     // Standard password input
                     Input.TransformationMethod = Android.Text.Method.PasswordTransformationMethod.Instance;
@@ -258,7 +258,7 @@ namespace Raldalia.Droid.Views.FTU
                 }
 
                 // Handle Email input
-                if (requestArgs.InputType.HasFlag(FtuInputType.Email))
+                if (requestArgs.InputType.HasFlag(FtuInputType.EmailAddress))
                 {
                     // Email address input
                     Input.InputType = Android.Text.InputTypes.ClassText | Android.Text.InputTypes.TextVariationEmailAddress;
@@ -423,7 +423,7 @@ namespace Raldalia.Droid.Views.FTU
 
             public int GetItemViewType(object forItemObject)
             {
-                return (forItemObject as FtuAction).ActionType == FtuActionType.Selectable ? Resource.Layout.FtuActionButtonDark : Resource.Layout.FtuActionButtonLight;
+                return (forItemObject as FtuAction).ActionType == FtuActionType.Primary ? Resource.Layout.FtuActionButtonDark : Resource.Layout.FtuActionButtonLight;
             }
         }
     }

@@ -12,15 +12,12 @@ using Raldalia.Droid.Adapters;
 using MvvmCross.Platform.WeakSubscription;
 using System.Reactive.Linq;
 using Android.Text;
-using Refractored.Controls;
 using Android.Graphics;
 using Android.Support.V4.View;
 using Android.Util;
 using Android.Views.Animations;
 using MvvmCross.Droid.Support.V7.RecyclerView;
-using test.Droid.Renderers;
 using RecyclerViewAnimators;
-using MvvmCross.Droid.FullFragging.Fragments;
 using Teltetec.Droid.Extensions;
 
 namespace Raldalia.Droid.Views.Personalisation

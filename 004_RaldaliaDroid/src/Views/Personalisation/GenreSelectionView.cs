@@ -10,7 +10,6 @@ using Android.Views.Animations;
 using Raldalia.Droid.Views.Base;
 using Raldalia.Droid.Controls;
 using System.Collections.Generic;
-using Raldalia.Droid.Animations;
 
 namespace Raldalia.Droid.Views.Personalisation
 {

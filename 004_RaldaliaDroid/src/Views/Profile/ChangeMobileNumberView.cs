@@ -6,7 +6,6 @@ using Android.Widget;
 using Teltetec.DroidHelpers.Controls;
 using Teltetec.Droid.Extensions;
 using Raldalia.Application.ViewModels.Profile;
-using Raldalia.Droid.Extensions;
 using Raldalia.Droid.Views.Base;
 using MvvmCross.Platform;
 

@@ -11,13 +11,10 @@ using Android.Support.V7.Widget;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
-using Teltetec.DroidHelpers.Controls.Layouts;
 using Teltetec.DroidHelpers.Extensions;
 using Raldalia.Application.ViewModels.Radio;
 using Raldalia.Droid.Adapters;
-using Raldalia.Droid.Extensions;
 using Raldalia.Droid.Messages;
-using Raldalia.Droid.ValueConverters;
 using Raldalia.Droid.Views.Base;
 using MvvmCross.Platform.WeakSubscription;
 
@@ -74,7 +71,7 @@ namespace Raldalia.Droid.Views.Radio
             var content = ViewModel?.RadioContent?.FirstOrDefault();
             // A playlists grid shows three equal columns. Any other content uses two spans, where
             // only the recommended rows take half the width.
-            if (content?.Type == RadioContent.ContentType.PlaylistsGrid)
+            if (content?.Type == RadioContent.ContentType.Stations)
             {
                 _lm = new GridLayoutManager(Recycler.Context, 3);
                 _decorator.LayoutManager = _lm;
@@ -104,7 +101,7 @@ namespace Raldalia.Droid.Views.Radio
             public static RadioSpanSizeLookup FromContent(IList<RadioContent> content)
             {
                 var lookup = new RadioSpanSizeLookup();
-                var recommended = content?.FirstOrDefault(r => r.Type == RadioContent.ContentType.Recommended);
+                var recommended = content?.FirstOrDefault(r => r.Type == RadioContent.ContentType.RecommendedRadio);
                 // With no recommended section both bounds stay -1, so every position gets the full
                 // width.
                 if (recommended != null)

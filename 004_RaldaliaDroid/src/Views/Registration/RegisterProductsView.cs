@@ -3,7 +3,6 @@ using Android.Content.PM;
 using Android.OS;
 using Android.Views;
 using Android.Widget;
-using Teltetec.DroidHelpers.Factories;
 using Raldalia.Application.ViewModels.Registration;
 using Raldalia.Droid.Views.Base;
 using MvvmCross.Binding.Droid.BindingContext;

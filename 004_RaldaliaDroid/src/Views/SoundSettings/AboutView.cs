@@ -45,11 +45,11 @@ namespace Raldalia.Droid.Views.SoundSettings
                 // Items that are not settings items, or have other types, use the plain cell.
                 switch ((forItemObject as SettingsItem)?.SettingType)
                 {
-                    case SettingsItemType.FileImport:
+                    case SettingsItemType.Icon:
                         return Resource.Layout.AboutFileImportCell;
                     case SettingsItemType.Switch:
                         return Resource.Layout.AboutSwitchCell;
-                    case SettingsItemType.Version:
+                    case SettingsItemType.TextField:
                         return Resource.Layout.AboutVersionCell;
                     default:
                         return Resource.Layout.AboutCell;

@@ -16,7 +16,6 @@ using Teltetec.DroidHelpers.Controls;
 using System.Windows;
 using Android.Widget;
 using Teltetec.ApplicationHelpers.ViewModels;
-using Raldalia.Droid.CustomViewHelpers;
 
 namespace Raldalia.Droid.Views.SoundSettings
 {
@@ -42,7 +41,7 @@ namespace Raldalia.Droid.Views.SoundSettings
                 {
                     case SettingsItemType.TwoButtons:
                         return Resource.Layout.SoundSettingsItem_TwoButtons;
-                    case SettingsItemType.Speaker:
+                    case SettingsItemType.Default:
                         return Resource.Layout.SoundSettingsItem_Speaker;
                     default:
                         return Resource.Layout.SoundSettingsItem_GroupRemove;

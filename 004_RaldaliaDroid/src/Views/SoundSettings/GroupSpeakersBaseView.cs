@@ -8,7 +8,6 @@ using Android.OS;
 using Android.Support.Design.Widget;
 using Android.Support.V4.Content;
 using Android.Support.V7.Widget;
-using Android.Support.V7.Widget.Helper;
 using Android.Views;
 using Android.Views.Animations;
 using Teltetec.Core.Domain.DeltaModule.Model;
@@ -53,13 +52,13 @@ namespace Raldalia.Droid.Views.SoundSettings
         {
             switch (image)
             {
-                case AudioDeviceImage.Radius002_BW:
+                case AudioDeviceImage.RaldaliaMusic1:
                     return Resource.Drawable.device_radius_002;
-                case AudioDeviceImage.Radius004_Pure:
+                case AudioDeviceImage.RaldaliaMusic3:
                     return Resource.Drawable.device_radius_004;
-                case AudioDeviceImage.Radius006_BW:
+                case AudioDeviceImage.RaldaliaMusic5:
                     return Resource.Drawable.device_radius_006;
-                case AudioDeviceImage.Radius008_BW:
+                case AudioDeviceImage.RaldaliaMusic7:
                     return Resource.Drawable.device_radius_008;
                 default:
                     return Resource.Drawable.device_generic;

@@ -5,16 +5,13 @@ using Android.App;
 using Android.Content;
 using Android.Content.PM;
 using Android.Graphics;
-using Android.Media;
 using Android.Views.Animations;
 using Android.Widget;
 using Teltetec.ApplicationHelpers.ViewModels;
 using Teltetec.Core.Infrastructure.Logging;
 using Teltetec.DroidHelpers.Controls;
 using Teltetec.DroidHelpers.Extensions;
-using Teltetec.Droid.CustomViewHelpers;
 using Teltetec.Droid.Extensions;
-using Teltetec.Droid.PlatformControls.Controls;
 using Raldalia.Application.ViewModels.SoundSettings;
 using Raldalia.Core.Domain.SoundspaceSelection;
 using Raldalia.Droid.Controls;
@@ -25,7 +22,6 @@ using MvvmCross.Droid.Support.V7.RecyclerView;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Core;
 using MvvmCross.Plugins.Messenger;
-using Raldalia.Droid.Extensions;
 
 namespace Raldalia.Droid.Views.SoundSettings
 {
@@ -319,11 +315,11 @@ namespace Raldalia.Droid.Views.SoundSettings
                 if (dragData.Start == null && txt != null) return;
 
                 var target = sender as DropTarget;
-                var channelType = SoundspaceChannelType.Front;
+                var channelType = SoundspaceChannelType.Center;
                 // Only the dual target exists in this holder, so channelType is always Dual when
                 // this handler is attached to it.
                 if (sender == _targetDual)
-                    channelType = SoundspaceChannelType.Dual;
+                    channelType = SoundspaceChannelType.NotSet;
                 SoundspaceDeviceState device = null;
 
                 switch (e.Event.Action)

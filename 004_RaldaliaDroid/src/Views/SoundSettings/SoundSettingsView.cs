@@ -58,10 +58,10 @@ namespace Raldalia.Droid.Views.SoundSettings
             switch (msg.Command.ToLowerInvariant())
             {
                 case "button1":
-                    item.ButtonOneCommand.Execute();
+                    item.ButtonOneCommand.Execute(null);
                     return;
                 case "button2":
-                    item.ButtonTwoCommand.Execute();
+                    item.ButtonTwoCommand.Execute(null);
                     return;
                 default:
                     return;

@@ -21,7 +21,6 @@ using MvvmCross.Platform.WeakSubscription;
 using Raldalia.Application.ViewModels.SoundSettings;
 using Raldalia.Core.Domain.SoundspaceSelection;
 using Raldalia.Droid.Controls;
-using Raldalia.Droid.Extensions;
 using Raldalia.Droid.Views.Base;
 
 namespace Raldalia.Droid.Views.SoundSettings

@@ -4,8 +4,6 @@ using Teltetec.DroidHelpers.Controls;
 using Teltetec.DroidHelpers.Support;
 using Raldalia.Application.ViewModels.Support;
 using Raldalia.Droid.Controls;
-using Raldalia.Droid.Controls.Delta;
-using Raldalia.Droid.Controls.RecyclerView.ItemDecorations;
 using Raldalia.Droid.Views.Base;
 using MvvmCross.Droid.Support.V7.RecyclerView;
 

@@ -17,7 +17,6 @@ using MvvmCross.Plugins.Messenger;
 using Newtonsoft.Json;
 
 using IApi = Teltetec.Core.Infrastructure.Api.IApi;
-using ITag = Raldalia.Core.Domain.Message.ITag;
 using Playlist = Teltetec.Core.Infrastructure.CoreTypes.Playlist;
 
 namespace Raldalia.Application.ViewModels.Details.SeeAll
@@ -212,7 +211,7 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
 
         private void OnAlbumSelected(Playlist playlist)
         {
-            ShowViewModel<AlbumDetailsViewModel>(new { serializedPlaylist = JsonConvert.SerializeObject(playlist) });
+            ShowViewModel<AlbumDetailsViewModel>(new { playlistJson = JsonConvert.SerializeObject(playlist) });
         }
 
         private void OnSelectServiceFilterCommand()
@@ -222,7 +221,7 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
             _cancellation?.Cancel();
             _loadMoreCancellation?.Cancel();
 
-            ShowViewModel<ChooseServiceViewModel>(new { showSelectedFilter= true });
+            ShowViewModel<ChooseServiceViewModel>(new { hideall = true });
         }
 
         private void OnServiceChosenMessage(ServiceChosenMessage msg)

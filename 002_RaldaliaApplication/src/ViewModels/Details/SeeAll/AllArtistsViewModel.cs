@@ -66,7 +66,7 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
         private void OnArtistSelected(Artist artist)
         {
             // The artist is passed as JSON because navigation parameters are plain values.
-            ShowViewModel<ArtistDetailsViewModel>(new { serializedArtist = JsonConvert.SerializeObject(artist) });
+            ShowViewModel<ArtistDetailsViewModel>(new { artistJson = JsonConvert.SerializeObject(artist) });
         }
     }
 }

@@ -202,9 +202,9 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
 
             ShowViewModel<FavouritesViewModel>(new
             {
-                category =
+                categoryJson =
                 JsonConvert.SerializeObject(new Category(Category.CategoryType.Artists, Translation.general_artists)),
-                persona = JsonConvert.SerializeObject(selectedPersona)
+                personaJson = JsonConvert.SerializeObject(selectedPersona)
             });
         }
 

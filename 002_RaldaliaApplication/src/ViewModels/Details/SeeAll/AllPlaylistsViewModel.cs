@@ -171,7 +171,7 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
         private void OnPlaylistSelected(Playlist playlist)
         {
             // The playlist is passed as JSON because navigation parameters are plain values.
-            ShowViewModel<PlaylistDetailsViewModel>(new { serializedPlaylist = JsonConvert.SerializeObject(playlist) });
+            ShowViewModel<PlaylistDetailsViewModel>(new { playlistJson = JsonConvert.SerializeObject(playlist) });
         }
 
         /// <summary>

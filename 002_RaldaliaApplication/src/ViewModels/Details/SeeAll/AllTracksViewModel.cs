@@ -206,7 +206,7 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
             // fresh load through the message handler.
             _cancellation?.Cancel();
             _loadMoreCancellation?.Cancel();
-            ShowViewModel<ChooseServiceViewModel>(new { showOnlyVideoServices = true });
+            ShowViewModel<ChooseServiceViewModel>(new { hideall = true });
         }
 
         void OnServiceChosenMessage(ServiceChosenMessage msg)

@@ -6,15 +6,6 @@ using MvvmCross.Platform.Core;
 
 namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
 {
-    public interface IFtuStage
-    {
-        event EventHandler<bool> StageComplete;
-        Task Update();
-
-        void Init(FtuStepCollection steps, MvxObservableCollection<FtuAction> actions, int currentPosition);
-        void ReceiveMessage(object message);
-    }
-
     /// <summary>
     /// Shared plumbing for chat stages: the shared step and action collections, completion events
     /// and restore marking.

@@ -96,7 +96,7 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
         {
             Steps.Add(FtuProgressStep.CreateUserStep(_wifiPoint.Name));
 
-            if (_wifiPoint.Security == Configuration.WifiSecurity.None)
+            if (_wifiPoint.Security == Teltetec.Core.Domain.DeltaModule.Model.Configuration.WifiSecurity.None)
             {
                 await JoinWifi();
             }
@@ -137,7 +137,7 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
             // The device is removed from the manager right after the command is sent, since it
             // will leave the current network; the command's result is not awaited.
             _deviceManager.SendCommand(
-                    new DeviceCommands.ConfigureNetworkCommand(_wifiPoint, Configuration.WifiConfigurationMethod.Delta),
+                    new Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands.ConfigureNetworkCommand(_wifiPoint, Teltetec.Core.Domain.DeltaModule.Model.Configuration.WifiConfigurationMethod.OPEN_AP),
                     Device);
             _deviceManager.Remove(Device);
 

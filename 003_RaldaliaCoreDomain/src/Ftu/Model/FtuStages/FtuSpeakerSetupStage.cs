@@ -84,7 +84,7 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
                         );
                 }
             }
-            else if (_problem != ConfigurationProblem.NoProblem)
+            else if (_problem != ConfigurationProblem.None)
             {
                 // Started in the background so Update does not wait out the whole search; failures
                 // are only logged.
@@ -167,9 +167,9 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
             _problem = _wifiDiscovery.CheckForProblems(false);
             // Problems other than airplane mode and the smart Wi-Fi switch fall through and the
             // search goes ahead without a prompt.
-            if (_problem != ConfigurationProblem.NoProblem)
+            if (_problem != ConfigurationProblem.None)
             {
-                if (_problem == ConfigurationProblem.AirplaneModeOn)
+                if (_problem == ConfigurationProblem.AirplaneMode)
                 {
                     await Steps.DelayedAdd(FtuProgressStep.CreateAppStep(Translation.ftu_speaker_airplanemode));
                     SetActions(
@@ -182,7 +182,7 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
                         Actions.Insert(0, FtuAction.Primary(Translation.ftu_speaker_fixthis, OnResolveProblem));
                     }
                 }
-                else if (_problem == ConfigurationProblem.SmartWifiSwitchOn)
+                else if (_problem == ConfigurationProblem.AvoidPoorNetworks)
                 {
                     await Steps.DelayedAdd(FtuProgressStep.CreateAppStep(Translation.ftu_speaker_smartwifiswitch));
                     SetActions(
@@ -324,7 +324,7 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
             Steps.Add(FtuProgressStep.CreateUserStep(_wifiPoint.Name));
 
             // An open network needs no password, so it joins at once.
-            if (_wifiPoint.Security == WifiSecurity.Open)
+            if (_wifiPoint.Security == WifiSecurity.None)
             {
                 await JoinWifi();
             }
@@ -369,9 +369,9 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
                 // The workflow state is read only after a failure to pick which message to show.
                 var result = _deviceSetupWorkflow.CurrentState;
 
-                // An invalid-password state shows the "no longer found" text rather than the
-                // general Wi-Fi failure text.
-                if (result == AudioDeviceSetupWorkflow.State.InvalidWifiPassword)
+                // A speaker that has left setup mode shows the "no longer found" text rather than
+                // the general Wi-Fi failure text.
+                if (result == AudioDeviceSetupWorkflow.State.DeviceNoLongerFound)
                 {
                     await Steps.DelayedAdd(FtuProgressStep.CreateAppStep(Translation.ftu_speaker_nolongerfound));
                 }

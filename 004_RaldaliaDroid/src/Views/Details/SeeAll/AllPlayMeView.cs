@@ -85,7 +85,7 @@ namespace Raldalia.Droid.Views.Details.SeeAll
 
                 // Each card is half the screen width minus 58 dp. Example: on a 1080 px screen at
                 // density 3, (1080 − 174) / 2 = 453 px.
-                var lp = new LinearLayout.LayoutParams((Application.Context.Resources.DisplayMetrics.WidthPixels - MiscExtensions.DpToPixels(58)) / 2, LinearLayout.LayoutParams.WrapContent);
+                var lp = new LinearLayout.LayoutParams((Android.App.Application.Context.Resources.DisplayMetrics.WidthPixels - MiscExtensions.DpToPixels(58)) / 2, LinearLayout.LayoutParams.WrapContent);
                 holder.ItemView.LayoutParameters = lp;
             }
         }
