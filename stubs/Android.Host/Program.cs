@@ -1,0 +1,298 @@
+// The Android host's part (cannot run here): starts Raldalia as Android would (constructs the app's Application,
+// calls OnCreate, launches the [Activity(MainLauncher = true)] activity) and from then on drives the Android
+// stand-in: the activity stack, fragments, the UI loop, dialogs and toasts. It reads commands from standard input
+// (or --script <file>) and prints the screen after each: screen, tap <view id name>, type <view id name> <text>,
+// item <list id name> <index>, back, wait <seconds>, answer <text>, quit. Between commands it keeps pumping the UI loop.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.App;
+using Android.OS;
+using Android.Support.V4.View;
+using Android.Support.V7.Widget;
+using Android.Views;
+using Android.Widget;
+
+namespace Raldalia.Stubs.DroidHost
+{
+    using Activity = Android.App.Activity;
+    using Application = Android.App.Application;
+
+    /// <summary>
+    /// The host: <see cref="Start"/> starts the app on the calling thread (which becomes the UI thread),
+    /// <see cref="Execute"/> runs one command there and returns the screen that follows.
+    /// </summary>
+    public sealed class Host
+    {
+        private readonly List<string> _notes = new List<string>();
+        private int _toastsShown;
+
+        /// <summary>The app's Application, once started.</summary>
+        public Application Application { get; private set; }
+
+        /// <summary>The activities, bottom first.</summary>
+        public IReadOnlyList<Activity> Activities => (AndroidHost.Host as ActivityStack)?.Activities ?? Array.Empty<Activity>();
+
+        /// <summary>
+        /// The app's Application class: the [Application] subclass of Android.App.Application in Raldalia.Droid
+        /// (Raldalia.Droid.MainApplication).
+        /// </summary>
+        public static Type FindApplicationType()
+        {
+            Type[] types;
+            try
+            {
+                types = Assembly.Load("Raldalia.Droid").GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(t => t != null).ToArray();
+            }
+            var candidates = types.Where(t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract).ToList();
+            return candidates.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null) ?? candidates.FirstOrDefault()
+                ?? throw new InvalidOperationException("Raldalia.Droid holds no Application subclass (is MainApplication in the build?)");
+        }
+
+        /// <summary>Starts the app and runs it until the launcher has handed over to the next activity (at most 20 s); returns the screen.</summary>
+        public string Start(Type applicationType = null)
+        {
+            TaskScheduler.UnobservedTaskException += (sender, e) => Report(e.Exception);
+            try
+            {
+                Application = AndroidHost.Start(applicationType ?? FindApplicationType());
+            }
+            catch (Exception e)
+            {
+                Report(e);
+                return Screen();
+            }
+            Run(TimeSpan.FromSeconds(20), TimeSpan.MaxValue,
+                () => Activities.Count > 0 && Activities.All(a => a.GetType().GetCustomAttribute<ActivityAttribute>()?.MainLauncher != true));
+            Run(TimeSpan.FromSeconds(2), TimeSpan.FromMilliseconds(300));
+            return Screen();
+        }
+
+        /// <summary>Runs one command line; returns the screen after it, or null for quit.</summary>
+        public string Execute(string command)
+        {
+            var words = (command ?? string.Empty).Trim().Split(' ', 2, StringSplitOptions.RemoveEmptyEntries);
+            string verb = words.Length > 0 ? words[0].ToLowerInvariant() : "screen", rest = words.Length > 1 ? words[1].Trim() : string.Empty;
+            try
+            {
+                switch (verb)
+                {
+                    case "screen": break;
+                    case "tap": Tap(rest); break;
+                    case "type": TypeText(rest); break;
+                    case "item": Item(rest); break;
+                    case "back": Back(); break;
+                    case "wait":
+                        Run(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)), TimeSpan.MaxValue);
+                        return Screen();
+                    case "answer": AndroidHost.Answers.Enqueue(rest); break;
+                    case "quit": return null;
+                    default: _notes.Add($"unknown command '{verb}' (screen, tap, type, item, back, wait, answer, quit)"); break;
+                }
+            }
+            catch (Exception e)
+            {
+                Report(e);
+            }
+            Run(TimeSpan.FromSeconds(2), TimeSpan.FromMilliseconds(300));
+            return Screen();
+        }
+
+        /// <summary>
+        /// Pumps the UI loop until the condition holds, the loop has been idle for <paramref name="quiet"/>, or
+        /// <paramref name="max"/> has passed. Errors thrown by queued work are noted and the loop goes on.
+        /// </summary>
+        public void Run(TimeSpan max, TimeSpan quiet, Func<bool> until = null)
+        {
+            var clock = Stopwatch.StartNew();
+            var lastWork = TimeSpan.Zero;
+            while (true)
+            {
+                int ran;
+                try
+                {
+                    ran = Looper.MainLooper.Pump();
+                }
+                catch (Exception e)
+                {
+                    Report(e);
+                    ran = 1;
+                }
+                if (ran > 0)
+                {
+                    lastWork = clock.Elapsed;
+                }
+                if (until?.Invoke() == true || clock.Elapsed >= max || clock.Elapsed - lastWork >= quiet)
+                {
+                    return;
+                }
+                Thread.Sleep(5);
+            }
+        }
+
+        /// <summary>The screen as text (notes and errors since the last screen, dialogs and new toasts first).</summary>
+        public string Screen()
+        {
+            List<Dialog> dialogs;
+            List<string> toasts;
+            lock (AndroidHost.Dialogs) { dialogs = AndroidHost.Dialogs.ToList(); }
+            lock (AndroidHost.Toasts) { toasts = AndroidHost.Toasts.Skip(_toastsShown).ToList(); _toastsShown += toasts.Count; }
+            List<string> notes;
+            lock (_notes) { notes = _notes.ToList(); _notes.Clear(); }
+            return ScreenPrinter.Print(Activities, notes, dialogs, toasts);
+        }
+
+        private void Tap(string name)
+        {
+            var dialog = TopDialog();
+            if (dialog is AlertDialog alert)
+            {
+                var button = alert.Buttons.FirstOrDefault(b => string.Equals(b.Key.ToString(), name, StringComparison.OrdinalIgnoreCase)
+                    || string.Equals(b.Value, name, StringComparison.OrdinalIgnoreCase));
+                if (button.Value != null)
+                {
+                    alert.Click(button.Key);
+                    return;
+                }
+            }
+            // As on a phone, a tap on a view that does not listen goes to the nearest parent that does.
+            for (var view = FindView(name); view != null; view = view.Parent as View)
+            {
+                if (view.PerformClick())
+                {
+                    return;
+                }
+            }
+            _notes.Add($"tap {name}: nothing there takes the tap");
+        }
+
+        private void TypeText(string rest)
+        {
+            var parts = rest.Split(' ', 2);
+            if (!(FindView(parts[0]) is TextView field))
+            {
+                _notes.Add($"type {parts[0]}: no such text field on the screen");
+                return;
+            }
+            field.RequestFocus();
+            field.Text = parts.Length > 1 ? parts[1] : string.Empty;
+        }
+
+        private void Item(string rest)
+        {
+            var parts = rest.Split(' ', 2);
+            int index = parts.Length > 1 ? int.Parse(parts[1], CultureInfo.InvariantCulture) : 0;
+            var list = FindView(parts[0]);
+            var item = list is RecyclerView recycler ? recycler.FindViewHolderForAdapterPosition(index)?.ItemView : (list as ViewGroup)?.GetChildAt(index);
+            if (list is ViewPager pager)
+            {
+                pager.CurrentItem = index;
+            }
+            else if (item == null)
+            {
+                _notes.Add($"item {rest}: no such list or item on the screen");
+            }
+            else if (!item.PerformClick())
+            {
+                _notes.Add($"item {rest}: the item takes no tap");
+            }
+        }
+
+        private void Back()
+        {
+            var dialog = TopDialog();
+            if (dialog != null)
+            {
+                if (dialog.Cancelable)
+                {
+                    dialog.Cancel();
+                }
+                else
+                {
+                    _notes.Add("back: the dialog cannot be cancelled");
+                }
+            }
+            else if (!(AndroidHost.Host as ActivityStack)?.Back() ?? true)
+            {
+                _notes.Add("back: no activity");
+            }
+        }
+
+        private Dialog TopDialog()
+        {
+            lock (AndroidHost.Dialogs) { return AndroidHost.Dialogs.LastOrDefault(); }
+        }
+
+        private View FindView(string name) => ScreenPrinter.Find(TopDialog()?.ContentView, name) ?? ScreenPrinter.Find(Activities.LastOrDefault()?.Window.DecorView, name);
+
+        private void Report(Exception e)
+        {
+            var error = e is AggregateException aggregate && aggregate.InnerExceptions.Count == 1 ? aggregate.InnerException : e;
+            Console.Error.WriteLine("error: " + error);
+            lock (_notes) { _notes.Add($"error: {error.GetType().Name}: {error.Message}"); }
+        }
+    }
+
+    /// <summary>The command line: <c>Android.Host [--script &lt;file&gt;]</c>.</summary>
+    public static class Program
+    {
+        /// <summary>Starts the app, then runs commands from standard input or the script until quit or the end of input.</summary>
+        public static int Main(string[] args)
+        {
+            int at = Array.IndexOf(args, "--script");
+            string script = at >= 0 && at + 1 < args.Length ? args[at + 1] : null;
+            var host = new Host();
+            Console.WriteLine(host.Start());
+            var lines = new BlockingCollection<string>();
+            var reader = new Thread(() =>
+            {
+                using (var input = script != null ? File.OpenText(script) : Console.In)
+                {
+                    for (string line; (line = input.ReadLine()) != null;)
+                    {
+                        lines.Add(line);
+                    }
+                }
+                lines.CompleteAdding();
+            }) { IsBackground = true };
+            reader.Start();
+            while (true)
+            {
+                string line = null;
+                while (!lines.IsCompleted && !lines.TryTake(out line))
+                {
+                    host.Run(TimeSpan.FromMilliseconds(50), TimeSpan.MaxValue);
+                }
+                if (line == null)
+                {
+                    return 0;
+                }
+                if (line.Trim().Length == 0 || line.TrimStart().StartsWith("#", StringComparison.Ordinal))
+                {
+                    continue;
+                }
+                if (script != null)
+                {
+                    Console.WriteLine("> " + line);
+                }
+                var screen = host.Execute(line);
+                if (screen == null)
+                {
+                    return 0;
+                }
+                Console.WriteLine(screen);
+            }
+        }
+    }
+}
