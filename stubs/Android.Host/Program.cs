@@ -282,10 +282,7 @@ namespace Raldalia.Stubs.DroidHost
                 {
                     continue;
                 }
-                if (script != null)
-                {
-                    Console.WriteLine("> " + line);
-                }
+                Console.WriteLine("> " + line);
                 var screen = host.Execute(line);
                 if (screen == null)
                 {

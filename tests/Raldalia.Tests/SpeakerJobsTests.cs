@@ -199,6 +199,9 @@ namespace Raldalia.Tests
 
         public void Dispose()
         {
+            // The app's speaker ports are given back, so the programs that later tests start can bind them.
+            Task.WhenAll(Mvx.Resolve<IAudioDeviceMessageReceiver>().Stop(), Mvx.Resolve<IStateChangeMessageReceiver>().Stop(),
+                Mvx.Resolve<IAudioDeviceDiscovery>().Disconnect()).Wait(TimeSpan.FromSeconds(5));
             Directory.Delete(_dataDir, true);
         }
 
