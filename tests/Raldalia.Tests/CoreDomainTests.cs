@@ -361,6 +361,9 @@ namespace Raldalia.Tests
         /// <summary>JSON bodies by path and query.</summary>
         public ConcurrentDictionary<string, string> Routes { get; } = new ConcurrentDictionary<string, string>();
 
+        /// <summary>Status codes by path and query, for answers other than 200 and 404.</summary>
+        public ConcurrentDictionary<string, int> Statuses { get; } = new ConcurrentDictionary<string, int>();
+
         /// <summary>The paths and queries asked for.</summary>
         public ConcurrentQueue<string> Requests { get; } = new ConcurrentQueue<string>();
 
@@ -401,7 +404,7 @@ namespace Raldalia.Tests
                 Requests.Enqueue(path);
                 var known = Routes.TryGetValue(path, out var body);
                 var bytes = Encoding.UTF8.GetBytes(known ? body : "{\"error\":\"not_found\"}");
-                context.Response.StatusCode = known ? 200 : 404;
+                context.Response.StatusCode = Statuses.TryGetValue(path, out var status) ? status : known ? 200 : 404;
                 context.Response.ContentType = "application/json";
                 await context.Response.OutputStream.WriteAsync(bytes, 0, bytes.Length);
                 context.Response.Close();
