@@ -1,4 +1,4 @@
-// Stand-in for the request the maker's missing FederatedLoginFlow needs (no caller names it).
+// The request the maker's FederatedLoginFlow needs (no first-commit caller names it).
 using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;

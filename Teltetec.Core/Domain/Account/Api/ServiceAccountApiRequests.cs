@@ -1,4 +1,4 @@
-// Stand-ins for the requests the maker's missing ServiceAccounts needs (no caller names them):
+// The requests the maker's ServiceAccounts needs (no first-commit caller names them):
 // GetServiceAccountsApiRequest, RemoveServiceApiRequest and AuthorizeServiceApiRequest.
 using System;
 using System.Collections.Generic;
