@@ -56,15 +56,15 @@ namespace Teltetec.DroidHelpers.PlatformSpecific
             var answer = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
             UiThread.Run(() =>
             {
-                var input = new EditText(UiThread.CurrentContext) { Text = initialText ?? string.Empty };
+                var input = new EditText(UiThread.CurrentContext) { Id = Android.Resource.Id.Input, Text = initialText ?? string.Empty };
                 var dialog = new AlertDialog.Builder(UiThread.CurrentContext)
                     .SetTitle(title)
                     .SetMessage(message)
                     .SetView(input)
                     .SetPositiveButton(okText, (s, e) => answer.TrySetResult(input.Text))
-                    .SetNegativeButton(cancelText, (s, e) => answer.TrySetResult(null))
+                    .SetNegativeButton(cancelText, (s, e) => answer.TrySetCanceled())
                     .Create();
-                dialog.DismissEvent += (s, e) => answer.TrySetResult(null);
+                dialog.DismissEvent += (s, e) => answer.TrySetCanceled();
                 dialog.Show();
             });
             return answer.Task;

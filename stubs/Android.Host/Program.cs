@@ -2,7 +2,7 @@
 // calls OnCreate, launches the [Activity(MainLauncher = true)] activity) and from then on drives the Android
 // stand-in: the activity stack, fragments, the UI loop, dialogs and toasts. It reads commands from standard input
 // (or --script <file>) and prints the screen after each: screen, tap <view id name>, type <view id name> <text>,
-// item <list id name> <index>, back, wait <seconds>, answer <text>, quit. Between commands it keeps pumping the UI loop.
+// item <list id name> <index>, swipe <view id name> [left|right], drag <list id name> <index> <target id name> [n], slide <view id name> <x> <y>, back, wait <seconds>, answer <text>, background <seconds> (home button, then back to the app), enter <text field id name> (the keyboard's action key), quit. Between commands it keeps pumping the UI loop.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -33,6 +33,7 @@ namespace Raldalia.Stubs.DroidHost
     {
         private readonly List<string> _notes = new List<string>();
         private int _toastsShown;
+        private int _intentsShown;
 
         /// <summary>The app's Application, once started.</summary>
         public Application Application { get; private set; }
@@ -91,14 +92,23 @@ namespace Raldalia.Stubs.DroidHost
                     case "screen": break;
                     case "tap": Tap(rest); break;
                     case "type": TypeText(rest); break;
+                    case "enter": Enter(rest); break;
                     case "item": Item(rest); break;
+                    case "swipe": Swipe(rest); break;
+                    case "drag": Drag(rest); break;
+                    case "slide": Slide(rest); break;
                     case "back": Back(); break;
                     case "wait":
                         Run(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)), TimeSpan.MaxValue);
                         return Screen();
                     case "answer": AndroidHost.Answers.Enqueue(rest); break;
+                    case "background":
+                        ((ActivityStack)AndroidHost.Host).MoveToBackground();
+                        Run(TimeSpan.FromSeconds(double.Parse(rest, CultureInfo.InvariantCulture)), TimeSpan.MaxValue);
+                        ((ActivityStack)AndroidHost.Host).MoveToForeground();
+                        break;
                     case "quit": return null;
-                    default: _notes.Add($"unknown command '{verb}' (screen, tap, type, item, back, wait, answer, quit)"); break;
+                    default: _notes.Add($"unknown command '{verb}' (screen, tap, type, enter, item, swipe, back, wait, answer, background, quit)"); break;
                 }
             }
             catch (Exception e)
@@ -141,7 +151,7 @@ namespace Raldalia.Stubs.DroidHost
             }
         }
 
-        /// <summary>The screen as text (notes and errors since the last screen, dialogs and new toasts first).</summary>
+        /// <summary>The screen as text (notes and errors since the last screen, other apps opened, dialogs and new toasts first).</summary>
         public string Screen()
         {
             List<Dialog> dialogs;
@@ -150,6 +160,7 @@ namespace Raldalia.Stubs.DroidHost
             lock (AndroidHost.Toasts) { toasts = AndroidHost.Toasts.Skip(_toastsShown).ToList(); _toastsShown += toasts.Count; }
             List<string> notes;
             lock (_notes) { notes = _notes.ToList(); _notes.Clear(); }
+            lock (AndroidHost.ExternalIntents) { notes.AddRange(AndroidHost.ExternalIntents.Skip(_intentsShown).Select(i => $"opened {i.Action} {i.Data}")); _intentsShown = AndroidHost.ExternalIntents.Count; }
             return ScreenPrinter.Print(Activities, notes, dialogs, toasts);
         }
 
@@ -189,6 +200,18 @@ namespace Raldalia.Stubs.DroidHost
             field.Text = parts.Length > 1 ? parts[1] : string.Empty;
         }
 
+        private void Enter(string name)
+        {
+            if (!(FindView(name) is TextView field))
+            {
+                _notes.Add($"enter {name}: no such text field on the screen");
+            }
+            else if (!field.OnEditorAction(Android.Views.InputMethods.ImeAction.Done))
+            {
+                _notes.Add($"enter {name}: the field takes no action key");
+            }
+        }
+
         private void Item(string rest)
         {
             var parts = rest.Split(' ', 2);
@@ -203,9 +226,86 @@ namespace Raldalia.Stubs.DroidHost
             {
                 _notes.Add($"item {rest}: no such list or item on the screen");
             }
-            else if (!item.PerformClick())
+            else if (!Wrapped(item).Any(v => v.PerformClick()))
             {
                 _notes.Add($"item {rest}: the item takes no tap");
+            }
+        }
+
+        /// <summary>A finger drawn across the view, to the left (next page) or right: its touch listeners see the Down and Up; a pager they leave it to turns the page.</summary>
+        private void Swipe(string rest)
+        {
+            var parts = rest.Split(' ');
+            var view = FindView(parts[0]);
+            if (view == null)
+            {
+                _notes.Add($"swipe {rest}: no such view on the screen");
+                return;
+            }
+            bool left = parts.Length < 2 || parts[1] != "right";
+            var size = new Android.Graphics.Point();
+            Activities.Last().WindowManager.DefaultDisplay.GetSize(size);
+            float from = size.X * (left ? 0.9f : 0.1f), to = size.X * (left ? 0.1f : 0.9f);
+            bool taken = view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, from, size.Y / 2f, 0));
+            taken |= view.DispatchTouchEvent(MotionEvent.Obtain(0, 200, MotionEventActions.Up, to, size.Y / 2f, 0));
+            if (!taken && view is ViewPager pager && pager.Adapter != null)
+            {
+                pager.CurrentItem += left ? 1 : -1;
+            }
+        }
+
+        /// <summary>
+        /// drag &lt;list id name&gt; &lt;index&gt; &lt;target id name&gt; [n]: a finger put on the list item (its innermost view that takes
+        /// the touch), moved up, let go over the target (the n-th view of that name, from 0): the drag the item starts is dropped
+        /// there (Entered, Drop, Exited, then Ended).
+        /// </summary>
+        private void Drag(string rest)
+        {
+            var parts = rest.Split(' ');
+            int nth = parts.Length > 3 ? int.Parse(parts[3], CultureInfo.InvariantCulture) : 0;
+            var target = Tree(Activities.LastOrDefault()?.Window.DecorView).Where(v => v.Visibility == ViewStates.Visible && ScreenPrinter.IdName(v) == parts.ElementAtOrDefault(2)).ElementAtOrDefault(nth);
+            var item = parts.Length >= 3 && FindView(parts[0]) is RecyclerView list && int.TryParse(parts[1], out int index) ? list.FindViewHolderForAdapterPosition(index)?.ItemView : null;
+            var source = item == null ? null : Tree(item).FirstOrDefault(v => v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 20, 200, 0)));
+            if (source == null)
+            {
+                _notes.Add($"drag {rest}: no list item there takes the touch");
+                return;
+            }
+            source.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Move, 20, 100, 0));
+            if (!View.DropOn(target))
+            {
+                _notes.Add($"drag {rest}: nothing there takes the drop");
+            }
+            source.DispatchTouchEvent(MotionEvent.Obtain(0, 200, MotionEventActions.Up, 20, 100, 0));
+        }
+
+        /// <summary>slide &lt;view id name&gt; &lt;x&gt; &lt;y&gt;: a finger put on the view's middle and moved by those fractions of its size (right, down), then let go.</summary>
+        private void Slide(string rest)
+        {
+            var parts = rest.Split(' ');
+            var view = parts.Length == 3 ? FindView(parts[0]) : null;
+            if (view == null)
+            {
+                _notes.Add($"slide {rest}: no such view on the screen");
+                return;
+            }
+            float x = view.Width / 2f, y = view.Height / 2f;
+            float toX = x + view.Width * float.Parse(parts[1], CultureInfo.InvariantCulture), toY = y + view.Height * float.Parse(parts[2], CultureInfo.InvariantCulture);
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Move, toX, toY, 0));
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, 200, MotionEventActions.Up, toX, toY, 0));
+        }
+
+        /// <summary>The views under the view, children before their parent.</summary>
+        private static IEnumerable<View> Tree(View view) => view == null ? Enumerable.Empty<View>() :
+            (view is ViewGroup group ? Enumerable.Range(0, group.ChildCount).SelectMany(i => Tree(group.GetChildAt(i))) : Enumerable.Empty<View>()).Append(view);
+
+        /// <summary>The item, then the view it wraps (its first child, and so on): a tap on the item lands on the innermost one that listens.</summary>
+        private static IEnumerable<View> Wrapped(View item)
+        {
+            for (var view = item; view != null; view = (view as ViewGroup)?.ChildCount > 0 ? ((ViewGroup)view).GetChildAt(0) : null)
+            {
+                yield return view;
             }
         }
 

@@ -720,7 +720,7 @@ namespace Raldalia.Stubs.CloudApi
 
         /// <summary>
         /// Play Me mixes of a profile (none until it likes an artist): the default, discovery and
-        /// favourites modes, plus a default mix for each of its two strongest genres.
+        /// favourites modes, plus a default mix for each of its three strongest genres.
         /// Ids: <c>mix~profile~mode~genre</c>.
         /// </summary>
         private static List<JObject> MixesOf(Call c, UserRecord user, string profileKey, TasteRecord taste)
@@ -731,7 +731,7 @@ namespace Raldalia.Stubs.CloudApi
                 return mixes;
             }
             var variants = new List<(string Mode, string Genre)> { ("default", null), ("discovery", null), ("favourites", null) };
-            variants.AddRange(AffinityGenres(taste).Take(2).Select(g => ("default", g.Id)));
+            variants.AddRange(AffinityGenres(taste).Take(3).Select(g => ("default", g.Id)));
             var art = Thumbs(c, "artists", LikedArtistIds(taste)[0]);
             foreach (var (mode, genre) in variants)
             {

@@ -19,10 +19,14 @@ namespace Raldalia.Tests
     {
         private static int _accounts;
 
-        public CloudServer()
+        public CloudServer() : this(new string[0])
+        {
+        }
+
+        private CloudServer(string[] options)
         {
             DataDir = Directory.CreateTempSubdirectory("raldalia-jobs").FullName;
-            Process = ChildProcess.Start("CloudApi", null, "--urls", "http://127.0.0.1:0", "--data", Path.Combine(DataDir, "cloud"));
+            Process = ChildProcess.Start("CloudApi", null, new[] { "--urls", "http://127.0.0.1:0", "--data", Path.Combine(DataDir, "cloud") }.Concat(options).ToArray());
             string line = Process.WaitFor(l => l.StartsWith("Now listening on: ", StringComparison.Ordinal), 60);
             Assert.True(line != null, "the cloud stand-in did not start:\n" + Process.Output);
             Url = line.Substring("Now listening on: ".Length).Trim();
@@ -33,6 +37,9 @@ namespace Raldalia.Tests
         public string DataDir { get; }
 
         public ChildProcess Process { get; }
+
+        /// <summary>A cloud of a test's own, started with further options (e.g. "--country", "cn").</summary>
+        public static CloudServer StartWith(params string[] options) => new CloudServer(options);
 
         /// <summary>Makes a new e-mail address for a test's own account.</summary>
         public static string NewEmail(string who = "user") => $"{who}{Interlocked.Increment(ref _accounts)}.{Guid.NewGuid():N}@example.com";

@@ -90,8 +90,9 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
         }
 
         /// <summary>
-        /// A queued command for the same address, port and command class is replaced in place
-        /// rather than added again. Only the newest value is sent, in the old one's queue position.
+        /// A queued command for the same address, port, command class and command type (Get or Set)
+        /// is replaced in place rather than added again, so a status Get cannot replace a queued Set.
+        /// Only the newest value is sent, in the old one's queue position.
         /// </summary>
         public void SendCommand(string address, int port, AudioDeviceCommand command)
         {
@@ -105,7 +106,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
 
                 var existing =
                     _commandQueue.FirstOrDefault(
-                        m => m.Ip == address && m.Port == port && m.Command.GetType() == command.GetType());
+                        m => m.Ip == address && m.Port == port && m.Command.GetType() == command.GetType() && m.Command.CommandType == command.CommandType);
                 if (existing != null)
                 {
                     Logger.Debug($"Update existing command [{address}:{port}] {command.CommandType} {command.MessageType} - DataLength {command.DataLength} - MessageData {(command.MaskMessageData ? "**[MASKED]**" : command.MessageData)}");

@@ -141,6 +141,8 @@ namespace Raldalia.Application.ViewModels
             // Subscribed here and removed in OnDisappearing, so each appearance adds exactly one
             // handler and hidden views get no updates.
             this.Content.GroupedResults.CollectionChanged += RaiseHasResultsChanged;
+            // The services may still be loading; the filter button follows them when they arrive.
+            ((INotifyPropertyChanged)this.Content).PropertyChanged += RaiseServicesChanged;
 
             // Recents are only loaded when there is nothing to show and no search is running, so
             // they never replace live results.
@@ -155,8 +157,11 @@ namespace Raldalia.Application.ViewModels
         public override Task OnDisappearing()
         {
             this.Content.GroupedResults.CollectionChanged -= RaiseHasResultsChanged;
+            ((INotifyPropertyChanged)this.Content).PropertyChanged -= RaiseServicesChanged;
             return base.OnDisappearing();
         }
+
+        void RaiseServicesChanged(object sender, PropertyChangedEventArgs e) => RaisePropertyChanged(() => this.ShouldHidenFilterButton);
 
         protected override void OnClose()
         {

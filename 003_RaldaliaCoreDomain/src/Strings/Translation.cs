@@ -420,7 +420,7 @@ namespace Raldalia.Core.Domain.Strings
   		/// YES
         public static string ftu_general_yes{ get{ return StringLoader.GetString("ftu_general_yes"); } }
   		
-  		/// You're taking out one of the following services: {0}
+  		/// Would you like to be kept up to date with news and music updates from Raldalia? You can unsubscribe at any time.
         public static string ftu_marketing_subscribe_offer{ get{ return StringLoader.GetString("ftu_marketing_subscribe_offer"); } }
   		
   		/// Now set-up presets on your Xeo BR 27.
@@ -480,7 +480,7 @@ namespace Raldalia.Core.Domain.Strings
   		/// Registration failed
         public static string ftu_register_unknownerror{ get{ return StringLoader.GetString("ftu_register_unknownerror"); } }
   		
-  		/// Try the {0} premium service free for {1}
+  		/// You're taking out one of the following services: {0}
         public static string ftu_service_freetrial_intro{ get{ return StringLoader.GetString("ftu_service_freetrial_intro"); } }
   		
   		/// Now you need to link your music to your Xeo BR 27.
@@ -1112,7 +1112,7 @@ namespace Raldalia.Core.Domain.Strings
   		/// Verify mobile when signing in.
         public static string signin_phone_verification{ get{ return StringLoader.GetString("signin_phone_verification"); } }
   		
-  		/// (+{0})
+  		/// {0} ({1})
         public static string signup_phone_country_code_format{ get{ return StringLoader.GetString("signup_phone_country_code_format"); } }
   		
   		/// Select your country.

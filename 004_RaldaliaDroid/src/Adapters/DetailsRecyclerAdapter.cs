@@ -192,11 +192,14 @@ namespace Raldalia.Droid.Adapters
                 switch (@group.GroupType)
                 {
                     case ItemResultType.Song:
+                    case ItemResultType.RelatedArtist:
                         // Song groups show artists and playlist groups show playlists, each capped
                         // at 10 entries.
                         return @group.Artists.Take(10).ToList();
                     case ItemResultType.Playlist:
                         return @group.Playlists.Take(10).ToList();
+                    case ItemResultType.Album:
+                    case ItemResultType.Track:
                     case ItemResultType.LastActivity:
                         return @group.RecentPlays.ToList();
                     case ItemResultType.Radio:
@@ -238,6 +241,8 @@ namespace Raldalia.Droid.Adapters
 
             switch (group.GroupType)
             {
+                case ItemResultType.Album:
+                case ItemResultType.Track:
                 case ItemResultType.LastActivity:
                     // The first item decides the layout for the whole section, so an empty group
                     // throws here. Albums get the vertical album list.
@@ -253,6 +258,7 @@ namespace Raldalia.Droid.Adapters
 
 
                 case ItemResultType.Song:
+                case ItemResultType.RelatedArtist:
                     return Resource.Layout.ArtistsRow;
 
                 case ItemResultType.Playlist:

@@ -92,6 +92,8 @@ namespace Teltetec.Core.Infrastructure.Config
         /// <inheritdoc />
         public async Task RefreshIfRequired(bool userConfig)
         {
+            // Screens shown while signed out (e.g. the forgotten password one) ask for the user's config too.
+            userConfig = userConfig && (await _credentials.GetCredentialsAsync().ConfigureAwait(false))?.AccessToken != null;
             await _lock.WaitAsync().ConfigureAwait(false);
             try
             {

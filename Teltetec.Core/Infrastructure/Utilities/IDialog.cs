@@ -15,7 +15,7 @@ namespace Teltetec.Core.Infrastructure.Utilities
         /// <summary>Asks a yes/no question; true for <paramref name="okText"/>.</summary>
         Task<bool> Confirm(string title, string message, string okText, string cancelText);
 
-        /// <summary>Asks for text; null when cancelled.</summary>
+        /// <summary>Asks for text; the task is cancelled when the user cancels.</summary>
         Task<string> GetInput(string title, string message, string okText, string cancelText, string initialText = null);
     }
 }

@@ -142,6 +142,15 @@ namespace Android.App
             var caller = from as Activity;
             if (intent.ComponentType == null)
             {
+                if (intent.ExternalResult == null && intent.Action == "android.intent.action.GET_CONTENT")
+                {
+                    // The system's file picker answers from AndroidHost.Answers: "ok <file path>" or "cancel".
+                    intent.ExternalResult = () =>
+                    {
+                        var (result, payload) = AndroidHost.TakeAnswer();
+                        return Tuple.Create(result, new Intent { Data = result == Result.Ok ? Android.Net.Uri.Parse(payload) : null });
+                    };
+                }
                 lock (AndroidHost.ExternalIntents) { AndroidHost.ExternalIntents.Add(intent); }
                 if (intent.ExternalResult != null && caller != null && requestCode >= 0)
                 {

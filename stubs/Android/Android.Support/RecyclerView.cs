@@ -22,6 +22,7 @@ namespace Android.Support.V7.Widget
         private Adapter _adapter;
         private LayoutManager _layout;
         private ItemAnimator _animator;
+        private bool _stale;
 
         /// <summary>Made in code.</summary>
         public RecyclerView(Context context) : base(context) { }
@@ -49,7 +50,7 @@ namespace Android.Support.V7.Widget
         }
         /// <summary>The layout manager.</summary>
         public LayoutManager GetLayoutManager() => _layout;
-        /// <summary>Sets the layout manager (items are shown only with one).</summary>
+        /// <summary>Sets the layout manager (items are shown only with one); as on Android, items are laid out on the next pass of the UI loop.</summary>
         public void SetLayoutManager(LayoutManager layout)
         {
             _layout = layout;
@@ -57,7 +58,7 @@ namespace Android.Support.V7.Widget
             {
                 layout.Recycler = this;
             }
-            Rebuild();
+            Looper.MainLooper.Post(() => Rebuild());
         }
         /// <summary>The item animator.</summary>
         public ItemAnimator GetItemAnimator() => _animator;
@@ -101,12 +102,19 @@ namespace Android.Support.V7.Widget
         /// <summary>Layout parameters of item views (match width, wrap height).</summary>
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.MatchParent, LayoutParams.WrapContent);
 
+        /// <summary>Visibility; as on Android, a list that is not shown binds nothing until it is shown.</summary>
+        public override ViewStates Visibility { get => base.Visibility; set { base.Visibility = value; if (value == ViewStates.Visible && _stale) Rebuild(); } }
+
         /// <summary>Recycles every holder, then creates and binds one per position.</summary>
         internal void Rebuild(int insertedStart = -1, int insertedCount = 0)
         {
             if (!Looper.MainLooper.IsCurrentThread)
             {
                 Looper.MainLooper.Post(() => Rebuild(insertedStart, insertedCount));
+                return;
+            }
+            if (_stale = Visibility != ViewStates.Visible)
+            {
                 return;
             }
             foreach (var old in _holders)

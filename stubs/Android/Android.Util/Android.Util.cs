@@ -122,6 +122,9 @@ namespace Android
         {
             /// <summary>The content frame of every window.</summary>
             public const int Content = 16908290;
+
+            /// <summary>The text field of an input dialog.</summary>
+            public const int Input = 16908297;
         }
 
         /// <summary>Framework theme attributes.</summary>

@@ -1,6 +1,12 @@
 // Plain stand-in for Android's Android.Widget views (text, images, layouts, buttons, toasts) and Android.Webkit.WebView (the Android host cannot run here).
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading.Tasks;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -406,20 +412,126 @@ namespace Android.Widget
 
 namespace Android.Webkit
 {
-    /// <summary>Shows web content (kept as data/URL for the host).</summary>
+    /// <summary>
+    /// Shows web content. An address on this machine (loopback http/https) is loaded off the UI thread, following
+    /// redirects (one to another scheme, e.g. an app's own address, ends there with no page); addresses elsewhere are
+    /// not fetched. The page shows as child views: its text as text views, a form's inputs as edit texts and its
+    /// buttons as buttons, each input and button with an id named by its name attribute (a button without one:
+    /// "submit"); a button sends the form (its hidden and typed values, and its own name and value).
+    /// </summary>
     public class WebView : Android.Widget.FrameLayout
     {
+        private static readonly HttpClient _http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false, UseProxy = false });
+        private readonly Android.OS.Handler _ui = new Android.OS.Handler();
+        private int _loads;
+
         /// <summary>Made in code.</summary>
         public WebView(Context context) : base(context) { }
         /// <summary>Inflated from a layout.</summary>
         public WebView(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        /// <summary>The loaded data.</summary>
+        /// <summary>The loaded data (the page's HTML for a loaded address).</summary>
         public string Data { get; private set; }
-        /// <summary>The loaded URL.</summary>
+        /// <summary>The loaded URL (after redirects, once loaded).</summary>
         public string Url { get; private set; }
         /// <summary>Loads content from a string.</summary>
         public void LoadData(string data, string mimeType, string encoding) { Data = data; Url = "data:" + mimeType; }
         /// <summary>Loads a URL.</summary>
-        public void LoadUrl(string url) { Url = url; Data = null; }
+        public void LoadUrl(string url) { Url = url; Data = null; Navigate(HttpMethod.Get, url, null); }
+
+        private void Navigate(HttpMethod method, string url, string form)
+        {
+            int load = ++_loads;
+            Task.Run(async () =>
+            {
+                for (int hops = 0; hops < 10 && Uri.TryCreate(url, UriKind.Absolute, out var uri) && uri.IsLoopback && uri.Scheme.StartsWith("http", StringComparison.Ordinal); hops++)
+                {
+                    using var request = new HttpRequestMessage(method, uri) { Content = form == null ? null : new StringContent(form, Encoding.UTF8, "application/x-www-form-urlencoded") };
+                    using var response = await _http.SendAsync(request);
+                    if ((int)response.StatusCode / 100 != 3 || response.Headers.Location == null)
+                    {
+                        return (url, await response.Content.ReadAsStringAsync());
+                    }
+                    (url, method, form) = (new Uri(uri, response.Headers.Location).AbsoluteUri, HttpMethod.Get, null);
+                }
+                return (url, (string)null);
+            }).ContinueWith(t => _ui.Post(() =>
+            {
+                if (load == _loads)
+                {
+                    (Url, Data) = t.IsFaulted ? (url, "<p>Webpage not available</p>") : t.Result;
+                    Show(Data);
+                }
+            }));
+        }
+
+        private void Show(string page)
+        {
+            RemoveAllViews();
+            var fields = new List<(string Name, Func<string> Value)>();
+            string action = Url, method = "get", skip = null;
+            Android.Widget.Button button = null;
+            string Attr(string attrs, string name) => Regex.Match(attrs, @"\b" + name + @"\s*=\s*""([^""]*)""", RegexOptions.IgnoreCase) is var m && m.Success ? WebUtility.HtmlDecode(m.Groups[1].Value) : null;
+            foreach (Match token in Regex.Matches(page ?? string.Empty, @"<(?<tag>/?\w+)(?<attrs>[^>]*)>|(?<text>[^<]+)"))
+            {
+                string tag = token.Groups["tag"].Value.ToLowerInvariant(), attrs = token.Groups["attrs"].Value, text = WebUtility.HtmlDecode(token.Groups["text"].Value).Trim();
+                if (skip != null)
+                {
+                    skip = tag == "/" + skip ? null : skip;
+                }
+                else if (tag == "title" || tag == "script" || tag == "style")
+                {
+                    skip = tag;
+                }
+                else if (tag == "form")
+                {
+                    (action, method) = (Attr(attrs, "action") is string to ? new Uri(new Uri(Url), to).AbsoluteUri : Url, Attr(attrs, "method") ?? "get");
+                }
+                else if (tag == "input" && Attr(attrs, "type")?.ToLowerInvariant() == "hidden")
+                {
+                    string value = Attr(attrs, "value") ?? string.Empty;
+                    fields.Add((Attr(attrs, "name"), () => value));
+                }
+                else if (tag == "input")
+                {
+                    var input = new Android.Widget.EditText(Context) { Text = Attr(attrs, "value") ?? string.Empty, Id = ResourceTable.GetId("Id", Attr(attrs, "name") ?? "input", true) };
+                    input.InputType = Attr(attrs, "type")?.ToLowerInvariant() == "password" ? InputTypes.ClassText | InputTypes.TextVariationPassword : InputTypes.ClassText;
+                    fields.Add((Attr(attrs, "name"), () => input.Text));
+                    AddView(input);
+                }
+                else if (tag == "button")
+                {
+                    string name = Attr(attrs, "name"), value = Attr(attrs, "value") ?? string.Empty;
+                    button = new Android.Widget.Button(Context) { Id = ResourceTable.GetId("Id", name ?? "submit", true) };
+                    button.Click += (sender, e) => Submit(method, action, fields, name, value);
+                    AddView(button);
+                }
+                else if (tag == "/button")
+                {
+                    button = null;
+                }
+                else if (text.Length > 0 && button != null)
+                {
+                    button.Text = (button.Text + " " + text).Trim();
+                }
+                else if (text.Length > 0)
+                {
+                    AddView(new Android.Widget.TextView(Context) { Text = text });
+                }
+            }
+        }
+
+        private void Submit(string method, string action, List<(string Name, Func<string> Value)> fields, string name, string value)
+        {
+            var pairs = fields.Where(f => f.Name != null).Select(f => (f.Name, Value: f.Value())).Concat(name == null ? Enumerable.Empty<(string, string)>() : new[] { (name, value) });
+            string form = string.Join("&", pairs.Select(p => Uri.EscapeDataString(p.Item1) + "=" + Uri.EscapeDataString(p.Item2 ?? string.Empty)));
+            if (method.Equals("post", StringComparison.OrdinalIgnoreCase))
+            {
+                Navigate(HttpMethod.Post, action, form);
+            }
+            else
+            {
+                Navigate(HttpMethod.Get, action.Split('?')[0] + "?" + form, null);
+            }
+        }
     }
 }

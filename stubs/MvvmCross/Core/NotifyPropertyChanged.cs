@@ -1,6 +1,5 @@
 // Replacement of MvvmCross core (not served by any registry): MvxNotifyPropertyChanged.
 using System;
-using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq.Expressions;
 using System.Runtime.CompilerServices;
@@ -41,11 +40,14 @@ namespace MvvmCross.Core.ViewModels
             RaisePropertyChanged(string.Empty);
         }
 
-        /// <summary>Stores the value and raises <see cref="PropertyChanged"/> when it differs from the stored one.</summary>
+        /// <summary>
+        /// Stores the value and raises <see cref="PropertyChanged"/> when it differs from the stored one by
+        /// <see cref="object.Equals(object, object)"/> (a type with only IEquatable&lt;T&gt; compares by reference).
+        /// </summary>
         /// <returns>True when the value changed.</returns>
         protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
         {
-            if (EqualityComparer<T>.Default.Equals(storage, value))
+            if (Equals(storage, value))
             {
                 return false;
             }

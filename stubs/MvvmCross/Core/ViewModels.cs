@@ -288,7 +288,8 @@ namespace MvvmCross.Core.ViewModels
 
                     if (type.IsEnum)
                     {
-                        result = Enum.Parse(type, text, true);
+                        // The exact name first: an enum may hold names that differ only in case.
+                        result = Enum.TryParse(type, text, false, out var exact) ? exact : Enum.Parse(type, text, true);
                     }
                     else if (type == typeof(Guid))
                     {

@@ -356,6 +356,7 @@ namespace Raldalia.Application.ViewModels.Account
                             await OnFederatedLoginSuccess(result.Credentials, result.IsNewAccount);
                             break;
                         case FederatedLoginResult.ResultType.Failed:
+                        case FederatedLoginResult.ResultType.AccountExists:
                             IsBusy = false;
                             // The dialog is skipped when the flow reports that it already showed
                             // its own error, so the user is not shown two messages.

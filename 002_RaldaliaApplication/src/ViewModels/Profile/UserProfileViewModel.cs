@@ -270,7 +270,7 @@ namespace Raldalia.Application.ViewModels.Profile
         {
             var result = await _dialog.Confirm(
                 Core.Domain.Strings.Translation.userprofile_service_disconnectprompt_title,
-                string.Format(Core.Domain.Strings.Translation.userprofile_service_disconnectprompt_body, serviceItem.Name),
+                string.Format(Core.Domain.Strings.Translation.userprofile_service_disconnectprompt_body, serviceItem.Name, UserName),
                 Core.Domain.Strings.Translation.userprofile_service_disconnectprompt_okbtn,
                 Core.Domain.Strings.Translation.userprofile_service_disconnectprompt_cancelbtn);
 

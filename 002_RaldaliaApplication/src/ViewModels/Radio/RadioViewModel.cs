@@ -350,7 +350,7 @@ namespace Raldalia.Application.ViewModels.Radio
             ShowViewModel<SearchResultsViewModel>(
                 new
                 {
-                    initialFilter = ItemResultType.Stations
+                    initialFilter = ItemResultType.Radio
                 }
                 );
         }

@@ -1,0 +1,259 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Raldalia.Tests
+{
+    /// <summary>
+    /// Area C jobs through the running program: home, radio browse, search and its service filter, the artist,
+    /// playlist, album, radio station and Play Me pages, the "see all" lists and liking from a page, against the
+    /// cloud stand-in's catalogue (services melodia and airwaves).
+    /// </summary>
+    [Collection("App")]
+    public sealed class BrowseJobsTests
+    {
+        private readonly CloudServer _cloud;
+
+        public BrowseJobsTests(CloudServer cloud)
+        {
+            _cloud = cloud;
+        }
+
+        [Fact]
+        public void C1_HomeShowsTheUsersArtistRadioAndBrowseGroups()
+        {
+            using var app = SignedIn();
+
+            string screen = app.Until(s => s.Contains("BROWSE ALL"));
+
+            Assert.Contains("title TextView \"ARTISTS ON YOUR PROFILE\"", screen);
+            Assert.Contains("title TextView \"The Paper Lanterns\"", screen);
+            Assert.Contains("title TextView \"YOUR RECOMMENDED RADIO\"", screen);
+            Assert.Contains("title TextView \"Harbour FM\"", screen);
+            Assert.DoesNotContain("{0}", screen);
+        }
+
+        [Fact]
+        public void C2_RadioBrowseDrillsIntoACategoryBackUpAndSearchesRadio()
+        {
+            using var app = SignedIn();
+            app.Until(s => s.Contains("BROWSE ALL"));
+
+            app.Do("item rvBrowse 0");
+            app.Until(s => s.Contains("title TextView \"Airwaves Radio\"") && s.Contains("\"By genre\""));
+            app.Do("item recycler 5");
+            string genre = app.Until(s => s.Contains("\"Serene Classics\""));
+            Assert.Contains("title TextView \"By genre\"", genre);
+            Assert.Contains("title TextView \"Jazz\"", genre);
+
+            app.Do("tap back_button");
+            app.Until(s => s.Contains("title TextView \"Airwaves Radio\"") && s.Contains("\"Local stations\""));
+
+            app.Do("tap search_box");
+            Assert.Contains("text TextView \"RADIO\" selected", app.Until(s => s.Contains("searchCategories")));
+        }
+
+        [Fact]
+        public void C3_SearchListsGroupedResultsAndOpensTheChosenAlbum()
+        {
+            using var app = SignedIn(linkMelodia: true);
+            app.Do("tap search_button");
+            app.Do("type search_string Paper");
+            string results = app.Until(s => s.Contains("title TextView \"SONGS\""));
+            Assert.Contains("title TextView \"ARTISTS\"", results);
+            Assert.Contains("title TextView \"ALBUMS\"", results);
+
+            app.Do("item search_results 4");
+            string album = app.Until(s => s.Contains("== AlbumDetailsView") && s.Contains("\"3 tracks\""));
+            Assert.Contains("title TextView \"Paper Boats\"", album);
+            Assert.Contains("title TextView \"Fold Me Up\"", album);
+        }
+
+        [Fact]
+        public void C4_ChoosingAServiceFiltersTheSearch()
+        {
+            using var app = SignedIn(linkMelodia: true);
+            app.Do("tap search_button");
+            app.Do("tap filter_button");
+            app.Until(s => s.Contains("== ChooseServiceView") && s.Contains("\"Airwaves Radio\""));
+
+            app.Do("item recycler 2");
+            app.Do("type search_string Harbour");
+            string results = app.Until(s => s.Contains("title TextView \"Harbour FM\""));
+
+            Assert.DoesNotContain("Harbour Lights", results);
+        }
+
+        [Fact]
+        public void C5_TheArtistPageListsBiographySongsAlbumsAndRelatedArtists()
+        {
+            using var app = SignedIn();
+            app.Until(s => s.Contains("rvArtists"));
+
+            app.Do("item rvArtists 0");
+            string page = app.Until(s => s.Contains("== ArtistDetailsView") && s.Contains("SeeAllArtistsRecyclerView"));
+
+            Assert.Contains("A four-piece from a seaside town", page);
+            Assert.Contains("title TextView \"Letters Home\"", Block(page, "SeeAllTracksRecyclerView"));
+            Assert.Contains("title TextView \"Lamplight Letters\"", Block(page, "SeeAllAlbumsRecyclerView"));
+            Assert.Contains("title TextView \"Mira Vell\"", Block(page, "SeeAllArtistsRecyclerView"));
+        }
+
+        [Fact]
+        public void C6_ThePlaylistPageListsItsTracks()
+        {
+            using var app = SignedIn(linkMelodia: true);
+            app.Until(s => s.Contains("rvPlaylists"));
+
+            app.Do("item rvPlaylists 1");
+            string page = app.Until(s => s.Contains("== PlaylistDetailsView") && s.Contains("\"4 tracks\""));
+
+            Assert.Contains("subtitle TextView \"By Melodia Editors - Melodia\"", page);
+            Assert.Contains("title TextView \"Midnight Ledger\"", page);
+            Assert.Contains("title TextView \"Blue Water\"", page);
+        }
+
+        [Fact]
+        public void C7_AnAlbumOpensFromTheArtistPageWithItsTracks()
+        {
+            using var app = OnArtistPage();
+
+            app.Do("item SeeAllAlbumsRecyclerView 0");
+            string page = app.Until(s => s.Contains("== AlbumDetailsView") && s.Contains("\"3 tracks\""));
+
+            Assert.Contains("subtitle TextView \"The Paper Lanterns\"", page);
+            Assert.Contains("title TextView \"Candle Weather\"", page);
+        }
+
+        [Fact]
+        public void C8_ARadioStationPageShowsItsDescription()
+        {
+            using var app = SignedIn();
+            app.Until(s => s.Contains("rvRadio"));
+
+            app.Do("item rvRadio 0");
+            string page = app.Until(s => s.Contains("== RadioDetailsView") && s.Contains("recyclerView"));
+
+            Assert.Contains("title TextView \"Harbour FM\"", page);
+            Assert.Contains("subtitle TextView \"Intelligent radio station\"", page);
+        }
+
+        [Fact]
+        public void C9_APlayMeMixOpensWithItsDescription()
+        {
+            string email = Account(linkMelodia: true);
+            Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"},{\"id\":\"ar-miravel\"}]}");
+            using var app = AppSession.SignedIn(_cloud, email);
+            app.Until(s => s.Contains("rvPlayMe"));
+
+            app.Do("item rvPlayMe 2");
+            string page = app.Until(s => s.Contains("== PlayMeDetailsView") && s.Contains("recyclerView"));
+
+            Assert.Contains("subtitle TextView \"FAVOURITE TRACKS\"", page);
+            Assert.Contains("Why not check my favourites?", page);
+        }
+
+        [Fact]
+        public void C10_SeeAllListsEveryLikedArtistAndOpensOne()
+        {
+            string email = Account();
+            string liked = string.Join(",", new[] { "lanterns", "miravel", "ironfern", "quartz", "ottoline", "bluecanal" }.Select(id => $"{{\"id\":\"ar-{id}\"}}"));
+            Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[" + liked + "]}");
+            using var app = AppSession.SignedIn(_cloud, email);
+            app.Until(s => s.Contains("title TextView \"See all\""));
+
+            app.Do("item rvArtists 5");
+            string list = app.Until(s => s.Contains("title TextView \"artists\"") && s.Contains("\"The Paper Lanterns\""));
+            Assert.Contains("title TextView \"Blue Canal Trio\"", Block(list, "recycler"));
+
+            app.Do("item recycler 5");
+            app.Until(s => s.Contains("== ArtistDetailsView") && s.Contains("title TextView \"The Paper Lanterns\""));
+        }
+
+        [Fact]
+        public void C11_LikingAnAlbumFromItsPageAddsItToTheTasteProfile()
+        {
+            using var app = OnArtistPage();
+            app.Do("item SeeAllAlbumsRecyclerView 0");
+            app.Until(s => s.Contains("== AlbumDetailsView") && s.Contains("\"3 tracks\""));
+
+            app.Do("tap favourite_button");
+
+            for (int i = 0; i < 20 && !Send(_email, HttpMethod.Get, "/v1/user/tasteprofile", null).Contains("Lamplight Letters"); i++)
+            {
+                app.Do("wait 1");
+            }
+
+            var taste = JObject.Parse(Send(_email, HttpMethod.Get, "/v1/user/tasteprofile", null));
+            Assert.Equal("al-lanterns-1", (string)taste["liked_albums"][0]["id"]);
+        }
+
+        private string _email;
+
+        private AppSession SignedIn(bool linkMelodia = false) => AppSession.SignedIn(_cloud, Account(linkMelodia));
+
+        private AppSession OnArtistPage()
+        {
+            var app = SignedIn(linkMelodia: true);
+            app.Until(s => s.Contains("rvArtists"));
+            app.Do("item rvArtists 0");
+            app.Until(s => s.Contains("== ArtistDetailsView") && s.Contains("SeeAllAlbumsRecyclerView"));
+            return app;
+        }
+
+        /// <summary>Registers a new account (with the Melodia service linked, as its sign-in page does, if asked).</summary>
+        private string Account(bool linkMelodia = false)
+        {
+            _email = CloudServer.NewEmail("browse");
+            _cloud.Register(_email);
+            if (linkMelodia)
+            {
+                string url = (string)JObject.Parse(Send(_email, HttpMethod.Post, "/v1/user/services/melodia/authorize", null))["authorize_url"];
+                using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+                Assert.Contains("result=success", http.Send(new HttpRequestMessage(HttpMethod.Get, url + "&username=ann&password=pw")).Headers.Location?.ToString());
+            }
+
+            return _email;
+        }
+
+        /// <summary>Sends a request to the cloud as the account's user and returns the body.</summary>
+        private string Send(string email, HttpMethod method, string path, string json)
+        {
+            using var http = new HttpClient();
+            var token = new HttpRequestMessage(HttpMethod.Post, _cloud.Url + "/v1/auth/token")
+            {
+                Content = new StringContent($"{{\"grant_type\":\"password\",\"username\":\"{email}\",\"password\":\"secret123\"}}", Encoding.UTF8, "application/json"),
+            };
+            token.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("id:secret")));
+            string access = (string)JObject.Parse(http.Send(token).Content.ReadAsStringAsync().Result)["access_token"];
+            var request = new HttpRequestMessage(method, _cloud.Url + path);
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", access);
+            if (json != null)
+            {
+                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
+            }
+
+            var response = http.Send(request);
+            Assert.True(response.IsSuccessStatusCode, path + " refused: " + response.StatusCode);
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>A view's line and the lines indented under it.</summary>
+        private static string Block(string screen, string id)
+        {
+            var lines = screen.Split('\n');
+            int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(id + " ", StringComparison.Ordinal));
+            if (at < 0)
+            {
+                return string.Empty;
+            }
+
+            int indent = lines[at].Length - lines[at].TrimStart().Length;
+            return string.Join("\n", lines.Skip(at).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > indent));
+        }
+    }
+}

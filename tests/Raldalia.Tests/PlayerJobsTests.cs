@@ -1,0 +1,279 @@
+using System;
+using System.Linq;
+using System.Net.Http;
+using System.Net.Http.Headers;
+using System.Text;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json.Linq;
+using Xunit;
+
+namespace Raldalia.Tests
+{
+    /// <summary>
+    /// The player jobs (area D: play on a speaker, choose a speaker, remote speakers, now playing, play/pause,
+    /// volume, presets, favourites) through the running program, against stand-in speakers on 127.0.0.50-59.
+    /// </summary>
+    [Collection("App")]
+    public sealed class PlayerJobsTests
+    {
+        private readonly CloudServer _cloud;
+
+        public PlayerJobsTests(CloudServer cloud)
+        {
+            _cloud = cloud;
+        }
+
+        [Fact]
+        public void PlayingARadioStationStartsItOnTheSpeakerAndShowsItInTheMiniPlayer()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.50", "Kitchen_0903150");
+            using var app = SignedInWithSpeakers(speaker);
+
+            PlayRadio(app, 0);
+
+            Assert.Contains("Harbour FM", Block(app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button")), "miniPlayerContainer"));
+            Assert.Matches("<- Set PlayPreset .*\"play_title\":\"Harbour FM\",\"play_type\":\"teltetec\"", speaker.Log);
+            Assert.Contains("stopped -> playing", speaker.Log);
+        }
+
+        [Fact]
+        public void WithTwoSpeakersThePickerListsBothAndPlaysOnThePickedOne()
+        {
+            using var kitchen = SpeakerProcess.Start("127.0.0.51", "Kitchen_0903151");
+            using var lounge = SpeakerProcess.Start("127.0.0.52", "Lounge_0903152");
+            using var app = SignedInWithSpeakers(kitchen, lounge);
+
+            PlayRadio(app, 1);
+            string picker = app.Until(s => s.Contains("== ChooseSpeakerPopupView"));
+            Assert.Contains("\"Kitchen\"", picker);
+            app.Do($"item recycler {IndexOf(picker, "recycler", "\"Lounge\"")}");
+
+            app.Until(s => Block(s, "miniPlayerContainer").Contains("Neon 101"));
+            Assert.Matches("<- Set PlayPreset .*\"play_title\":\"Neon 101\"", lounge.Log);
+            Assert.DoesNotContain("PlayPreset", kitchen.Log);
+        }
+
+        [Fact]
+        public void ServiceMusicGoesToTheRemoteSpeakerPickedFromTheServicesDevices()
+        {
+            string email = CloudServer.NewEmail();
+            _cloud.Register(email);
+            LinkMelodia(email);
+            using var app = AppSession.SignedIn(_cloud, email);
+
+            app.Do("item rvArtists 0");
+            app.Until(s => s.Contains("== ArtistDetailsView") && s.Contains("\"The Paper Lanterns\""));
+            app.Do("tap play_button");
+            string picker = app.Until(s => s.Contains("== ChooseRemoteSpeakerPopupView"));
+            Assert.Contains("\"Studio Monitors\"", picker);
+            Assert.DoesNotContain("Work Laptop", picker);
+            app.Do("item recycler 0");
+
+            Assert.NotNull(_cloud.Process.WaitFor(l => l.Contains("remote device Kitchen Soundbar (melodia)") && l.Contains("now plays The Paper Lanterns"), 20));
+        }
+
+        [Fact]
+        public void ServiceMusicWithTheServiceNotLinkedAsksToSignInAndPlaysNothing()
+        {
+            string email = CloudServer.NewEmail();
+            _cloud.Register(email);
+            using var app = AppSession.SignedIn(_cloud, email);
+
+            app.Do("item rvArtists 0");
+            app.Until(s => s.Contains("== ArtistDetailsView") && s.Contains("play_button"));
+            int playRequests = _cloud.Process.Lines.Count(l => l.Contains("/playables") || l.Contains("/devices?"));
+            app.Do("tap play_button");
+
+            string screen = app.Until(s => s.Contains("dialog \"Error\""));
+            Assert.Contains("Please sign in to your", screen);
+            Assert.Contains("[positive: Go to music profile", screen);
+            Assert.Equal(playRequests, _cloud.Process.Lines.Count(l => l.Contains("/playables") || l.Contains("/devices?")));
+        }
+
+        [Fact]
+        public void TheFullPlayerShowsTheStationAndTheSpeakersName()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.53", "Study_0903153");
+            using var app = SignedInWithSpeakers(speaker);
+            PlayRadio(app, 2);
+            app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button"));
+
+            app.Do("tap open_player_button");
+
+            string player = Block(app.Until(s => Block(s, "playerContainer").Contains("device_name")), "playerContainer");
+            Assert.Contains("device_name TextView \"Study\"", player);
+            Assert.Contains("title TextView \"Blue Hour Radio\"", player);
+            Assert.Contains("pause_button", player);
+        }
+
+        [Fact]
+        public void TheVolumeSliderShowsTheSpeakersVolumeAndSetsIt()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.56", "Attic_0903156", "--volume", "40");
+            using var app = SignedInWithSpeakers(speaker);
+            PlayRadio(app, 0);
+            app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button"));
+            app.Do("tap open_player_button");
+            app.Until(s => Block(s, "playerContainer").Contains("volume_text TextView \"40 %\""));
+
+            app.Do("slide volume_handle 0 -2");
+
+            string shown = Regex.Match(Block(app.Screen, "playerContainer"), "volume_text TextView \"(\\d+) %\"").Groups[1].Value;
+            Assert.True(int.Parse(shown) > 40, "the slider did not go up: " + shown);
+            app.Until(s => speaker.Log.Contains($"state volume: 40 -> {shown}"));
+        }
+
+        [Fact]
+        public void PauseAndPlayFromTheMiniPlayerReachTheSpeaker()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.54", "Den_0903154");
+            using var app = SignedInWithSpeakers(speaker);
+            PlayRadio(app, 0);
+            app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button"));
+            app.Do("back");
+            app.Until(s => s.Contains("== MainContainerView") && Block(s, "miniPlayerContainer").Contains("pause_button"));
+
+            app.Do("tap pause_button");
+            app.Until(s => Block(s, "miniPlayerContainer").Contains("play_button Button \"Play\""));
+            Assert.Contains("'PAUSE'", speaker.Log);
+            Assert.Contains("playing -> paused", speaker.Log);
+
+            app.Do("tap play_button");
+            app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button"));
+            Assert.Contains("paused -> playing", speaker.Log);
+        }
+
+        [Fact]
+        public void AStationSavedToAPresetIsListedThereAndPlaysFromIt()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.55", "Hall_0903155");
+            using var app = SignedInWithSpeakers(speaker);
+            app.Do("item rvRadio 1");
+            app.Until(s => s.Contains("== RadioDetailsView") && s.Contains("\"Neon 101\""));
+
+            app.Do("tap preset_button");
+            app.Until(s => s.Contains("\"REPLACE PRESET\"") && s.Contains("[4] - LinearLayout"));
+            app.Do("item RecyclerView 2");
+            app.Until(s => s.Contains("== RadioDetailsView"));
+            Assert.Contains("state preset 3: (empty) -> Neon 101", speaker.Log);
+
+            app.Do("back");
+            app.Do("tap presets_button");
+            string presets = app.Until(s => s.Contains("\"PRESET SETUP\"") && s.Contains("\"Auxiliary\""));
+            Assert.Matches("\\[2\\] - LinearLayout\\s+image EnhancedImageView\\s+title TextView \"Neon 101\"", presets);
+            app.Do("item RecyclerView 2");
+
+            app.Until(s => Regex.IsMatch(s, "title TextView \"Neon 101\"\\s+text TextView \"[^\"]*\"\\s+active TextView"));
+            Assert.Matches("<- Set PlayPreset .*\"play_identity\":\"3\"", speaker.Log);
+            Assert.Contains("preset 3", speaker.Log.Split('\n').Last(l => l.Contains("state playing:")));
+        }
+
+        [Fact]
+        public void AnInputWithNothingConnectedIsNotSwitchedTo()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.57", "Porch_0903157");
+            using var app = SignedInWithSpeakers(speaker);
+            app.Do("tap presets_button");
+            string presets = app.Until(s => s.Contains("\"No source detected\""));
+            int sets = Regex.Matches(speaker.Log, "<- Set ").Count;
+
+            app.Do($"item RecyclerView {IndexOf(presets, "RecyclerView", "\"USB\"")}");
+            app.Do("wait 2");
+
+            Assert.Equal(sets, Regex.Matches(speaker.Log, "<- Set ").Count);
+            Assert.Contains("\"PRESET SETUP\"", app.Screen);
+        }
+
+        [Fact]
+        public void ARadioUnheartedInFavouritesIsGoneWhenTheCategoryIsOpenedAgain()
+        {
+            string email = CloudServer.NewEmail();
+            _cloud.Register(email);
+            using var app = AppSession.SignedIn(_cloud, email);
+            app.Do("item rvRadio 0");
+            app.Until(s => s.Contains("== RadioDetailsView"));
+            app.Do("tap favourite_button");
+            Assert.NotNull(_cloud.Process.WaitFor(l => l.Contains("POST /v1/user/tasteprofile/items -> 200"), 10));
+            app.Do("back");
+            app.Do("tap menu_button");
+            app.Do($"item recyclerview {IndexOf(app.Screen, "recyclerview", "\"Profiles\"")}");
+            app.Do($"item recycler {IndexOf(app.Until(s => s.Contains("\"UPDATE MUSIC PROFILES\"")), "recycler", "\"UPDATE MUSIC PROFILES\"")}");
+            int radio = IndexOf(app.Until(s => s.Contains("== FavouritesView") && s.Contains("\"Radio\"")), "categoriesRecyclerView", "\"Radio\"");
+            app.Do($"item categoriesRecyclerView {radio}");
+            app.Until(s => s.Contains("title TextView \"Radio\"") && s.Contains("\"Harbour FM\""));
+
+            app.Do("tap like_button");
+            Assert.NotNull(_cloud.Process.WaitFor(l => l.Contains("DELETE /v1/user/tasteprofile/servicecontent/airwaves/rs-harbour"), 10));
+            app.Do("back");
+            app.Until(s => s.Contains("categoriesRecyclerView"));
+            app.Do($"item categoriesRecyclerView {radio}");
+
+            string stations = app.Until(s => s.Contains("title TextView \"Radio\"") && s.Contains("itemsRecyclerView"));
+            Assert.DoesNotContain("Harbour FM", Block(stations, "itemsRecyclerView"));
+        }
+
+        /// <summary>Signs a new account in and waits until the app has asked each speaker for its state.</summary>
+        private AppSession SignedInWithSpeakers(params SpeakerProcess[] speakers)
+        {
+            string email = CloudServer.NewEmail();
+            _cloud.Register(email);
+            var app = AppSession.SignedIn(_cloud, email);
+            foreach (var speaker in speakers)
+            {
+                app.Until(s => speaker.Log.Contains("<- Get PlayData"), 30);
+            }
+
+            return app;
+        }
+
+        /// <summary>Opens a station of home's recommended radio and taps Play.</summary>
+        private static void PlayRadio(AppSession app, int index)
+        {
+            app.Do($"item rvRadio {index}");
+            app.Until(s => s.Contains("== RadioDetailsView") && s.Contains("play_button"));
+            app.Do("tap play_button");
+        }
+
+        /// <summary>The position of the first item of a list whose lines hold the text.</summary>
+        private static int IndexOf(string screen, string list, string text)
+        {
+            var block = Block(screen, list);
+            string indent = new string(' ', block.Length - block.TrimStart().Length + 2);
+            var items = Regex.Split(block, $@"\n(?={indent}\[\d+\])").Skip(1).ToList();
+            int at = items.FindIndex(i => i.Contains(text));
+            Assert.True(at >= 0, $"no {text} in {list}:\n{screen}");
+            return at;
+        }
+
+        /// <summary>A view's line and the lines indented under it.</summary>
+        private static string Block(string screen, string id)
+        {
+            var lines = screen.Split('\n');
+            int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(id + " ", StringComparison.Ordinal));
+            if (at < 0)
+            {
+                return string.Empty;
+            }
+
+            int indent = lines[at].Length - lines[at].TrimStart().Length;
+            return string.Join("\n", lines.Skip(at).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > indent));
+        }
+
+        /// <summary>Links the Melodia service to the account, as its sign-in page does.</summary>
+        private void LinkMelodia(string email)
+        {
+            using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+            var token = new HttpRequestMessage(HttpMethod.Post, _cloud.Url + "/v1/auth/token")
+            {
+                Content = new StringContent($"{{\"grant_type\":\"password\",\"username\":\"{email}\",\"password\":\"secret123\"}}", Encoding.UTF8, "application/json"),
+            };
+            token.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("id:secret")));
+            string access = (string)JObject.Parse(http.Send(token).Content.ReadAsStringAsync().Result)["access_token"];
+            var authorize = new HttpRequestMessage(HttpMethod.Post, _cloud.Url + "/v1/user/services/melodia/authorize");
+            authorize.Headers.Authorization = new AuthenticationHeaderValue("Bearer", access);
+            string url = (string)JObject.Parse(http.Send(authorize).Content.ReadAsStringAsync().Result)["authorize_url"];
+            var linked = http.Send(new HttpRequestMessage(HttpMethod.Get, url + "&username=ann&password=pw"));
+            Assert.Contains("result=success", linked.Headers.Location?.ToString());
+        }
+    }
+}
