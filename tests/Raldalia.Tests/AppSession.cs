@@ -147,6 +147,20 @@ namespace Raldalia.Tests
             return Screen;
         }
 
+        /// <summary>A view's line and the lines indented under it.</summary>
+        public static string Block(string screen, string id)
+        {
+            var lines = screen.Split('\n');
+            int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(id + " ", StringComparison.Ordinal));
+            if (at < 0)
+            {
+                return string.Empty;
+            }
+
+            int indent = lines[at].Length - lines[at].TrimStart().Length;
+            return string.Join("\n", lines.Skip(at).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > indent));
+        }
+
         /// <summary>The view's line on the screen (id name first), or null.</summary>
         public string Line(string id) => Screen.Split('\n').Select(l => l.Trim()).FirstOrDefault(l => l.StartsWith(id + " ", StringComparison.Ordinal));
 

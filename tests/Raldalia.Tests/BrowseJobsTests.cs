@@ -98,9 +98,9 @@ namespace Raldalia.Tests
             string page = app.Until(s => s.Contains("== ArtistDetailsView") && s.Contains("SeeAllArtistsRecyclerView"));
 
             Assert.Contains("A four-piece from a seaside town", page);
-            Assert.Contains("title TextView \"Letters Home\"", Block(page, "SeeAllTracksRecyclerView"));
-            Assert.Contains("title TextView \"Lamplight Letters\"", Block(page, "SeeAllAlbumsRecyclerView"));
-            Assert.Contains("title TextView \"Mira Vell\"", Block(page, "SeeAllArtistsRecyclerView"));
+            Assert.Contains("title TextView \"Letters Home\"", AppSession.Block(page, "SeeAllTracksRecyclerView"));
+            Assert.Contains("title TextView \"Lamplight Letters\"", AppSession.Block(page, "SeeAllAlbumsRecyclerView"));
+            Assert.Contains("title TextView \"Mira Vell\"", AppSession.Block(page, "SeeAllArtistsRecyclerView"));
         }
 
         [Fact]
@@ -168,7 +168,7 @@ namespace Raldalia.Tests
 
             app.Do("item rvArtists 5");
             string list = app.Until(s => s.Contains("title TextView \"artists\"") && s.Contains("\"The Paper Lanterns\""));
-            Assert.Contains("title TextView \"Blue Canal Trio\"", Block(list, "recycler"));
+            Assert.Contains("title TextView \"Blue Canal Trio\"", AppSession.Block(list, "recycler"));
 
             app.Do("item recycler 5");
             app.Until(s => s.Contains("== ArtistDetailsView") && s.Contains("title TextView \"The Paper Lanterns\""));
@@ -242,18 +242,5 @@ namespace Raldalia.Tests
             return response.Content.ReadAsStringAsync().Result;
         }
 
-        /// <summary>A view's line and the lines indented under it.</summary>
-        private static string Block(string screen, string id)
-        {
-            var lines = screen.Split('\n');
-            int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(id + " ", StringComparison.Ordinal));
-            if (at < 0)
-            {
-                return string.Empty;
-            }
-
-            int indent = lines[at].Length - lines[at].TrimStart().Length;
-            return string.Join("\n", lines.Skip(at).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > indent));
-        }
     }
 }

@@ -31,7 +31,7 @@ namespace Raldalia.Tests
 
             PlayRadio(app, 0);
 
-            Assert.Contains("Harbour FM", Block(app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button")), "miniPlayerContainer"));
+            Assert.Contains("Harbour FM", AppSession.Block(app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button")), "miniPlayerContainer"));
             Assert.Matches("<- Set PlayPreset .*\"play_title\":\"Harbour FM\",\"play_type\":\"teltetec\"", speaker.Log);
             Assert.Contains("stopped -> playing", speaker.Log);
         }
@@ -48,7 +48,7 @@ namespace Raldalia.Tests
             Assert.Contains("\"Kitchen\"", picker);
             app.Do($"item recycler {IndexOf(picker, "recycler", "\"Lounge\"")}");
 
-            app.Until(s => Block(s, "miniPlayerContainer").Contains("Neon 101"));
+            app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("Neon 101"));
             Assert.Matches("<- Set PlayPreset .*\"play_title\":\"Neon 101\"", lounge.Log);
             Assert.DoesNotContain("PlayPreset", kitchen.Log);
         }
@@ -96,11 +96,11 @@ namespace Raldalia.Tests
             using var speaker = SpeakerProcess.Start("127.0.0.53", "Study_0903153");
             using var app = SignedInWithSpeakers(speaker);
             PlayRadio(app, 2);
-            app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button"));
+            app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"));
 
             app.Do("tap open_player_button");
 
-            string player = Block(app.Until(s => Block(s, "playerContainer").Contains("device_name")), "playerContainer");
+            string player = AppSession.Block(app.Until(s => AppSession.Block(s, "playerContainer").Contains("device_name")), "playerContainer");
             Assert.Contains("device_name TextView \"Study\"", player);
             Assert.Contains("title TextView \"Blue Hour Radio\"", player);
             Assert.Contains("pause_button", player);
@@ -112,13 +112,13 @@ namespace Raldalia.Tests
             using var speaker = SpeakerProcess.Start("127.0.0.56", "Attic_0903156", "--volume", "40");
             using var app = SignedInWithSpeakers(speaker);
             PlayRadio(app, 0);
-            app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button"));
+            app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"));
             app.Do("tap open_player_button");
-            app.Until(s => Block(s, "playerContainer").Contains("volume_text TextView \"40 %\""));
+            app.Until(s => AppSession.Block(s, "playerContainer").Contains("volume_text TextView \"40 %\""));
 
             app.Do("slide volume_handle 0 -2");
 
-            string shown = Regex.Match(Block(app.Screen, "playerContainer"), "volume_text TextView \"(\\d+) %\"").Groups[1].Value;
+            string shown = Regex.Match(AppSession.Block(app.Screen, "playerContainer"), "volume_text TextView \"(\\d+) %\"").Groups[1].Value;
             Assert.True(int.Parse(shown) > 40, "the slider did not go up: " + shown);
             app.Until(s => speaker.Log.Contains($"state volume: 40 -> {shown}"));
         }
@@ -129,17 +129,17 @@ namespace Raldalia.Tests
             using var speaker = SpeakerProcess.Start("127.0.0.54", "Den_0903154");
             using var app = SignedInWithSpeakers(speaker);
             PlayRadio(app, 0);
-            app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button"));
+            app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"));
             app.Do("back");
-            app.Until(s => s.Contains("== MainContainerView") && Block(s, "miniPlayerContainer").Contains("pause_button"));
+            app.Until(s => s.Contains("== MainContainerView") && AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"));
 
             app.Do("tap pause_button");
-            app.Until(s => Block(s, "miniPlayerContainer").Contains("play_button Button \"Play\""));
+            app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("play_button Button \"Play\""));
             Assert.Contains("'PAUSE'", speaker.Log);
             Assert.Contains("playing -> paused", speaker.Log);
 
             app.Do("tap play_button");
-            app.Until(s => Block(s, "miniPlayerContainer").Contains("pause_button"));
+            app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"));
             Assert.Contains("paused -> playing", speaker.Log);
         }
 
@@ -209,7 +209,7 @@ namespace Raldalia.Tests
             app.Do($"item categoriesRecyclerView {radio}");
 
             string stations = app.Until(s => s.Contains("title TextView \"Radio\"") && s.Contains("itemsRecyclerView"));
-            Assert.DoesNotContain("Harbour FM", Block(stations, "itemsRecyclerView"));
+            Assert.DoesNotContain("Harbour FM", AppSession.Block(stations, "itemsRecyclerView"));
         }
 
         /// <summary>Signs a new account in and waits until the app has asked each speaker for its state.</summary>
@@ -237,7 +237,7 @@ namespace Raldalia.Tests
         /// <summary>The position of the first item of a list whose lines hold the text.</summary>
         private static int IndexOf(string screen, string list, string text)
         {
-            var block = Block(screen, list);
+            var block = AppSession.Block(screen, list);
             string indent = new string(' ', block.Length - block.TrimStart().Length + 2);
             var items = Regex.Split(block, $@"\n(?={indent}\[\d+\])").Skip(1).ToList();
             int at = items.FindIndex(i => i.Contains(text));
@@ -245,19 +245,6 @@ namespace Raldalia.Tests
             return at;
         }
 
-        /// <summary>A view's line and the lines indented under it.</summary>
-        private static string Block(string screen, string id)
-        {
-            var lines = screen.Split('\n');
-            int at = Array.FindIndex(lines, l => l.TrimStart().StartsWith(id + " ", StringComparison.Ordinal));
-            if (at < 0)
-            {
-                return string.Empty;
-            }
-
-            int indent = lines[at].Length - lines[at].TrimStart().Length;
-            return string.Join("\n", lines.Skip(at).TakeWhile((l, i) => i == 0 || l.Length - l.TrimStart().Length > indent));
-        }
 
         /// <summary>Links the Melodia service to the account, as its sign-in page does.</summary>
         private void LinkMelodia(string email)
