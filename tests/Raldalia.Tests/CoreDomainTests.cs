@@ -41,6 +41,7 @@ using Teltetec.Core.Infrastructure.Config;
 using Teltetec.Core.Infrastructure.Environment;
 using Teltetec.Core.Infrastructure.Strings;
 using Teltetec.Core.Infrastructure.Utilities.Time;
+using Raldalia.Application;
 using Xunit;
 
 namespace Raldalia.Tests
@@ -211,28 +212,8 @@ namespace Raldalia.Tests
             Mvx.IocProvider = new MvxSimpleIoCContainer();
             Translation.StringLoader = CoreTranslation.StringLoader = new KeyStrings();
 
-            Mvx.RegisterType<IUserCredentialsRepository, UserCredentialsRepository>();
-            Mvx.RegisterType<IAuthFactory, AuthFactory>();
-            Mvx.RegisterType<IApiRequestFactory, ApiRequestFactory>();
-            Mvx.RegisterType<IApi, Api>();
-            Mvx.RegisterType<ICacheManager, CacheManager>();
-            Mvx.RegisterType<INetworkInformation, NetworkInformation>();
-            Mvx.LazyConstructAndRegisterSingleton<IServerTimeRepository, ServerTimeRepository>();
-            Mvx.LazyConstructAndRegisterSingleton<IConfigManager, ConfigManager>();
-            Mvx.RegisterType<IConfigRepository, ConfigRepository>();
-            Mvx.LazyConstructAndRegisterSingleton<IServiceAccounts, ServiceAccounts>();
-            Mvx.LazyConstructAndRegisterSingleton<ILocalChangeTracker, LocalChangeTracker>();
-            Mvx.RegisterType<ITasty, Tasty>();
-            new[] { typeof(RaldaliaPlayer) }
-                .AsInterfaces(typeof(RaldaliaPlayer).GetInterfaces().Where(i => i != typeof(INotifyPropertyChanged)).ToArray())
-                .RegisterAsLazySingleton();
-            Mvx.LazyConstructAndRegisterSingleton<IMvxMessenger, MvxMessengerHub>();
-            Mvx.RegisterType<IFtuStateRepository, FtuStateRepository>();
-            Mvx.RegisterType<IFtuStageFactory, FtuStageFactory>();
-            Mvx.LazyConstructAndRegisterSingleton<IFtuState, FtuState>();
-            Mvx.RegisterType<IPresetCache, PresetCache>();
-            Mvx.RegisterType<IPresetInfoRepository, PresetInfoRepository>();
-            Mvx.RegisterType<ISupportLibrary, SupportLibrary>();
+            Mvx.RegisterSingleton<IStringLoader>(new KeyStrings());
+            DependencyRegister.Register();
 
             // The platform and the outside parties.
             Mvx.RegisterSingleton<IApiConstants>(_cloud);
