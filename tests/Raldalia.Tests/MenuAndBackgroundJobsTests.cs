@@ -54,7 +54,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void AboutShowsTheVersionOpensTheTermsAndSendsTheLogToTheCloud()
+        public void AboutShowsTheVersionTermsAndLicencesAndSendsTheLogToTheCloud()
         {
             using var app = Menu(SignedIn(out string userId), "Raldalia");
             string about = app.Until(s => s.Contains("== AboutView") && s.Contains("Send Raldalia Connect logs"));
@@ -63,8 +63,12 @@ namespace Raldalia.Tests
 
             Assert.Contains($"! opened android.intent.action.VIEW {_cloud.Url}/v1/documents/raldalia/terms", app.Do("item recycler 1"));
 
+            app.Do("item recycler 3");
+            app.Until(s => s.Contains("== ThirdPartySoftwareView") && s.Contains("\"Picasso - Apache License 2.0\""));
+            app.Do("back");
+
             app.Do("item recycler 4");
-            app.Until(s => s.Contains("dialog \"APP DIAGNOSTICS\": \"Thank you."));
+            app.Until(s => s.Contains($"dialog \"APP DIAGNOSTICS\": \"Thank you. Raldalia Connect log sent: {userId}\""));
             string log = File.ReadAllText(Path.Combine(_cloud.DataDir, "cloud", "logs", userId + ".log"));
             Assert.Contains("Screen shown: AboutViewModel", log);
         }

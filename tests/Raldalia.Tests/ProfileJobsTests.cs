@@ -43,7 +43,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void ChangingTheEmailAddressLetsTheNewAddressSignIn()
+        public void ChangingTheEmailAddressLetsTheNewAddressSignInAndShowsItOnTheProfile()
         {
             string email = CloudServer.NewEmail(), changed = CloudServer.NewEmail("new");
             _cloud.Register(email);
@@ -57,6 +57,8 @@ namespace Raldalia.Tests
 
             app.Until(s => s.Contains("success TextView \"Email address successfully changed.\""));
             Assert.NotNull(Token(changed));
+            app.Do("tap submit_button");
+            app.Until(s => s.Contains("== UserProfileView") && s.Contains("text TextView \"" + changed + "\""));
         }
 
         [Fact]

@@ -194,7 +194,7 @@ namespace Raldalia.Application.ViewModels
                         {
                             try
                             {
-                                var result = await Dialog.Confirm(Translation.general_errordialog_title, Translation.general_playbackerror_requiressignin, Translation.general_playbackerror_gotoprofilebutton, Translation.ftu_general_later);
+                                var result = await Dialog.Confirm(Translation.general_errordialog_title, string.Format(Translation.general_playbackerror_requiressignin, playabilityResult.ServiceAccount?.Name), Translation.general_playbackerror_gotoprofilebutton, Translation.ftu_general_later);
                                 await changeAccounts(result);
                             }
                             catch (Exception ex)
@@ -227,7 +227,7 @@ namespace Raldalia.Application.ViewModels
                         InvokeOnMainThread(dynamicPlaybackChangeAccountsAsync);
                         return false;
                     case PlayabilityResult.ResultOutcome.InsufficentAccount:
-                        message = Translation.general_playbackerror_insufficientaccount;
+                        message = string.Format(Translation.general_playbackerror_insufficientaccount, playabilityResult.ServiceAccount?.Name);
                         break;
                     case PlayabilityResult.ResultOutcome.PlayableCreationFailed:
                         message = Translation.general_playbackerror_serviceerror;

@@ -154,6 +154,7 @@ namespace Raldalia.Core.Domain.Strings
   		/// Why can't I see my Xeo?
         public static string choosespeaker_not_found_body{ get{ return StringLoader.GetString("choosespeaker_not_found_body"); } }
   		
+  		/// Find out more about Spotify Connect
         public static string choosespeaker_not_found_spotifyconnect_link{ get{ return StringLoader.GetString("choosespeaker_not_found_spotifyconnect_link"); } }
   		
   		/// Open the Spotify app

@@ -433,8 +433,8 @@ namespace Android.Webkit
         public string Data { get; private set; }
         /// <summary>The loaded URL (after redirects, once loaded).</summary>
         public string Url { get; private set; }
-        /// <summary>Loads content from a string.</summary>
-        public void LoadData(string data, string mimeType, string encoding) { Data = data; Url = "data:" + mimeType; }
+        /// <summary>Loads content from a string and shows it as it does a page.</summary>
+        public void LoadData(string data, string mimeType, string encoding) { Data = data; Url = "data:" + mimeType; Show(data); }
         /// <summary>Loads a URL.</summary>
         public void LoadUrl(string url) { Url = url; Data = null; Navigate(HttpMethod.Get, url, null); }
 

@@ -141,13 +141,13 @@ namespace Raldalia.Application.ViewModels.About
             if (success)
             {
                 Dialog.Show(Translation.diagnostics_sendlogs_dialogtitle,
-                    Translation.diagnostics_sendlogs_dialogbody_success,
+                    string.Format(Translation.diagnostics_sendlogs_dialogbody_success, _userId),
                     Translation.general_ok);
             }
             else
             {
                 Dialog.Show(Translation.diagnostics_sendlogs_dialogtitle,
-                    Translation.diagnostics_sendlogs_dialogbody_failure,
+                    string.Format(Translation.diagnostics_sendlogs_dialogbody_failure, _userId),
                     Translation.general_ok);
             }
         }

@@ -2,6 +2,7 @@ using System;
 using System.Threading.Tasks;
 using System.Text.RegularExpressions;
 using Teltetec.Core.Domain.Account.Api;
+using Teltetec.Core.Domain.Account.Model;
 using Teltetec.Core.Infrastructure.Api;
 using MvvmCross.Core.ViewModels;
 
@@ -13,6 +14,7 @@ namespace Raldalia.Application.ViewModels.Profile
     public class ChangeEmailViewModel : ViewModelBase
     {
         private readonly IApi _api;
+        private readonly IUserAccount _userAccount;
 
         private readonly Regex _validationRegex = new Regex(@"^.+@.+\..+$");
         private string _newEmailAddress;
@@ -23,9 +25,10 @@ namespace Raldalia.Application.ViewModels.Profile
         private MvxAsyncCommand _submitCommand;
         private string _submitButtonText = Core.Domain.Strings.Translation.changeemail_submitbutton;
 
-        public ChangeEmailViewModel(IApi api)
+        public ChangeEmailViewModel(IApi api, IUserAccount userAccount)
         {
             _api = api;
+            _userAccount = userAccount;
             ViewTitle = Core.Domain.Strings.Translation.changeemail_viewtitle;
         }
 
@@ -106,6 +109,8 @@ namespace Raldalia.Application.ViewModels.Profile
                 if (await _api.MakeRequest<UpdateUserDetailsApiRequest, bool, RegistrationError>(SetupRequest, err => error = err))
                 {
                     IsSuccessful = true;
+                    // The held user details (which the profile shows) take the new address.
+                    (await _userAccount.GetUserDetails(false))?.EmailAddress = NewEmailAddress;
                     SubmitButtonText = Core.Domain.Strings.Translation.changeemail_closebutton;
                     SuccessMessage = string.Format(Core.Domain.Strings.Translation.changeemail_successmessage, NewEmailAddress);
                 }

@@ -179,7 +179,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
         private async Task OnDeleteGroup()
         {
-            var result = await Dialog.Confirm(Translation.speakergroup_settings_deleteconfirm_title, Translation.speakergroup_settings_deleteconfirm_body, Translation.general_yes, Translation.general_cancel);
+            var result = await Dialog.Confirm(Translation.speakergroup_settings_deleteconfirm_title, string.Format(Translation.speakergroup_settings_deleteconfirm_body, GroupName), Translation.general_yes, Translation.general_cancel);
 
             if (result)
             {

@@ -78,7 +78,7 @@ namespace Raldalia.Application.ViewModels.Support
                     return;
                 }
 
-                items.Add(new SupportLastResort());
+                items.Add(new SupportLastResort { Header = Translation.support_footer_text });
                 InvokeOnMainThread(() => Items.ReplaceWith(items));
             }
             catch (Exception ex)
