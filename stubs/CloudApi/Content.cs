@@ -371,7 +371,7 @@ namespace Raldalia.Stubs.CloudApi
             var offered = ServicesFor(c).Select(s => s.Value<string>("id")).ToHashSet();
             var tracks = Cat.TracksBy(id).Where(t => offered.Contains(t.Value<string>("service"))).ToList();
             var albums = Cat.Albums.Where(a => a.Value<string>("artist") == id && offered.Contains(a.Value<string>("service"))).ToList();
-            var playlists = Cat.Playlists.Where(p => Cat.TracksOf(p).Any(t => t.Value<string>("artist") == id)).ToList();
+            var playlists = Cat.Playlists.Where(p => offered.Contains(p.Value<string>("service")) && Cat.TracksOf(p).Any(t => t.Value<string>("artist") == id)).ToList();
             var artistJson = ArtistJson(c, artist, true);
             artistJson["type"] = "artist";
             var results = new JArray { artistJson };

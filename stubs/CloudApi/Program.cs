@@ -336,7 +336,7 @@ namespace Raldalia.Stubs.CloudApi
     public static class Program
     {
         private const string Usage =
-            "usage: CloudApi [--urls http://127.0.0.1:5080] [--data <folder>] [--catalogue <file>] [--country gb|de|cn] [--token-lifetime <seconds>] [--routes]";
+            "usage: CloudApi [--urls http://127.0.0.1:5080] [--data <folder>] [--catalogue <file>] [--country gb|de|se|cn] [--token-lifetime <seconds>] [--routes]";
 
         /// <summary>Entry point.</summary>
         public static int Main(string[] args)

@@ -106,6 +106,12 @@ namespace Raldalia.Stubs.Speaker
                 SourceFlags = options.SourceFlags,
             };
             _state = _initial.Copy();
+            if (options.Spotify != null)
+            {
+                // Spotify Connect: a phone's Spotify app has the speaker play a Spotify track from its network source.
+                SetContent(new PlayContent { Id = "spotify:connect", Title = options.Spotify, Type = "spotify", Index = 0 });
+                SetPlayState(0);
+            }
         }
 
         private string FullName => $"{_state.DisplayName}_{_state.Serial}";

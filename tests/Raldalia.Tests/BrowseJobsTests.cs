@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -190,6 +191,18 @@ namespace Raldalia.Tests
 
             var taste = JObject.Parse(Send(_email, HttpMethod.Get, "/v1/user/tasteprofile", null));
             Assert.Equal("al-lanterns-1", (string)taste["liked_albums"][0]["id"]);
+        }
+
+        [Fact]
+        public void C12_WhereSpotifyIsLinkOnlyHomeShowsItsTileThatOpensTheSpotifyApp()
+        {
+            using var cloud = CloudServer.StartWith("--country", "de");
+            string email = CloudServer.NewEmail("browse");
+            cloud.Register(email);
+            using var app = AppSession.SignedIn(cloud, email, settings: new Dictionary<string, string> { ["RALDALIA_APPS"] = "spotify" });
+            app.Until(s => s.Contains("laySpotify"));
+
+            Assert.Contains("! opened android.intent.action.VIEW spotify:\n", app.Do("tap laySpotify"));
         }
 
         private string _email;

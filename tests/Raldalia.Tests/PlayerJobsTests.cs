@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -58,7 +59,7 @@ namespace Raldalia.Tests
         {
             string email = CloudServer.NewEmail();
             _cloud.Register(email);
-            LinkMelodia(email);
+            LinkService(email);
             using var app = AppSession.SignedIn(_cloud, email);
 
             app.Do("item rvArtists 0");
@@ -212,6 +213,43 @@ namespace Raldalia.Tests
             Assert.DoesNotContain("Harbour FM", AppSession.Block(stations, "itemsRecyclerView"));
         }
 
+        [Fact]
+        public void D11_AddingASpotifyPlaylistToAPresetShowsHowToDoItFromTheSpotifyApp()
+        {
+            using var cloud = CloudServer.StartWith("--country", "se");
+            string email = CloudServer.NewEmail();
+            cloud.Register(email);
+            LinkService(email, "spotify", cloud);
+            using var app = AppSession.SignedIn(cloud, email);
+            app.Until(s => s.Contains("\"Nordic Mornings\""));
+            app.Do("item rvPlaylists 0");
+            app.Until(s => s.Contains("== PlaylistDetailsView") && s.Contains("preset_button"));
+
+            app.Do("tap preset_button");
+
+            Assert.Contains("\"Open the Spotify app\"", app.Until(s => s.Contains("\"How to play music on")));
+        }
+
+        [Fact]
+        public void D13_ASpeakerOnSpotifyConnectShowsSpotifyInThePlayerAndItsButtonOpensTheSpotifyApp()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.58", "Snug_0903158", "--spotify", "Says");
+            string email = CloudServer.NewEmail();
+            _cloud.Register(email);
+            using var app = AppSession.SignedIn(_cloud, email, settings: new Dictionary<string, string> { ["RALDALIA_APPS"] = "spotify" });
+            app.Until(s => speaker.Log.Contains("<- Get PlayData"), 30);
+
+            // Back from the Spotify app that put the speaker on Spotify Connect: the player takes the speaker up.
+            app.Do("background 1");
+            app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("Says"));
+            app.Do("tap open_player_button");
+            string player = AppSession.Block(app.Until(s => AppSession.Block(s, "playerContainer").Contains("spotify_button")), "playerContainer");
+            Assert.Contains("device_name TextView \"Snug\"", player);
+            Assert.Contains("pause_button", player);
+
+            Assert.Contains("! opened android.intent.action.VIEW spotify:\n", app.Do("tap spotify_button"));
+        }
+
         /// <summary>Signs a new account in and waits until the app has asked each speaker for its state.</summary>
         private AppSession SignedInWithSpeakers(params SpeakerProcess[] speakers)
         {
@@ -246,17 +284,18 @@ namespace Raldalia.Tests
         }
 
 
-        /// <summary>Links the Melodia service to the account, as its sign-in page does.</summary>
-        private void LinkMelodia(string email)
+        /// <summary>Links a service (Melodia unless named) to the account, as its sign-in page does.</summary>
+        private void LinkService(string email, string service = "melodia", CloudServer cloud = null)
         {
+            cloud ??= _cloud;
             using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-            var token = new HttpRequestMessage(HttpMethod.Post, _cloud.Url + "/v1/auth/token")
+            var token = new HttpRequestMessage(HttpMethod.Post, cloud.Url + "/v1/auth/token")
             {
                 Content = new StringContent($"{{\"grant_type\":\"password\",\"username\":\"{email}\",\"password\":\"secret123\"}}", Encoding.UTF8, "application/json"),
             };
             token.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("id:secret")));
             string access = (string)JObject.Parse(http.Send(token).Content.ReadAsStringAsync().Result)["access_token"];
-            var authorize = new HttpRequestMessage(HttpMethod.Post, _cloud.Url + "/v1/user/services/melodia/authorize");
+            var authorize = new HttpRequestMessage(HttpMethod.Post, $"{cloud.Url}/v1/user/services/{service}/authorize");
             authorize.Headers.Authorization = new AuthenticationHeaderValue("Bearer", access);
             string url = (string)JObject.Parse(http.Send(authorize).Content.ReadAsStringAsync().Result)["authorize_url"];
             var linked = http.Send(new HttpRequestMessage(HttpMethod.Get, url + "&username=ann&password=pw"));

@@ -171,7 +171,9 @@ namespace Raldalia.Application.ViewModels
 
                 SetSeeAllStateAndTrim(filteredContent);
 
-				_configManager.IsSpotifyLinkOnly();
+				// Where Spotify is link-only, home carries the tile that opens the Spotify app.
+				if (_configManager.IsSpotifyLinkOnly())
+					filteredContent.Add(new SpotifyAppLinkContentGroup());
 
 				ReplaceAllChanged(filteredContent.ToArray());
 			}

@@ -32,13 +32,19 @@ namespace Android.Content.PM
     }
 
     /// <summary>Answers which components handle intents: the app's own activities, the system settings screens, and
-    /// VIEW intents for the URI schemes in <see cref="InstalledSchemes"/> (the host may add e.g. "spotify").</summary>
+    /// VIEW intents for the URI schemes in <see cref="InstalledSchemes"/> (RALDALIA_APPS adds the schemes of further installed
+    /// apps, comma-separated, e.g. "spotify").</summary>
     public class PackageManager : Java.Lang.Object
     {
         internal static readonly PackageManager Instance = new PackageManager();
 
         /// <summary>URI schemes some installed app can view.</summary>
         public ISet<string> InstalledSchemes { get; } = new HashSet<string>(StringComparer.OrdinalIgnoreCase) { "http", "https", "market", "mailto", "tel" };
+
+        private PackageManager()
+        {
+            InstalledSchemes.UnionWith((Environment.GetEnvironmentVariable("RALDALIA_APPS") ?? string.Empty).Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries));
+        }
 
         /// <summary>Resolves an intent to its handler, or null when nothing handles it.</summary>
         public ResolveInfo ResolveActivity(Intent intent, PackageInfoFlags flags)
