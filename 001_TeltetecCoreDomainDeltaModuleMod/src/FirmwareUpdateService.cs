@@ -43,6 +43,12 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             {
                 OnAudioDeviceFound(message.Device);
             });
+
+            // Speakers found before Initialise are checked through the same path, so the counts still meet.
+            foreach (var device in _deviceManager.GetDevicesExcept(string.Empty))
+            {
+                OnAudioDeviceFound(device);
+            }
         }
 
         public void Pause()

@@ -167,14 +167,20 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void ASpeakerWithNewFirmwareOnTheCloudBringsTheUpdatePrompt()
+        public void SpeakersUpAtLaunchWithNewFirmwareOnTheCloudAreNamedInTheUpdatePromptAndUpdated()
         {
-            using var app = SignedIn(out string userId);
-            app.Do("wait 5"); // the firmware service starts listening for new speakers 5 s after launch
-            using var speaker = SpeakerProcess.Start("127.0.0.84", "Loft_0903184", "--firmware", "350");
+            using var loft = SpeakerProcess.Start("127.0.0.84", "Loft_0903184", "--firmware", "350");
+            using var hall = SpeakerProcess.Start("127.0.0.85", "Hall_0903185", "--firmware", "350");
+            using var den = SpeakerProcess.Start("127.0.0.86", "Den_0903186", "--firmware", "351");
+            using var study = SpeakerProcess.Start("127.0.0.87", "Study_0905187", "--firmware", "350");
+            using var app = SignedIn(out _);
 
-            Assert.NotNull(_cloud.Process.WaitFor(l => l.Contains("GET /v1/devices/firmware?devicetype=Music3&version=350&serial=0903184") && l.Contains(userId), 40));
-            app.Until(s => s.Contains("dialog \"NEW UPDATE AVAILABLE\""), 20);
+            app.Until(s => s.Contains("dialog \"NEW UPDATE AVAILABLE\""), 60);
+            Assert.Matches("\"(Loft, Hall|Hall, Loft)\"", app.Line("dialog"));
+
+            app.Do("tap positive");
+            app.Until(s => s.Contains("Your speakers are updated"), 60);
+            Assert.All(new[] { loft, hall }, s => Assert.Contains("state firmware: 350 -> 351", s.Log));
         }
 
         /// <summary>Registers a new account and signs in with it; gives back the cloud's user id.</summary>

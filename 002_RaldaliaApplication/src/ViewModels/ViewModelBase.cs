@@ -368,7 +368,7 @@ namespace Raldalia.Application.ViewModels
 
 				async void promptUpdateAsync()
 				{
-					if (await Dialog.Confirm (Translation.firmware_update_updatedialog_title, Translation.firmware_update_updatesdialog_body, Translation.general_ok, Translation.general_cancel)) 
+					if (await Dialog.Confirm (Translation.firmware_update_updatedialog_title, string.Format(Translation.firmware_update_updatesdialog_body, string.Join(", ", updates.Updates.Select(u => u.DeviceName))), Translation.general_ok, Translation.general_cancel)) 
 					{
 						string serialized = JsonConvert.SerializeObject(updates);
 						ShowViewModel<FirmwareUpdateViewModel>(new { jsonUpdates = serialized });
