@@ -162,6 +162,12 @@ namespace Raldalia.Stubs.CloudApi
             Server.Add("POST", "v1/user/playables", Auth.User, "CreatePlayableApiRequest", CreatePlayable);
             Server.Add("GET", "v1/user/playables/{id}", Auth.User, "GetUserPlayableApiRequest", c =>
                 Server.Store.Playables.TryGetValue(c.Route("id") ?? string.Empty, out var p) ? Reply.Json(p) : NotFound("playable"));
+            Server.Add("GET", "v1/devices/playables/{id}", Auth.None, "(a playable's tracks, fetched by the speaker)", c =>
+                Server.Store.Playables.TryGetValue(c.Route("id") ?? string.Empty, out var p) ? Reply.Json(new JObject
+                {
+                    ["id"] = p["id"], ["name"] = p["name"], ["type"] = p["parameters"]?["type"],
+                    ["tracks"] = new JArray(p["tracks"].Select(t => Cat.Get((string)t)).Where(t => t != null).Select(t => TrackJson(c, t)))
+                }) : NotFound("playable"));
             Server.Add("POST", "v1/user/services/{service}/playables", Auth.User, "CreateServicePlayableApiRequest", CreateServicePlayable);
             Server.Add("GET", "v1/user/services/{service}/devices", Auth.User, "GetRemoteDevicesApiRequest", RemoteDevices);
             Server.Add("POST", "v1/user/services/{service}/devices/{device}/play", Auth.User, "RemotePlaybackApiRequest", RemotePlay);
@@ -337,8 +343,11 @@ namespace Raldalia.Stubs.CloudApi
             var results = new JArray();
             var mixes = MixesOf(c, user, user.Id, taste);
             results.Add(mixes.Count > 0 ? new JObject { ["type"] = "tastes", ["items"] = new JArray(mixes) } : new JObject { ["type"] = "tastes" });
-            var artists = liked.Count > 0 ? liked.Select(Cat.Get).Where(a => a != null).ToList() : Cat.Artists.Take(6).ToList();
-            results.Add(new JObject { ["type"] = "artists", ["items"] = new JArray(artists.Select(a => ArtistJson(c, a))) });
+            var artists = liked.Select(Cat.Get).Where(a => a != null).ToList();
+            if (artists.Count > 0)
+            {
+                results.Add(new JObject { ["type"] = "artists", ["items"] = new JArray(artists.Select(a => ArtistJson(c, a))) });
+            }
             var services = ServicesFor(c);
             if (services.Any(s => s.Value<bool>("radio_browse")))
             {

@@ -28,7 +28,8 @@ namespace Raldalia.Stubs.Speaker
     {
         public IPAddress Address, SetupAddress, DiscoveryAddress, AppAddress = IPAddress.Loopback;
         public bool Setup;
-        public string Name, Id, Model, Ssid = "HomeNet", Colour = "1003";
+        public string Name, Id, Model, Ssid = "HomeNet", Colour = "1003", ApiUrl;
+        public List<string> Capabilities = new List<string> { "http", "https" };
         public int Port = 7777, Firmware = 350, UpdateVersion, Volume = 25, Battery = 80, Rssi = -45, SourceFlags = 0x07;
         public List<WifiNetwork> Networks = new List<WifiNetwork> { new WifiNetwork("HomeNet", "[WPA2-PSK-CCMP][ESS]"), new WifiNetwork("Cafe", "[ESS]") };
 
@@ -36,8 +37,9 @@ namespace Raldalia.Stubs.Speaker
             "usage: Speaker --address 127.0.0.x --name Display_Serial [--setup] [--setup-address 127.0.0.y]\n" +
             "  [--app-address 127.0.0.1] [--discovery-address 127.0.0.z] [--port 7777] [--id 12hex] [--model 0903]\n" +
             "  [--firmware 350] [--update-version 351] [--ssid HomeNet] [--networks \"SSID|caps|password;...\"]\n" +
-            "  [--volume 25] [--colour 1003] [--battery 80] [--rssi -45] [--sources 7]\n" +
-            "env: RALDALIA_SETUP_ADDRESS (setup address), RALDALIA_DISCOVERY_ADDRESS (discovery address).\n" +
+            "  [--volume 25] [--colour 1003] [--battery 80] [--rssi -45] [--sources 7] [--capabilities http,https] [--api-url URL]\n" +
+            "env: RALDALIA_SETUP_ADDRESS (setup address), RALDALIA_DISCOVERY_ADDRESS (discovery address),\n" +
+            "  RALDALIA_API_URL (the cloud the speaker gets a playable's tracks from; default https://api.teltetec.com, fetched only on loopback).\n" +
             "Every address must be in 127.0.0.0/8; the serial (text after the last '_') needs at least 4 characters.";
 
         /// <summary>
@@ -71,6 +73,8 @@ namespace Raldalia.Stubs.Speaker
                     case "--battery": o.Battery = Math.Clamp(NextInt(), 0, 100); break;
                     case "--rssi": o.Rssi = NextInt(); break;
                     case "--sources": o.SourceFlags = NextInt() & 0xFF; break;
+                    case "--capabilities": o.Capabilities = Next().Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries).ToList(); break;
+                    case "--api-url": o.ApiUrl = Next().Trim(); break;
                     default: throw new ArgumentException($"unknown argument {args[i]}");
                 }
             }
@@ -88,6 +92,7 @@ namespace Raldalia.Stubs.Speaker
 
             o.SetupAddress ??= FromEnvironment("RALDALIA_SETUP_ADDRESS");
             o.DiscoveryAddress ??= FromEnvironment("RALDALIA_DISCOVERY_ADDRESS");
+            o.ApiUrl ??= Environment.GetEnvironmentVariable("RALDALIA_API_URL") ?? "https://api.teltetec.com";
             if (o.Setup && o.SetupAddress == null)
             {
                 throw new ArgumentException("--setup needs --setup-address or RALDALIA_SETUP_ADDRESS (a loopback address; 192.168.6.1 is never used here)");

@@ -76,7 +76,9 @@ namespace Raldalia.Stubs.Speaker
                     Reply(f, _setupMode ? "0,-100,0/5" : $"1,{s.Rssi},{bars}/5");
                     break;
                 case MsgType.NetworkStatus: Reply(f, _setupMode ? "setup" : "connected"); break;
-                case MsgType.MusicCapabilities: Reply(f, "{\"capabilities\":[{\"name\":\"spotify\"},{\"name\":\"tunein\"}]}"); break;
+                case MsgType.MusicCapabilities:
+                    Reply(f, new JObject { ["capabilities"] = new JArray(_options.Capabilities.Select(c => new JObject { ["name"] = c })) }.ToString(Formatting.None));
+                    break;
                 case MsgType.GetChannel:
                 case MsgType.SetChannel:
                     Setting(f, "channel", s.Channel.ToString(), v => v == "0" || v == "1" || v == "2", v => (s.Channel = int.Parse(v)).ToString());
@@ -402,14 +404,14 @@ namespace Raldalia.Stubs.Speaker
                 }
 
                 Reply(f, Array.Empty<byte>());
-                SetContent(new PlayContent { Id = (string)preset["channel_identity"], Title = (string)preset["channel_name"] ?? string.Empty, Type = (string)preset["channel_type"], Preset = number });
+                SetContent(LoadTracks(new PlayContent { Id = (string)preset["channel_identity"], Title = (string)preset["channel_name"] ?? string.Empty, Type = (string)preset["channel_type"], Preset = number }));
                 SelectSource(6 + number);
             }
             else
             {
                 Reply(f, Array.Empty<byte>());
                 var start = request["start_index"]?.Type == JTokenType.Integer ? (int?)request["start_index"] : null;
-                SetContent(new PlayContent { Id = id, Title = title, Type = type, Index = start });
+                SetContent(LoadTracks(new PlayContent { Id = id, Title = title, Type = type, Index = start }));
                 SelectSource(2);
             }
 
@@ -477,7 +479,7 @@ namespace Raldalia.Stubs.Speaker
         private void SkipTrack(int step)
         {
             var content = _state.Content;
-            var index = Math.Max(0, content.Index.Value + step);
+            var index = Math.Max(0, Math.Min(content.Index.Value + step, (content.Tracks?.Count ?? int.MaxValue) - 1));
             Changed("track", content.Index.Value + 1, index + 1);
             content.Index = index;
             _state.PlayedSeconds = 0;
@@ -485,6 +487,48 @@ namespace Raldalia.Stubs.Speaker
             SetPlayState(0);
             Push(MsgType.PlayData, PlayDataJson());
         }
+
+        /// <summary>
+        /// A cloud playable (type "teltetec"): its tracks from the cloud (<c>v1/devices/playables/{id}</c>), as the real
+        /// speaker gets them from the maker's cloud, starting at the given index; one without tracks (a station) or that
+        /// cannot be fetched plays as a station.
+        /// </summary>
+        private PlayContent LoadTracks(PlayContent content)
+        {
+            if (content.Type != "teltetec")
+            {
+                return content;
+            }
+
+            var url = $"{_options.ApiUrl.TrimEnd('/')}/v1/devices/playables/{Uri.EscapeDataString(content.Id)}";
+            if (!LoopbackHttp(url, out var uri))
+            {
+                Log($"cloud '{_options.ApiUrl}' is not on a loopback http address: playable {content.Id} not fetched");
+            }
+            else
+            {
+                try
+                {
+                    using var handler = new HttpClientHandler { UseProxy = false, AllowAutoRedirect = false };
+                    using var http = new HttpClient(handler) { Timeout = TimeSpan.FromSeconds(5) };
+                    using var response = http.Send(new HttpRequestMessage(HttpMethod.Get, uri));
+                    var body = response.IsSuccessStatusCode ? TryJson(response.Content.ReadAsStringAsync().Result) : null;
+                    content.Tracks = body?["tracks"] as JArray;
+                    Log($"playable {content.Id} from {uri.Authority}: HTTP {(int)response.StatusCode}, {content.Tracks?.Count ?? 0} tracks");
+                }
+                catch (Exception e) when (e is HttpRequestException || e is TaskCanceledException)
+                {
+                    Log($"playable {content.Id} could not be fetched: {e.Message}");
+                }
+            }
+
+            content.Index = content.Tracks?.Count > 0 ? Math.Clamp(content.Index ?? 0, 0, content.Tracks.Count - 1) : null;
+            return content;
+        }
+
+        private static bool LoopbackHttp(string url, out Uri uri) =>
+            Uri.TryCreate(url, UriKind.Absolute, out uri) && (uri.Scheme == "http" || uri.Scheme == "https") &&
+            uri.IsLoopback && (uri.Host == "localhost" || uri.HostNameType == UriHostNameType.IPv4);
 
         private void SetContent(PlayContent content)
         {
@@ -537,9 +581,11 @@ namespace Raldalia.Stubs.Speaker
             }
 
             var list = c.Index != null;
-            var playObject = list
+            var playObject = c.Tracks?[c.Index ?? 0] is JObject track
+                ? new JObject(track) { ["controls"] = new JObject { ["can_skip_next"] = c.Index + 1 < c.Tracks.Count, ["can_skip_prev"] = c.Index > 0 } }
+                : list
                 ? new JObject { ["type"] = "song", ["Name"] = $"{c.Title} - track {c.Index + 1}", ["ArtistName"] = c.Title }
-                : new JObject { ["type"] = "internetradio", ["Name"] = c.Title };
+                : new JObject { ["type"] = "internetradio", ["Name"] = c.Title, ["controls"] = new JObject { ["can_skip_next"] = false, ["can_skip_prev"] = false } };
             return new JObject
             {
                 ["play_title"] = c.Title, ["play_subtitle"] = list ? $"Track {c.Index + 1}" : string.Empty, ["play_identity"] = c.Id,
@@ -665,8 +711,7 @@ namespace Raldalia.Stubs.Speaker
         {
             var started = DateTime.UtcNow;
             int result;
-            if (!Uri.TryCreate(url, UriKind.Absolute, out var uri) || (uri.Scheme != "http" && uri.Scheme != "https") ||
-                !(uri.IsLoopback && (uri.Host == "localhost" || uri.HostNameType == UriHostNameType.IPv4)))
+            if (!LoopbackHttp(url, out var uri))
             {
                 Log($"firmware package '{url}' is not on a loopback http address: not fetched");
                 result = 2;

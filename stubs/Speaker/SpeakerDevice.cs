@@ -14,12 +14,13 @@ namespace Raldalia.Stubs.Speaker
 {
     /// <summary>
     /// What is playing from the speaker's own network sources: a station, a list (with a track index)
-    /// or a stored preset.
+    /// or a stored preset; a cloud playable's tracks as the cloud gave them.
     /// </summary>
     internal sealed class PlayContent
     {
         public string Id, Title, Type;
         public int? Index, Preset;
+        public JArray Tracks;
     }
 
     /// <summary>

@@ -26,13 +26,13 @@ namespace Raldalia.Tests
         [Fact]
         public void C1_HomeShowsTheUsersArtistRadioAndBrowseGroups()
         {
-            using var app = SignedIn();
+            using var app = SignedIn(likeAnArtist: true);
 
             string screen = app.Until(s => s.Contains("BROWSE ALL"));
 
             Assert.Contains("title TextView \"ARTISTS ON YOUR PROFILE\"", screen);
             Assert.Contains("title TextView \"The Paper Lanterns\"", screen);
-            Assert.Contains("title TextView \"YOUR RECOMMENDED RADIO\"", screen);
+            Assert.Contains("title TextView \"RECOMMENDED RADIO FOR YOU\"", screen);
             Assert.Contains("title TextView \"Harbour FM\"", screen);
             Assert.DoesNotContain("{0}", screen);
         }
@@ -91,7 +91,7 @@ namespace Raldalia.Tests
         [Fact]
         public void C5_TheArtistPageListsBiographySongsAlbumsAndRelatedArtists()
         {
-            using var app = SignedIn();
+            using var app = SignedIn(likeAnArtist: true);
             app.Until(s => s.Contains("rvArtists"));
 
             app.Do("item rvArtists 0");
@@ -194,11 +194,21 @@ namespace Raldalia.Tests
 
         private string _email;
 
-        private AppSession SignedIn(bool linkMelodia = false) => AppSession.SignedIn(_cloud, Account(linkMelodia));
+        /// <summary>Signs a new account in; with <paramref name="likeAnArtist"/>, The Paper Lanterns are on its profile (and home).</summary>
+        private AppSession SignedIn(bool linkMelodia = false, bool likeAnArtist = false)
+        {
+            string email = Account(linkMelodia);
+            if (likeAnArtist)
+            {
+                Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"}]}");
+            }
+
+            return AppSession.SignedIn(_cloud, email);
+        }
 
         private AppSession OnArtistPage()
         {
-            var app = SignedIn(linkMelodia: true);
+            var app = SignedIn(linkMelodia: true, likeAnArtist: true);
             app.Until(s => s.Contains("rvArtists"));
             app.Do("item rvArtists 0");
             app.Until(s => s.Contains("== ArtistDetailsView") && s.Contains("SeeAllAlbumsRecyclerView"));

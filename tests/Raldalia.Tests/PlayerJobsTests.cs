@@ -11,7 +11,7 @@ namespace Raldalia.Tests
 {
     /// <summary>
     /// The player jobs (area D: play on a speaker, choose a speaker, remote speakers, now playing, play/pause,
-    /// volume, presets, favourites) through the running program, against stand-in speakers on 127.0.0.50-59.
+    /// volume, presets, favourites) through the running program, against stand-in speakers on 127.0.0.49-59.
     /// </summary>
     [Collection("App")]
     public sealed class PlayerJobsTests
@@ -58,7 +58,8 @@ namespace Raldalia.Tests
         {
             string email = CloudServer.NewEmail();
             _cloud.Register(email);
-            LinkMelodia(email);
+            Link(email, "melodia");
+            LikeLanterns(email);
             using var app = AppSession.SignedIn(_cloud, email);
 
             app.Do("item rvArtists 0");
@@ -77,6 +78,7 @@ namespace Raldalia.Tests
         {
             string email = CloudServer.NewEmail();
             _cloud.Register(email);
+            LikeLanterns(email);
             using var app = AppSession.SignedIn(_cloud, email);
 
             app.Do("item rvArtists 0");
@@ -141,6 +143,9 @@ namespace Raldalia.Tests
             app.Do("tap play_button");
             app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"));
             Assert.Contains("paused -> playing", speaker.Log);
+
+            app.Do("tap open_player_button");
+            Assert.Contains("next_button Button \"Next\" disabled", AppSession.Block(app.Until(s => AppSession.Block(s, "playerContainer").Contains("next_button")), "playerContainer"));
         }
 
         [Fact]
@@ -195,10 +200,7 @@ namespace Raldalia.Tests
             app.Do("tap favourite_button");
             Assert.NotNull(_cloud.Process.WaitFor(l => l.Contains("POST /v1/user/tasteprofile/items -> 200"), 10));
             app.Do("back");
-            app.Do("tap menu_button");
-            app.Do($"item recyclerview {IndexOf(app.Screen, "recyclerview", "\"Profiles\"")}");
-            app.Do($"item recycler {IndexOf(app.Until(s => s.Contains("\"UPDATE MUSIC PROFILES\"")), "recycler", "\"UPDATE MUSIC PROFILES\"")}");
-            int radio = IndexOf(app.Until(s => s.Contains("== FavouritesView") && s.Contains("\"Radio\"")), "categoriesRecyclerView", "\"Radio\"");
+            int radio = OpenFavourites(app, "Radio");
             app.Do($"item categoriesRecyclerView {radio}");
             app.Until(s => s.Contains("title TextView \"Radio\"") && s.Contains("\"Harbour FM\""));
 
@@ -212,18 +214,109 @@ namespace Raldalia.Tests
             Assert.DoesNotContain("Harbour FM", AppSession.Block(stations, "itemsRecyclerView"));
         }
 
-        /// <summary>Signs a new account in and waits until the app has asked each speaker for its state.</summary>
+        [Fact]
+        public void D7_LikeAndDislikeOfThePlayingTrackReachTheTasteProfileAndDislikeSkipsToTheNextTrack()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.58", "Kitchen_0903158", "--api-url", _cloud.Url);
+            using var app = PlayingSundayRecords(speaker);
+
+            app.Do("tap like_button");
+            Assert.Equal("tr-lanterns-1-1", (string)TasteOnceIt(app, _email, t => t["liked_tracks"].Any())["liked_tracks"][0]?["id"]);
+            app.Do("tap dislike_button");
+
+            app.Until(s => AppSession.Block(s, "playerContainer").Contains("title TextView \"Glass Apples\""));
+            Assert.Contains("text TextView \"Mira Vell\"", AppSession.Block(app.Screen, "playerContainer"));
+            Assert.Equal("tr-lanterns-1-1", (string)TasteOnceIt(app, _email, t => t["disliked_tracks"].Any())["disliked_tracks"][0]?["id"]);
+        }
+
+        [Fact]
+        public void D8_ThePlayerMenuFavouritesThePlayingTracksArtistWhoThenShowsInFavourites()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.59", "Lounge_0903159", "--api-url", _cloud.Url);
+            using var app = PlayingSundayRecords(speaker);
+
+            app.Do("tap player_menu_button");
+            app.Until(s => s.Contains("switch_value"));
+            app.Do("tap switch_value");
+            Assert.Equal("ar-lanterns", (string)TasteOnceIt(app, _email, t => t["liked_artists"].Any())["liked_artists"][0]?["id"]);
+            app.Do("back");
+            app.Do("back");
+            app.Do("back");
+
+            app.Do($"item categoriesRecyclerView {OpenFavourites(app, "Artists")}");
+            app.Until(s => s.Contains("title TextView \"Artists\"") && AppSession.Block(s, "itemsRecyclerView").Contains("\"The Paper Lanterns\""));
+        }
+
+        [Fact]
+        public void D10_AMelodiaPlaylistSavedToAPresetIsStoredOnTheSpeaker()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.49", "Study_0903149", "--api-url", _cloud.Url);
+            using var app = SignedInWithSpeakers(speaker);
+            app.Do("item rvPlaylists 0");
+            app.Until(s => s.Contains("== PlaylistDetailsView") && s.Contains("\"5 tracks\""));
+
+            app.Do("tap preset_button");
+            app.Until(s => s.Contains("\"REPLACE PRESET\"") && s.Contains("[4] - LinearLayout"));
+            app.Do("item RecyclerView 2");
+
+            app.Until(s => s.Contains("== PlaylistDetailsView"));
+            Assert.Contains("state preset 3: (empty) -> Sunday Records", speaker.Log);
+        }
+
+        /// <summary>The account SignedInWithSpeakers made.</summary>
+        private string _email;
+
+        /// <summary>Signs a new account in (Melodia HiFi linked: it plays on the speaker itself) and waits until the app has asked each speaker for its state.</summary>
         private AppSession SignedInWithSpeakers(params SpeakerProcess[] speakers)
         {
-            string email = CloudServer.NewEmail();
-            _cloud.Register(email);
-            var app = AppSession.SignedIn(_cloud, email);
+            _email = CloudServer.NewEmail();
+            _cloud.Register(_email);
+            Link(_email, "melodiahifi");
+            var app = AppSession.SignedIn(_cloud, _email);
             foreach (var speaker in speakers)
             {
                 app.Until(s => speaker.Log.Contains("<- Get PlayData"), 30);
             }
 
             return app;
+        }
+
+        /// <summary>Plays Melodia HiFi's Sunday Records on the one speaker and opens the full player at its first track.</summary>
+        private AppSession PlayingSundayRecords(SpeakerProcess speaker)
+        {
+            var app = SignedInWithSpeakers(speaker);
+            app.Do("item rvPlaylists 0");
+            app.Until(s => s.Contains("== PlaylistDetailsView") && s.Contains("\"5 tracks\""));
+            app.Do("tap play_button");
+            app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"));
+            app.Do("tap open_player_button");
+            string player = AppSession.Block(app.Until(s => AppSession.Block(s, "playerContainer").Contains("title TextView \"Letters Home\"")), "playerContainer");
+            Assert.Contains("text TextView \"The Paper Lanterns\"", player);
+            return app;
+        }
+
+        /// <summary>Opens Profile › Update music profiles and returns the position of the category.</summary>
+        private static int OpenFavourites(AppSession app, string category)
+        {
+            app.Do("tap menu_button");
+            app.Do($"item recyclerview {IndexOf(app.Screen, "recyclerview", "\"Profiles\"")}");
+            app.Do($"item recycler {IndexOf(app.Until(s => s.Contains("\"UPDATE MUSIC PROFILES\"")), "recycler", "\"UPDATE MUSIC PROFILES\"")}");
+            return IndexOf(app.Until(s => s.Contains("== FavouritesView") && s.Contains($"\"{category}\"")), "categoriesRecyclerView", $"\"{category}\"");
+        }
+
+        /// <summary>The account's taste profile once it meets the check (or after 10 s).</summary>
+        private JObject TasteOnceIt(AppSession app, string email, Func<JObject, bool> check)
+        {
+            for (int i = 0; ; i++)
+            {
+                var taste = JObject.Parse(Send(email, HttpMethod.Get, "/v1/user/tasteprofile"));
+                if (check(taste) || i == 10)
+                {
+                    return taste;
+                }
+
+                app.Do("wait 1");
+            }
         }
 
         /// <summary>Opens a station of home's recommended radio and taps Play.</summary>
@@ -246,21 +339,36 @@ namespace Raldalia.Tests
         }
 
 
-        /// <summary>Links the Melodia service to the account, as its sign-in page does.</summary>
-        private void LinkMelodia(string email)
+        /// <summary>Links a music service to the account, as its sign-in page does.</summary>
+        private void Link(string email, string service)
         {
             using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+            string url = (string)JObject.Parse(Send(email, HttpMethod.Post, $"/v1/user/services/{service}/authorize"))["authorize_url"];
+            var linked = http.Send(new HttpRequestMessage(HttpMethod.Get, url + "&username=ann&password=pw"));
+            Assert.Contains("result=success", linked.Headers.Location?.ToString());
+        }
+
+        /// <summary>Likes The Paper Lanterns, so home lists the artist on the profile.</summary>
+        private void LikeLanterns(string email) =>
+            Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"}]}");
+
+        /// <summary>Sends a request to the cloud as the account's user and returns the body.</summary>
+        private string Send(string email, HttpMethod method, string path, string json = null)
+        {
+            using var http = new HttpClient();
             var token = new HttpRequestMessage(HttpMethod.Post, _cloud.Url + "/v1/auth/token")
             {
                 Content = new StringContent($"{{\"grant_type\":\"password\",\"username\":\"{email}\",\"password\":\"secret123\"}}", Encoding.UTF8, "application/json"),
             };
             token.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("id:secret")));
-            string access = (string)JObject.Parse(http.Send(token).Content.ReadAsStringAsync().Result)["access_token"];
-            var authorize = new HttpRequestMessage(HttpMethod.Post, _cloud.Url + "/v1/user/services/melodia/authorize");
-            authorize.Headers.Authorization = new AuthenticationHeaderValue("Bearer", access);
-            string url = (string)JObject.Parse(http.Send(authorize).Content.ReadAsStringAsync().Result)["authorize_url"];
-            var linked = http.Send(new HttpRequestMessage(HttpMethod.Get, url + "&username=ann&password=pw"));
-            Assert.Contains("result=success", linked.Headers.Location?.ToString());
+            var request = new HttpRequestMessage(method, _cloud.Url + path)
+            {
+                Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json"),
+            };
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(http.Send(token).Content.ReadAsStringAsync().Result)["access_token"]);
+            var response = http.Send(request);
+            Assert.True(response.IsSuccessStatusCode, path + " refused: " + response.StatusCode);
+            return response.Content.ReadAsStringAsync().Result;
         }
     }
 }

@@ -467,15 +467,17 @@ namespace Raldalia.Application.ViewModels.Player
         /// </summary>
         private void OnDislike()
         {
+            // Taken before Dislike skips: read on the background thread, it could already be the next track.
+            var track = Player.GetCurrentPlayingTrack();
             if (IsDisliked)
             {
                 Player.Undislike();
-                _threading.ToBackground(() => _taste.Delete(Player.GetCurrentPlayingTrack()));
+                _threading.ToBackground(() => _taste.Delete(track));
             }
             else
             {
                 Player.Dislike();
-                _threading.ToBackground(() => _taste.AddDislike(Player.GetCurrentPlayingTrack()));
+                _threading.ToBackground(() => _taste.AddDislike(track));
             }
 
             IsDisliked = !IsDisliked;
