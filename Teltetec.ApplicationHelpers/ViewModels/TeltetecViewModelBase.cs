@@ -18,6 +18,7 @@ namespace Teltetec.ApplicationHelpers.ViewModels
         private string _viewTitle;
         private bool _isBusy;
         private IBackgroundThreading _backgroundThreading;
+        private bool _closed;
 
         /// <summary>The screen's title.</summary>
         public string ViewTitle
@@ -66,10 +67,28 @@ namespace Teltetec.ApplicationHelpers.ViewModels
             return false;
         }
 
-        /// <summary>Closes this screen; overrides add their clean-up and call the base to close.</summary>
+        /// <summary>
+        /// Called by the view once its screen has closed for good (by Close or by Back): runs the close clean-up
+        /// (<see cref="OnClose"/>) once. A view model that answers Back itself (overrides OnBack) closes itself as its
+        /// OnBack and OnClose say, so its OnClose is not run here.
+        /// </summary>
+        public void OnViewClosed()
+        {
+            if (!_closed && GetType().GetMethod(nameof(OnBack)).DeclaringType == typeof(TeltetecViewModelBase))
+            {
+                _closed = true;
+                OnClose();
+            }
+        }
+
+        /// <summary>Closes this screen (unless it has closed already); overrides add their clean-up and call the base to close.</summary>
         protected virtual void OnClose()
         {
-            Close(this);
+            if (!_closed)
+            {
+                _closed = true;
+                Close(this);
+            }
         }
 
         /// <summary>Shows a view model with no parameters, presented as the flags say.</summary>

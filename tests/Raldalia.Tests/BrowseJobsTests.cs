@@ -50,11 +50,15 @@ namespace Raldalia.Tests
             Assert.Contains("title TextView \"By genre\"", genre);
             Assert.Contains("title TextView \"Jazz\"", genre);
 
-            app.Do("tap back_button");
+            app.Do("back");
             app.Until(s => s.Contains("title TextView \"Airwaves Radio\"") && s.Contains("\"Local stations\""));
 
             app.Do("tap search_box");
             Assert.Contains("text TextView \"RADIO\" selected", app.Until(s => s.Contains("searchCategories")));
+            app.Do("back");
+            app.Until(s => s.Contains("\"Local stations\"") && !s.Contains("searchCategories"));
+            app.Do("back");
+            app.Until(s => s.Contains("BROWSE ALL") && !s.Contains("\"Local stations\""));
         }
 
         [Fact]
@@ -71,6 +75,11 @@ namespace Raldalia.Tests
             string album = app.Until(s => s.Contains("== AlbumDetailsView") && s.Contains("\"3 tracks\""));
             Assert.Contains("title TextView \"Paper Boats\"", album);
             Assert.Contains("title TextView \"Fold Me Up\"", album);
+
+            app.Do("back");
+            app.Until(s => s.Contains("BROWSE ALL"));
+            app.Do("tap search_button");
+            Assert.Contains("\"Paper Boats\"", app.Until(s => s.Contains("Recent searches")));
         }
 
         [Fact]

@@ -12,7 +12,8 @@ namespace Teltetec.DroidHelpers.Views.BaseInterfaces
     /// Base fragment showing a <typeparamref name="TViewModel"/>: its view is the layout inflated with bindings; the
     /// <see cref="IFragment"/> properties tell the presenter how to show it (by default: in the activity's content
     /// frame, no animations, not on the back stack, no backdrop). The view model's OnAppearing runs each time the
-    /// fragment resumes and OnDisappearing each time it pauses.
+    /// fragment resumes and OnDisappearing each time it pauses; once the fragment is gone for good (closed, popped, or
+    /// with its screen) the view model runs its close clean-up (OnViewClosed).
     /// </summary>
     public abstract class BaseFragment<TViewModel> : MvxFragment<TViewModel>, IFragment
         where TViewModel : TeltetecViewModelBase
@@ -69,6 +70,13 @@ namespace Teltetec.DroidHelpers.Views.BaseInterfaces
         {
             BasePresenter.FragmentRemoved(this);
             base.OnDestroyView();
+        }
+
+        /// <summary>The fragment is gone for good: its view model runs its close clean-up.</summary>
+        public override void OnDestroy()
+        {
+            ViewModel?.OnViewClosed();
+            base.OnDestroy();
         }
     }
 }

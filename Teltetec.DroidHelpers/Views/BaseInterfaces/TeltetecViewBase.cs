@@ -1,6 +1,8 @@
 // Replaces the maker's missing Teltetec.DroidHelpers.Views.BaseInterfaces.TeltetecViewBase (activity base of every screen).
 using System.ComponentModel;
+using System.Linq;
 using Android.OS;
+using MvvmCross.Droid.Views;
 using MvvmCross.Droid.Support.V7.AppCompat;
 using Teltetec.ApplicationHelpers.ViewModels;
 using Teltetec.Core.Infrastructure.Utilities.Extensions;
@@ -13,7 +15,9 @@ namespace Teltetec.DroidHelpers.Views.BaseInterfaces
     /// the layout with bindings, adds missing fragment containers (<see cref="AddFragmentContainersIfMissing"/>), then
     /// calls <see cref="OnContentSet"/> and follows the view model's property changes
     /// (<see cref="OnViewModelPropertyChangeFired"/>, on the UI thread). The view model's OnAppearing runs each time the
-    /// screen resumes and OnDisappearing each time it pauses; Back asks the view model first (OnBack).
+    /// screen resumes and OnDisappearing each time it pauses; Back asks the view models first (OnBack): the fragments'
+    /// from the front down to the first one on the back stack, then the activity's. When the screen closes for good its
+    /// view model runs its close clean-up (OnViewClosed).
     /// </summary>
     public abstract class TeltetecViewBase<TViewModel> : MvxAppCompatActivity<TViewModel>
         where TViewModel : TeltetecViewModelBase
@@ -74,9 +78,22 @@ namespace Teltetec.DroidHelpers.Views.BaseInterfaces
             base.OnPause();
         }
 
-        /// <summary>Back goes to the view model first; when it does not handle it, the screen goes back as usual.</summary>
+        /// <summary>Back goes to the view models first (the front fragments', then the activity's); when none handles it, the screen goes back as usual.</summary>
         public override void OnBackPressed()
         {
+            foreach (var fragment in SupportFragmentManager.Fragments.Reverse())
+            {
+                if ((fragment as IMvxAndroidView)?.ViewModel is TeltetecViewModelBase front && front.OnBack())
+                {
+                    return;
+                }
+
+                if ((fragment as IFragment)?.AddToBackStack == true)
+                {
+                    break;
+                }
+            }
+
             if (ViewModel?.OnBack() == true)
             {
                 return;
@@ -85,7 +102,7 @@ namespace Teltetec.DroidHelpers.Views.BaseInterfaces
             base.OnBackPressed();
         }
 
-        /// <summary>Stops following the view model.</summary>
+        /// <summary>Stops following the view model; a finishing screen's view model runs its close clean-up.</summary>
         protected override void OnDestroy()
         {
             if (_observed != null)
@@ -95,6 +112,11 @@ namespace Teltetec.DroidHelpers.Views.BaseInterfaces
             }
 
             BasePresenter.ActivityDestroyed(this);
+            if (IsFinishing)
+            {
+                ViewModel?.OnViewClosed();
+            }
+
             base.OnDestroy();
         }
 
