@@ -157,10 +157,7 @@ namespace Raldalia.Tests
             app.Do("item rvRadio 1");
             app.Until(s => s.Contains("== RadioDetailsView") && s.Contains("\"Neon 101\""));
 
-            app.Do("tap preset_button");
-            app.Until(s => s.Contains("\"REPLACE PRESET\"") && s.Contains("[4] - LinearLayout"));
-            app.Do("item RecyclerView 2");
-            app.Until(s => s.Contains("== RadioDetailsView"));
+            SaveToThirdPreset(app, "RadioDetailsView");
             Assert.Contains("state preset 3: (empty) -> Neon 101", speaker.Log);
 
             app.Do("back");
@@ -293,12 +290,17 @@ namespace Raldalia.Tests
             app.Do("item rvPlaylists 0");
             app.Until(s => s.Contains("== PlaylistDetailsView") && s.Contains("\"5 tracks\""));
 
+            SaveToThirdPreset(app, "PlaylistDetailsView");
+            Assert.Contains("state preset 3: (empty) -> Sunday Records", speaker.Log);
+        }
+
+        /// <summary>Saves the open details screen's content to the third preset (the picker's third row), back on that screen.</summary>
+        private static void SaveToThirdPreset(AppSession app, string view)
+        {
             app.Do("tap preset_button");
             app.Until(s => s.Contains("\"REPLACE PRESET\"") && s.Contains("[4] - LinearLayout"));
             app.Do("item RecyclerView 2");
-
-            app.Until(s => s.Contains("== PlaylistDetailsView"));
-            Assert.Contains("state preset 3: (empty) -> Sunday Records", speaker.Log);
+            app.Until(s => s.Contains("== " + view));
         }
 
         /// <summary>The account SignedInWithSpeakers made.</summary>
