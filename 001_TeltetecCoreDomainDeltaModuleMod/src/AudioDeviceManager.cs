@@ -141,7 +141,9 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             {
                 _initialised = true;
                 Logger.Debug("Scanning for devices");
-                _deviceRepository.Clear();
+                // The repository is not cleared here: a speaker already listed from a heartbeat would
+                // stay in the list as the old instance while the search stored a new one, which then
+                // got the speaker's updates (a rename never reached the list).
                 _deviceDiscovery.Search();
             }
         }

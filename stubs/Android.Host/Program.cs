@@ -1,7 +1,7 @@
 // The Android host's part (cannot run here): starts Raldalia as Android would (constructs the app's Application,
 // calls OnCreate, launches the [Activity(MainLauncher = true)] activity) and from then on drives the Android
 // stand-in: the activity stack, fragments, the UI loop, dialogs and toasts. It reads commands from standard input
-// (or --script <file>) and prints the screen after each: screen, tap <view id name>, type <view id name> <text>,
+// (or --script <file>) and prints the screen after each: screen, tap <view id name> [n], type <view id name> <text>,
 // item <list id name> <index>, swipe <view id name> [left|right], drag <list id name> <index> <target id name> [n], slide <view id name> <x> <y>, back, wait <seconds>, answer <text>, background <seconds> (home button, then back to the app), enter <text field id name> (the keyboard's action key), quit. Between commands it keeps pumping the UI loop.
 using System;
 using System.Collections.Concurrent;
@@ -177,8 +177,11 @@ namespace Raldalia.Stubs.DroidHost
                     return;
                 }
             }
+            // tap <view id name> [n]: the n-th view of that name, from 0, as drag takes it.
+            var parts = name.Split(' ');
+            var first = parts.Length == 2 && int.TryParse(parts[1], NumberStyles.None, CultureInfo.InvariantCulture, out int nth) ? Nth(parts[0], nth) : FindView(name);
             // As on a phone, a tap on a view that does not listen goes to the nearest parent that does.
-            for (var view = FindView(name); view != null; view = view.Parent as View)
+            for (var view = first; view != null; view = view.Parent as View)
             {
                 if (view.PerformClick())
                 {
@@ -263,7 +266,7 @@ namespace Raldalia.Stubs.DroidHost
         {
             var parts = rest.Split(' ');
             int nth = parts.Length > 3 ? int.Parse(parts[3], CultureInfo.InvariantCulture) : 0;
-            var target = Tree(Activities.LastOrDefault()?.Window.DecorView).Where(v => v.Visibility == ViewStates.Visible && ScreenPrinter.IdName(v) == parts.ElementAtOrDefault(2)).ElementAtOrDefault(nth);
+            var target = Nth(parts.ElementAtOrDefault(2), nth);
             var item = parts.Length >= 3 && FindView(parts[0]) is RecyclerView list && int.TryParse(parts[1], out int index) ? list.FindViewHolderForAdapterPosition(index)?.ItemView : null;
             var source = item == null ? null : Tree(item).FirstOrDefault(v => v.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, 20, 200, 0)));
             if (source == null)
@@ -295,6 +298,10 @@ namespace Raldalia.Stubs.DroidHost
             view.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Move, toX, toY, 0));
             view.DispatchTouchEvent(MotionEvent.Obtain(0, 200, MotionEventActions.Up, toX, toY, 0));
         }
+
+        /// <summary>The n-th visible view (from 0) of the front activity with the id name.</summary>
+        private View Nth(string name, int nth) =>
+            Tree(Activities.LastOrDefault()?.Window.DecorView).Where(v => v.Visibility == ViewStates.Visible && ScreenPrinter.IdName(v) == name).ElementAtOrDefault(nth);
 
         /// <summary>The views under the view, children before their parent.</summary>
         private static IEnumerable<View> Tree(View view) => view == null ? Enumerable.Empty<View>() :

@@ -112,15 +112,18 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void TappingAutoPowerOffTurnsItOffOnTheSpeaker()
+        public void TappingAutoPowerOffTurnsItOffAndOnAgainOnTheSpeaker()
         {
             using var speaker = SpeakerProcess.Start("127.0.0.68", "Study_0905168");
             using var app = Settings("Study");
 
-            app.Do("item recycler 10");
+            app.Do("tap switch_value 1");
 
             Until(speaker, "state auto power: 10 -> 0");
             app.Until(s => Regex.IsMatch(s, "\"AUTO POWER OFF\"\\s+switch_value Switch \"\" unchecked"));
+            app.Do("tap switch_value 1");
+            Until(speaker, "state auto power: 0 -> 10");
+            app.Until(s => Regex.IsMatch(s, "\"AUTO POWER OFF\"\\s+switch_value Switch \"\" checked"));
         }
 
         [Fact]

@@ -335,7 +335,7 @@ namespace Android.Views
             return true;
         }
 
-        /// <summary>Host side of drag and drop: ends the current drag by dropping on the target (Entered, Drop, Exited) or nowhere (null), then Ended to all.</summary>
+        /// <summary>Host side of drag and drop: ends the current drag by dropping on the target (Entered, Drop, Exited) or nowhere (null), then Ended to all; only views still attached get them.</summary>
         public static bool DropOn(View target)
         {
             var (state, listeners) = _drag;
@@ -349,9 +349,13 @@ namespace Android.Views
             {
                 target.DispatchDragEvent(new DragEvent(DragAction.Entered, state));
                 dropped = target.DispatchDragEvent(new DragEvent(DragAction.Drop, state));
-                target.DispatchDragEvent(new DragEvent(DragAction.Exited, state));
+                // As on Android, drag events go only to attached views: a list row the drop recycled gets no more.
+                if (target.IsAttachedToWindow)
+                {
+                    target.DispatchDragEvent(new DragEvent(DragAction.Exited, state));
+                }
             }
-            listeners.ForEach(v => v.DispatchDragEvent(new DragEvent(DragAction.Ended, state) { Result = dropped }));
+            listeners.Where(v => v.IsAttachedToWindow).ToList().ForEach(v => v.DispatchDragEvent(new DragEvent(DragAction.Ended, state) { Result = dropped }));
             return dropped;
         }
 

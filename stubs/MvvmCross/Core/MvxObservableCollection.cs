@@ -5,10 +5,14 @@ using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using MvvmCross.Platform.Core;
 
 namespace MvvmCross.Core.ViewModels
 {
-    /// <summary>ObservableCollection with range operations that raise one CollectionChanged each.</summary>
+    /// <summary>
+    /// ObservableCollection with range operations that raise one CollectionChanged each. As in MvvmCross, its events
+    /// are raised on the main thread (inline there, queued from other threads), so bound views change only on the UI loop.
+    /// </summary>
     public class MvxObservableCollection<T> : ObservableCollection<T>
     {
         /// <summary>Creates an empty collection.</summary>
@@ -98,6 +102,18 @@ namespace MvvmCross.Core.ViewModels
             }
 
             RaiseChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, removed, start));
+        }
+
+        /// <summary>Raises CollectionChanged on the main thread.</summary>
+        protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+        {
+            MvxMainThreadDispatcherHelper.Current.RequestMainThreadAction(() => base.OnCollectionChanged(e));
+        }
+
+        /// <summary>Raises PropertyChanged on the main thread.</summary>
+        protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+        {
+            MvxMainThreadDispatcherHelper.Current.RequestMainThreadAction(() => base.OnPropertyChanged(e));
         }
 
         private void RaiseChanged(NotifyCollectionChangedEventArgs args)
