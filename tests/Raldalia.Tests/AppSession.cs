@@ -7,6 +7,7 @@ using System.Net.Http;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Raldalia.Tests
@@ -55,6 +56,33 @@ namespace Raldalia.Tests
             request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("id:secret")));
             var response = http.Send(request);
             Assert.True(response.IsSuccessStatusCode, "registration refused: " + response.StatusCode);
+        }
+
+        /// <summary>Sends a request as the account's user (signed in with its password) and returns the body.</summary>
+        public string Send(string email, HttpMethod method, string path, string json = null)
+        {
+            using var http = new HttpClient();
+            var token = new HttpRequestMessage(HttpMethod.Post, Url + "/v1/auth/token")
+            {
+                Content = new StringContent($"{{\"grant_type\":\"password\",\"username\":\"{email}\",\"password\":\"secret123\"}}", Encoding.UTF8, "application/json"),
+            };
+            token.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("id:secret")));
+            var request = new HttpRequestMessage(method, Url + path)
+            {
+                Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json"),
+            };
+            request.Headers.Authorization = new System.Net.Http.Headers.AuthenticationHeaderValue("Bearer", (string)JObject.Parse(http.Send(token).Content.ReadAsStringAsync().Result)["access_token"]);
+            var response = http.Send(request);
+            Assert.True(response.IsSuccessStatusCode, path + " refused: " + response.StatusCode);
+            return response.Content.ReadAsStringAsync().Result;
+        }
+
+        /// <summary>Links a music service to the account, as its sign-in page does.</summary>
+        public void Link(string email, string service)
+        {
+            string url = (string)JObject.Parse(Send(email, HttpMethod.Post, $"/v1/user/services/{service}/authorize"))["authorize_url"];
+            using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
+            Assert.Contains("result=success", http.Send(new HttpRequestMessage(HttpMethod.Get, url + "&username=ann&password=pw")).Headers.Location?.ToString());
         }
 
         public void Dispose()

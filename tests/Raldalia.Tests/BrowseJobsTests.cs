@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -156,7 +154,7 @@ namespace Raldalia.Tests
         public void C9_APlayMeMixOpensWithItsDescription()
         {
             string email = Account(linkMelodia: true);
-            Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"},{\"id\":\"ar-miravel\"}]}");
+            _cloud.Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"},{\"id\":\"ar-miravel\"}]}");
             using var app = AppSession.SignedIn(_cloud, email);
             app.Until(s => s.Contains("rvPlayMe"));
 
@@ -172,7 +170,7 @@ namespace Raldalia.Tests
         {
             string email = Account();
             string liked = string.Join(",", new[] { "lanterns", "miravel", "ironfern", "quartz", "ottoline", "bluecanal" }.Select(id => $"{{\"id\":\"ar-{id}\"}}"));
-            Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[" + liked + "]}");
+            _cloud.Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[" + liked + "]}");
             using var app = AppSession.SignedIn(_cloud, email);
             app.Until(s => s.Contains("title TextView \"See all\""));
 
@@ -193,12 +191,12 @@ namespace Raldalia.Tests
 
             app.Do("tap favourite_button");
 
-            for (int i = 0; i < 20 && !Send(_email, HttpMethod.Get, "/v1/user/tasteprofile", null).Contains("Lamplight Letters"); i++)
+            for (int i = 0; i < 20 && !_cloud.Send(_email, HttpMethod.Get, "/v1/user/tasteprofile").Contains("Lamplight Letters"); i++)
             {
                 app.Do("wait 1");
             }
 
-            var taste = JObject.Parse(Send(_email, HttpMethod.Get, "/v1/user/tasteprofile", null));
+            var taste = JObject.Parse(_cloud.Send(_email, HttpMethod.Get, "/v1/user/tasteprofile"));
             Assert.Equal("al-lanterns-1", (string)taste["liked_albums"][0]["id"]);
         }
 
@@ -222,7 +220,7 @@ namespace Raldalia.Tests
             string email = Account(linkMelodia);
             if (likeAnArtist)
             {
-                Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"}]}");
+                _cloud.Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"}]}");
             }
 
             return AppSession.SignedIn(_cloud, email);
@@ -244,35 +242,12 @@ namespace Raldalia.Tests
             _cloud.Register(_email);
             if (linkMelodia)
             {
-                string url = (string)JObject.Parse(Send(_email, HttpMethod.Post, "/v1/user/services/melodia/authorize", null))["authorize_url"];
-                using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-                Assert.Contains("result=success", http.Send(new HttpRequestMessage(HttpMethod.Get, url + "&username=ann&password=pw")).Headers.Location?.ToString());
+                _cloud.Link(_email, "melodia");
             }
 
             return _email;
         }
 
         /// <summary>Sends a request to the cloud as the account's user and returns the body.</summary>
-        private string Send(string email, HttpMethod method, string path, string json)
-        {
-            using var http = new HttpClient();
-            var token = new HttpRequestMessage(HttpMethod.Post, _cloud.Url + "/v1/auth/token")
-            {
-                Content = new StringContent($"{{\"grant_type\":\"password\",\"username\":\"{email}\",\"password\":\"secret123\"}}", Encoding.UTF8, "application/json"),
-            };
-            token.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("id:secret")));
-            string access = (string)JObject.Parse(http.Send(token).Content.ReadAsStringAsync().Result)["access_token"];
-            var request = new HttpRequestMessage(method, _cloud.Url + path);
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", access);
-            if (json != null)
-            {
-                request.Content = new StringContent(json, Encoding.UTF8, "application/json");
-            }
-
-            var response = http.Send(request);
-            Assert.True(response.IsSuccessStatusCode, path + " refused: " + response.StatusCode);
-            return response.Content.ReadAsStringAsync().Result;
-        }
-
     }
 }

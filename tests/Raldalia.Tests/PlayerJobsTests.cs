@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
-using System.Net.Http.Headers;
-using System.Text;
 using System.Text.RegularExpressions;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -59,7 +57,7 @@ namespace Raldalia.Tests
         {
             string email = CloudServer.NewEmail();
             _cloud.Register(email);
-            Link(email, "melodia");
+            _cloud.Link(email, "melodia");
             LikeLanterns(email);
             using var app = AppSession.SignedIn(_cloud, email);
 
@@ -218,7 +216,7 @@ namespace Raldalia.Tests
             using var cloud = CloudServer.StartWith("--country", "se");
             string email = CloudServer.NewEmail();
             cloud.Register(email);
-            Link(email, "spotify", cloud);
+            cloud.Link(email, "spotify");
             using var app = AppSession.SignedIn(cloud, email);
             app.Until(s => s.Contains("\"Nordic Mornings\""));
             app.Do("item rvPlaylists 0");
@@ -311,7 +309,7 @@ namespace Raldalia.Tests
         {
             _email = CloudServer.NewEmail();
             _cloud.Register(_email);
-            Link(_email, "melodiahifi");
+            _cloud.Link(_email, "melodiahifi");
             var app = AppSession.SignedIn(_cloud, _email);
             foreach (var speaker in speakers)
             {
@@ -349,7 +347,7 @@ namespace Raldalia.Tests
         {
             for (int i = 0; ; i++)
             {
-                var taste = JObject.Parse(Send(email, HttpMethod.Get, "/v1/user/tasteprofile"));
+                var taste = JObject.Parse(_cloud.Send(email, HttpMethod.Get, "/v1/user/tasteprofile"));
                 if (check(taste) || i == 10)
                 {
                     return taste;
@@ -378,39 +376,8 @@ namespace Raldalia.Tests
             return at;
         }
 
-
-        /// <summary>Links a music service to the account, as its sign-in page does.</summary>
-        private void Link(string email, string service, CloudServer cloud = null)
-        {
-            cloud ??= _cloud;
-            using var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false });
-            string url = (string)JObject.Parse(Send(email, HttpMethod.Post, $"/v1/user/services/{service}/authorize", cloud: cloud))["authorize_url"];
-            var linked = http.Send(new HttpRequestMessage(HttpMethod.Get, url + "&username=ann&password=pw"));
-            Assert.Contains("result=success", linked.Headers.Location?.ToString());
-        }
-
         /// <summary>Likes The Paper Lanterns, so home lists the artist on the profile.</summary>
         private void LikeLanterns(string email) =>
-            Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"}]}");
-
-        /// <summary>Sends a request to the cloud as the account's user and returns the body.</summary>
-        private string Send(string email, HttpMethod method, string path, string json = null, CloudServer cloud = null)
-        {
-            using var http = new HttpClient();
-            cloud ??= _cloud;
-            var token = new HttpRequestMessage(HttpMethod.Post, cloud.Url + "/v1/auth/token")
-            {
-                Content = new StringContent($"{{\"grant_type\":\"password\",\"username\":\"{email}\",\"password\":\"secret123\"}}", Encoding.UTF8, "application/json"),
-            };
-            token.Headers.Authorization = new AuthenticationHeaderValue("Basic", Convert.ToBase64String(Encoding.UTF8.GetBytes("id:secret")));
-            var request = new HttpRequestMessage(method, cloud.Url + path)
-            {
-                Content = json == null ? null : new StringContent(json, Encoding.UTF8, "application/json"),
-            };
-            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", (string)JObject.Parse(http.Send(token).Content.ReadAsStringAsync().Result)["access_token"]);
-            var response = http.Send(request);
-            Assert.True(response.IsSuccessStatusCode, path + " refused: " + response.StatusCode);
-            return response.Content.ReadAsStringAsync().Result;
-        }
+            _cloud.Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"}]}");
     }
 }
