@@ -8,7 +8,7 @@ namespace Raldalia.Tests
 {
     /// <summary>
     /// Area G (main menu, help, about, vendor site, speaker registration) and area H (background jobs: speakers
-    /// registered with the cloud, firmware prompt, language change, analytics, suspend/resume), run through the program as it runs; background jobs are judged by what reaches
+    /// registered with the cloud, firmware prompt, last speaker at launch, language change, analytics, suspend/resume), run through the program as it runs; background jobs are judged by what reaches
     /// the cloud stand-in.
     /// </summary>
     [Collection("App")]
@@ -168,6 +168,33 @@ namespace Raldalia.Tests
             Directory.Delete(dataDir, true);
 
             bool Fetched(int after) => _cloud.Process.Lines.Skip(after).Any(l => l.Contains("GET /v1/user/tasteprofile -> 200") && l.Contains(userId));
+        }
+
+        [Fact]
+        public void AtLaunchTheLastUsedSpeakerStillPlayingIsShownInTheMiniPlayer()
+        {
+            using var speaker = SpeakerProcess.Start("127.0.0.83", "Kitchen_0903183");
+            string dataDir = Directory.CreateTempSubdirectory("raldalia-h").FullName;
+            var settings = new Dictionary<string, string> { ["RALDALIA_DATA_DIR"] = dataDir };
+            string email = CloudServer.NewEmail();
+            _cloud.Register(email);
+            using (var first = AppSession.SignedIn(_cloud, email, settings: settings))
+            {
+                first.Until(_ => speaker.Log.Contains("<- Get PlayData"), 30);
+                first.Do("item rvRadio 0");
+                first.Until(s => s.Contains("== RadioDetailsView") && s.Contains("play_button"));
+                first.Do("tap play_button");
+                first.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"));
+            }
+
+            using (var app = AppSession.Start(_cloud, settings))
+            {
+                app.Until(s => s.Contains("== MainContainerView"));
+                string player = AppSession.Block(app.Until(s => AppSession.Block(s, "miniPlayerContainer").Contains("pause_button"), 30), "miniPlayerContainer");
+                Assert.Contains("Harbour FM", player);
+            }
+
+            Directory.Delete(dataDir, true);
         }
 
         [Fact]
