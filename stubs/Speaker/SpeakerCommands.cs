@@ -581,7 +581,7 @@ namespace Raldalia.Stubs.Speaker
             }
 
             var list = c.Index != null;
-            var playObject = c.Tracks?[c.Index ?? 0] is JObject track
+            var playObject = list && c.Tracks?[c.Index.Value] is JObject track
                 ? new JObject(track) { ["controls"] = new JObject { ["can_skip_next"] = c.Index + 1 < c.Tracks.Count, ["can_skip_prev"] = c.Index > 0 } }
                 : list
                 ? new JObject { ["type"] = "song", ["Name"] = $"{c.Title} - track {c.Index + 1}", ["ArtistName"] = c.Title }

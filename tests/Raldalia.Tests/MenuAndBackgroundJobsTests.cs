@@ -173,7 +173,7 @@ namespace Raldalia.Tests
         [Fact]
         public void AtLaunchTheLastUsedSpeakerStillPlayingIsShownInTheMiniPlayer()
         {
-            using var speaker = SpeakerProcess.Start("127.0.0.83", "Kitchen_0903183");
+            using var speaker = SpeakerProcess.Start("127.0.0.83", "Kitchen_0903183", "--api-url", _cloud.Url);
             string dataDir = Directory.CreateTempSubdirectory("raldalia-h").FullName;
             var settings = new Dictionary<string, string> { ["RALDALIA_DATA_DIR"] = dataDir };
             string email = CloudServer.NewEmail();
