@@ -75,9 +75,9 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 						}
 					}
 
-					// The counter is post-incremented, so a join that succeeds on the fifth
-					// attempt leaves it at 5 and is still treated as a failure here.
-					if (_udpMulticastJoinRetryCount >= 5)
+					// The counter is post-incremented, so it only exceeds 5 once all five
+					// attempts have failed.
+					if (_udpMulticastJoinRetryCount > 5)
 					{
 						Logger.Error(string.Format("Retry limit exceeded when joining multicast UDP group - giving up"));
 						return; // We really can't do anything here so return
