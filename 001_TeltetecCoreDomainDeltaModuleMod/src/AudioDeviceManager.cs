@@ -311,9 +311,14 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             _deviceDiscovery.Pause();
 
             var devices = GetDevicesInZone(soundspace.Name);
-            // Takes the first device in the zone as master; if the zone has no devices this is
-            // null and the next line throws before any command is sent.
+            // Takes the first device in the zone as master; if the zone has no devices there is
+            // nothing to rename, so discovery resumes and no command is sent.
             var masterDevice = devices.FirstOrDefault();
+            if (masterDevice == null)
+            {
+                _deviceDiscovery.Resume();
+                return;
+            }
             var stereoPairId = masterDevice.StereoPairId;
             // Channel states are captured before unlinking so they can be restored after the
             // relink, in case the devices change their channel while regrouping.
