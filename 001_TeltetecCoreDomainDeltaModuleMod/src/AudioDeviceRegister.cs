@@ -268,7 +268,10 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             lock (_queueLock)
             {
                 _deviceQueue.Enqueue(device);
+                _resetEvent.Set();
             }
+
+            StartEngine();
         }
     }
 }
