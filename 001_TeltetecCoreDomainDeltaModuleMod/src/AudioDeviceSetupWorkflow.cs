@@ -165,7 +165,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
                 SwitchBackToOriginalWifi();
 
-                _timeoutCancellation.Cancel();
+                _timeoutCancellation?.Cancel();
 
                 _tcs.TrySetCanceled();
             }
@@ -191,9 +191,18 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
         {
             Logger.Debug("Checking device is still in setup mode");
 
+            var tcs = _tcs;
+
             // The speaker's setup network has the device name as its SSID; if it is gone, the
             // speaker has left setup mode.
-            if (!await _wifiDiscoveryService.CanConnect(new WifiPoint(_device.Name)))
+            var canConnect = await _wifiDiscoveryService.CanConnect(new WifiPoint(_device.Name));
+
+            if (tcs.Task.IsCanceled)
+            {
+                return;
+            }
+
+            if (!canConnect)
             {
                 Logger.Error($"Device {_device.Name} is no longer in setup mode");
 
@@ -230,6 +239,8 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
         private async Task DoConfigureNetwork(AudioDevice device)
         {
+            var tcs = _tcs;
+
             CurrentState = State.ChangingDeviceWiFi;
 
             _waitingForDeviceConfigured = true;
@@ -238,7 +249,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
             // The command is resent every 500 ms until the speaker acknowledges it, for at most 10
             // tries, which is about 5 seconds.
-            while (_waitingForDeviceConfigured && retryCount < 10)
+            while (_waitingForDeviceConfigured && retryCount < 10 && !tcs.Task.IsCanceled)
             {
                 _deviceManager.SendCommand(new ConfigureNetworkCommand(_wifiPoint, WifiConfigurationMethod.OPEN_AP), device);
 
@@ -247,6 +258,13 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
                 await Task.Delay(500);
 
                 retryCount++;
+            }
+
+            if (tcs.Task.IsCanceled)
+            {
+                // ConnectToDevice entered pairing mode and Cancel does not leave it.
+                _deviceManager.ExitPairingMode();
+                return;
             }
 
             Logger.Debug($"Changing device network, waiting for device '{_device.Name}' to appear on target network...");
