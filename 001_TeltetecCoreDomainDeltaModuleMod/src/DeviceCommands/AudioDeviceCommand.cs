@@ -38,6 +38,14 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands
         public virtual bool MaskMessageData { get { return false; } }
 
         /// <summary>
+        /// Escapes backslashes and quotes so that a value can be joined into a JSON string.
+        /// </summary>
+        protected static string EscapeJson(string value)
+        {
+            return value?.Replace("\\", "\\\\").Replace("\"", "\\\"");
+        }
+
+        /// <summary>
         /// Frame layout: byte 2 is the command type, bytes 3–4 the message type (high byte first),
         /// byte 5 the status, and the payload starts at byte 10. Any parse failure returns null.
         /// </summary>

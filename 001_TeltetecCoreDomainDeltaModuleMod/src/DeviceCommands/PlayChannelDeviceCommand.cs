@@ -34,9 +34,9 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands
             {
                 MessageData =
                     "{" +
-                    "\"play_identity\":\"" + stationId + "\"," +
-                    "\"play_title\":\"" + stationName + "\"," +
-                    "\"play_type\":\"" + channelType + "\"" + 
+                    "\"play_identity\":\"" + EscapeJson(stationId) + "\"," +
+                    "\"play_title\":\"" + EscapeJson(stationName) + "\"," +
+                    "\"play_type\":\"" + EscapeJson(channelType) + "\"" + 
                     startIndexCommandData +
                     "}";
             }
@@ -44,10 +44,10 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands
             {
                 MessageData =
                 "{" +
-                "\"play_identity\":\"" + stationId + "\"," +
-                "\"play_title\":\"" + stationName + "\"," +
-                "\"play_type\":\"" + channelType + "\"," +
-                "\"token\":\"" + token + "\"" + 
+                "\"play_identity\":\"" + EscapeJson(stationId) + "\"," +
+                "\"play_title\":\"" + EscapeJson(stationName) + "\"," +
+                "\"play_type\":\"" + EscapeJson(channelType) + "\"," +
+                "\"token\":\"" + EscapeJson(token) + "\"" + 
                 startIndexCommandData +
                 "}";
             }
