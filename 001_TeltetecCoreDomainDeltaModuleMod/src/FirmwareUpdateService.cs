@@ -19,6 +19,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
         private readonly IAudioDeviceManager _deviceManager;
         private List<FirmwareCheckResponse> _results = new List<FirmwareCheckResponse>();
         private readonly object _resultLock = new object();
+        private readonly List<AudioDevice> _pendingDevices = new List<AudioDevice>();
         private int _foundDevices = 0;
         private int _checkResults = 0;
         private bool _completed = false;
@@ -58,7 +59,17 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
         public void Resume()
         {
-            _isActive = true;
+            List<AudioDevice> pending;
+            lock (_resultLock)
+            {
+                _isActive = true;
+                pending = new List<AudioDevice>(_pendingDevices);
+                _pendingDevices.Clear();
+            }
+            foreach (var pendingDevice in pending)
+            {
+                _firmwareUpdateCheck.CheckForUpdates(pendingDevice);
+            }
         }
 
         private Task OnAudioDeviceFound(AudioDevice device)
@@ -66,14 +77,23 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             // The count grows as soon as a device is found. Checks answering before later devices
             // appear therefore cannot complete the batch early.
             _foundDevices++;
-            // Each check starts 10 seconds after discovery. If paused at that point, the check is
-            // skipped and never answers, so the counts can no longer meet.
+            // Each check starts 10 seconds after discovery. If paused at that point, the check
+            // waits and runs when the service resumes.
             return Task.Delay(10*1000).ContinueWith(t => DoCheck(device));
         }
 
         private void DoCheck(AudioDevice device)
         {
-            if (_isActive)
+            bool run;
+            lock (_resultLock)
+            {
+                run = _isActive;
+                if (!run)
+                {
+                    _pendingDevices.Add(device);
+                }
+            }
+            if (run)
             {
                 _firmwareUpdateCheck.CheckForUpdates(device);
             }
