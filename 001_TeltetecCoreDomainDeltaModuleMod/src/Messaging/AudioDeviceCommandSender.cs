@@ -258,12 +258,13 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
             Logger.Debug($"Starting command sender thread {_engineThreadCount}");
             _tokenSource = new CancellationTokenSource();
             _engineRunning = true;
-            Task.Run(() => EngineLoop(), _tokenSource.Token);
+            var token = _tokenSource.Token;
+            Task.Run(() => EngineLoop(token), token);
         }
 
-        private async Task EngineLoop()
+        private async Task EngineLoop(CancellationToken token)
         {
-            while (_engineRunning)
+            while (_engineRunning && !token.IsCancellationRequested)
             {
                 // Blocks until a command is queued or the engine is stopped.
                 _resetEvent.WaitOne();
@@ -271,7 +272,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
                 UdpMessage udpMessage = null;
                 do
                 {
-                    if (!_engineRunning)
+                    if (!_engineRunning || token.IsCancellationRequested)
                     {
                         break;
                     }
@@ -291,9 +292,20 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
                         // queue. If none are left, the flush event is signalled and the loop waits
                         // again.
                         await Task.Delay(500);
+                        if (token.IsCancellationRequested)
+                        {
+                            break;
+                        }
                         if (!RequeuePendingCommands())
                         {
-                            _flushEvent.Set();
+                            lock (_queueLock)
+                            {
+                                if (_commandQueue.Count > 0)
+                                {
+                                    continue;
+                                }
+                                _flushEvent.Set();
+                            }
                             break;
                         }
                         continue;
