@@ -55,8 +55,8 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
 
                 if (!initialized)
                 {
-                    // The flag is set before listening starts, so a failed start is not retried
-                    // until ReInit or Stop clears it.
+                    // The flag is set before listening starts and cleared again if the start
+                    // fails, so a later call retries.
                     initialized = true;
                     try
                     {
@@ -71,6 +71,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
                     catch (Exception e)
                     {
                         Logger.Debug($"Exception initializing AudioDeviceMessageReceiver {GetType().Name} : {e}");
+                        initialized = false;
                         if (System.Diagnostics.Debugger.IsAttached)
                         {
                             System.Diagnostics.Debugger.Break();
