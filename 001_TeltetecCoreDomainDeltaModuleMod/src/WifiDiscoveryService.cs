@@ -110,6 +110,10 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             // 0. It is then raised by one, so an existing entry outranks all the others. Example:
             // saved priorities 3 and 7 give 8.
             int highestPriority = 0;
+            if (_wifiManager == null)
+            {
+                _wifiManager = (WifiManager)Application.Context.GetSystemService(Context.WifiService);
+            }
             var configuredNetworks = _wifiManager.ConfiguredNetworks;
 
             var configuredNetworkCount = configuredNetworks == null ? "null" : configuredNetworks.Count.ToString();
