@@ -223,11 +223,11 @@ namespace Raldalia.Application.Services
                     return await CheckForRemoteDevices(result, dynamicContent, null, profileId: profileId);
                 }
 
-                if (device != null)
+                if (device != null && audioDevice != null)
                 {
-                    // The cast throws if the caller passed a soundspace rather than a single
-                    // AudioDevice.
-                    return await PlayOnRemoteDevice(dynamicContent, profileId, FromAudioDevice((AudioDevice)device), result);
+                    // A soundspace passed by the caller has already been resolved to one of its
+                    // zone's speakers.
+                    return await PlayOnRemoteDevice(dynamicContent, profileId, FromAudioDevice(audioDevice), result);
                 }
             }
 
@@ -798,7 +798,7 @@ namespace Raldalia.Application.Services
             if (serviceAccount?.RemotePlaybackSupported == true || serviceAccount?.PlaybackUsesLauncher == true)
             {
                 requiresDevice = false;
-                return deviceResult;
+                return device != null ? CheckForConnectedDevices(device) : deviceResult;
             }
             deviceResult = CheckForConnectedDevices(device);
 
