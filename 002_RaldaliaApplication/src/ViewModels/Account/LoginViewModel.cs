@@ -379,6 +379,11 @@ namespace Raldalia.Application.ViewModels.Account
                             break;
                     }
                 }
+                catch
+                {
+                    IsBusy = false;
+                    throw;
+                }
                 finally
                 {
                     _activeLoginUI = null;
