@@ -101,6 +101,8 @@ namespace Raldalia.Application.ViewModels.ChooseSpeaker
             IsBusy = true;
 
             PlayabilityResult result = null;
+            try
+            {
             if (_objectSelected is DynamicContent dynamicSelected)
             {
                 result = await _playability.Play(dynamicSelected, device, null, _userProfileId, false, false);
@@ -119,7 +121,11 @@ namespace Raldalia.Application.ViewModels.ChooseSpeaker
                 result = await _playability.Play(trackSelected, device, _startIndex >= 0 ? _startIndex : null, false);
             }
 
-            IsBusy = false;
+            }
+            finally
+            {
+                IsBusy = false;
+            }
 
             // The popup closes when nothing was played or when the base handler returns true; the
             // close action lets the base handler close it later.
