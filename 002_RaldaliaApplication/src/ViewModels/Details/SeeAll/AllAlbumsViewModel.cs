@@ -157,6 +157,10 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
                     IsBusy = false;
                 });
             }
+            else
+            {
+                IsBusy = false;
+            }
         }
 
         private async Task OnLoadMore(LoadMorePlaceholder placeholder)
