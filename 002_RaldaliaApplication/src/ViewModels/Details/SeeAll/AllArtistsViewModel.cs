@@ -45,7 +45,7 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
             await base.OnAppearing();
 
             // If the profile or its liked artists are null, the list stays as it was and IsBusy
-            // stays true.
+            // is cleared.
             var profile = await _taste.Get(true);
 
             if (profile != null && profile.LikedArtists != null)
@@ -55,6 +55,10 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
                     Artists.ReplaceWith(profile.LikedArtists);
                     IsBusy = false;
                 });
+            }
+            else
+            {
+                InvokeOnMainThread(() => IsBusy = false);
             }
         }
 
