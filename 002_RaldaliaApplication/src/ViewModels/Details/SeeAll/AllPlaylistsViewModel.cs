@@ -91,7 +91,6 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
                 {
                     Playlists.ReplaceWith(playlists.Playlists);
 
-                    // If the request returns null, IsBusy stays true.
                     if (_totalNumberPlaylists > preFilterPlaylistsCount)
                     {
                         var placeholder = new LoadMorePlaceholder { Index = preFilterPlaylistsCount };
@@ -99,6 +98,10 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
                     }
                     IsBusy = false;
                 });
+            }
+            else
+            {
+                InvokeOnMainThread(() => IsBusy = false);
             }
         }
 
