@@ -256,12 +256,19 @@ namespace Raldalia.Application.ViewModels.Favourites
 
         /// <summary>
         /// The category goes through navigation as JSON, which Init deserialises in the new
-        /// instance. No persona is passed, so category screens opened here read the signed-in
-        /// user's profile.
+        /// instance. When a persona is set it is passed on too, so category screens opened here
+        /// read the same profile.
         /// </summary>
         private void OnCategorySelectedCommand(Category category)
         {
-            ShowViewModel<FavouritesViewModel>(new { categoryJson = JsonConvert.SerializeObject(category) });
+            if (_persona == null)
+            {
+                ShowViewModel<FavouritesViewModel>(new { categoryJson = JsonConvert.SerializeObject(category) });
+            }
+            else
+            {
+                ShowViewModel<FavouritesViewModel>(new { categoryJson = JsonConvert.SerializeObject(category), personaJson = JsonConvert.SerializeObject(_persona) });
+            }
         }
 
         /// <summary>
