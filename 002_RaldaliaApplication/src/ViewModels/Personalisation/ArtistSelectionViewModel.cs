@@ -167,6 +167,7 @@ namespace Raldalia.Application.ViewModels.Personalisation
             if (_selectedGenres != null && _selectedGenres.Any())
             {
                 results = await _api.MakeRequest<GetCategoryItemsApiRequest, List<ProfileCategoryItem>>(SetRequestParams);
+                results = results.Select(r => SelectedArtists.FirstOrDefault(s => s.Id != null && s.Id == r.Id) ?? r).ToList();
                 RecommendedArtists.ReplaceWith(Shuffle(results));
             }
             else
@@ -178,7 +179,7 @@ namespace Raldalia.Application.ViewModels.Personalisation
                 });
                 foreach (var a in artists)
                 {
-                    results.Add(ProfileCategoryItem.FromArtist(a));
+                    results.Add(SelectedArtists.FirstOrDefault(s => s.Id != null && s.Id == a.Id) ?? ProfileCategoryItem.FromArtist(a));
                 }
                 RecommendedArtists.ReplaceWith(results);
             }
@@ -411,6 +412,7 @@ namespace Raldalia.Application.ViewModels.Personalisation
 
             if (string.IsNullOrEmpty(searchText))
             {
+                IsBusy = false;
                 SearchText = null;
                 Dispatcher.RequestMainThreadAction(() =>
                 {
