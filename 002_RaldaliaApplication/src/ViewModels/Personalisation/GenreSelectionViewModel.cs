@@ -54,6 +54,10 @@ namespace Raldalia.Application.ViewModels.Personalisation
         public override async Task OnAppearing()
         {
             var categories = await _api.MakeRequest<GetCategoriesApiRequest, List<ProfileCategory>>();
+            if (categories == null)
+            {
+                categories = new List<ProfileCategory>();
+            }
 
             // A null result from the repository is treated as "nothing saved yet", so toggling
             // always has a list to work on.
