@@ -321,7 +321,7 @@ namespace Raldalia.Application.ViewModels.Profile
             IsUpdatingImage = false;
 
             // A null or empty result means the user cancelled, so the current image is kept.
-            if (!string.IsNullOrEmpty(result))
+            if (!string.IsNullOrEmpty(result) && UserInfo != null)
             {
                 UserInfo.ImageUri = result;
                 RaisePropertyChanged(nameof(ProfileImageUri));
