@@ -212,7 +212,7 @@ namespace Raldalia.Application.ViewModels.Registration
         private void OnDeviceCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             var notOwned =
-                _deviceManager.GetDevicesExcept(string.Empty).Where(x => !ConnectedDevices.Any(d => d.DeviceId == x.Id));
+                _deviceManager.GetDevicesExcept(string.Empty).Where(x => !ConnectedDevices.Any(d => string.Equals(d.DeviceId, x.Id, StringComparison.OrdinalIgnoreCase)));
 
             foreach (var device in notOwned)
             {
@@ -234,7 +234,7 @@ namespace Raldalia.Application.ViewModels.Registration
                 _ipLookupInfo = await _api.MakeRequest<IpMapApiRequest, IpLookupInfo>();
             }
 
-            var audioDevice = _deviceManager.GetDeviceById(deviceId);
+            var audioDevice = _deviceManager.GetDevicesExcept(string.Empty).FirstOrDefault(d => string.Equals(d.Id, deviceId, StringComparison.OrdinalIgnoreCase));
 
             // if we have both the ipinfo and device
             if (audioDevice != null && _ipLookupInfo != null)
