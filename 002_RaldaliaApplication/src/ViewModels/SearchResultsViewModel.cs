@@ -220,6 +220,7 @@ namespace Raldalia.Application.ViewModels
         async Task SaveRecentSearch(SearchResult searchResult)
         {
             SearchResult recentResult;
+            var snapshot = new TaskCompletionSource<System.Collections.Generic.List<SearchResult>>();
 
             // Entries are matched by Ref when the selected result has one, otherwise by Id, so a
             // result with a Ref and one without never match each other.
@@ -244,6 +245,7 @@ namespace Raldalia.Application.ViewModels
                     {
                         RecentSearches.RemoveAt(RecentSearches.Count - 1);
                     }
+                    snapshot.SetResult(RecentSearches.ToList());
                 });
             }
             else
@@ -256,12 +258,13 @@ namespace Raldalia.Application.ViewModels
                     var oldIndex = RecentSearches.IndexOf(recentResult);
 
                     RecentSearches.Move(oldIndex, 0);
+                    snapshot.SetResult(RecentSearches.ToList());
                 });
             }
 
-            // The snapshot is taken right after the changes are posted, without waiting for them
-            // to run, so it can miss the insert or move just requested.
-            await _cache.Save(RecentSearches.ToList());
+            // The snapshot is taken on the main thread right after the insert or move runs, so it
+            // includes the change just requested.
+            await _cache.Save(await snapshot.Task);
         }
 
         async Task OnSelected(SearchResult item)
