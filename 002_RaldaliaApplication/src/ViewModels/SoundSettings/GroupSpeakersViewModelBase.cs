@@ -282,6 +282,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
             if (masterGroup.Item1 == null)
             {
                 Logger.Error($"GroupSpeakersViewModel.OnCreate called but no devices in group");
+                IsBusy = false;
                 return;
             }
 
@@ -297,6 +298,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
             {
                 Dialog.Show(Translation.groupspeakers_speakerlost_title, string.Format(Translation.groupspeakers_speakerlost_body,
                     devices.First(d => d.DeviceId == masterId).DeviceDisplayName), Translation.general_ok);
+                IsBusy = false;
                 return;
             }
 
@@ -309,6 +311,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 {
                     Dialog.Show(Translation.groupspeakers_speakerlost_title, string.Format(Translation.groupspeakers_speakerlost_body,
                         device.DeviceDisplayName), Translation.general_ok);
+                    IsBusy = false;
                     return;
                 }
                 devicesToConnect.Add(gwdevice);
