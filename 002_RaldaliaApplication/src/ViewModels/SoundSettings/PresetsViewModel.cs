@@ -483,7 +483,8 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                             // Combine the non-preset sources from the device with the preset sources we already have.
                             // That way any updates to presets will not override any existing preset sources
                             var existingSources = message.Sources.Where(s => !s.Source.ToString().Contains("Preset")).ToList();
-                            AudioSources.ReplaceRange(existingSources, (AudioSources.Count - existingSources.Count), existingSources.Count);
+                            var presetSources = AudioSources.Where(s => s.Preset != null || s.Source.ToString().Contains("Preset")).ToList();
+                            AudioSources.ReplaceWith(presetSources.Concat(existingSources).ToList());
                         }
                     }
                 }
