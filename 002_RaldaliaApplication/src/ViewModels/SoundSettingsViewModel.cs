@@ -438,7 +438,9 @@ namespace Raldalia.Application.ViewModels
 			{
 				_firmwareButtonAdded = true;
 				_updateButton = new TwoButtonsSettingsItem(Translation.speaker_settings_updatefirmware_button, UpdateFirmwareCommand, null, null);
-				InvokeOnMainThread(() => ConfigItemsList.Add(_updateButton));
+				// The queued lambda adds its own button, and none if the screen has gone meanwhile.
+				var button = _updateButton;
+				InvokeOnMainThread(() => { if (_updateButton == button) ConfigItemsList.Add(button); });
 			}
 		}
 
@@ -454,8 +456,9 @@ namespace Raldalia.Application.ViewModels
 				if (_updateButton != null)
 				{
 					// The removal is queued on the main thread while the field is cleared right
-					// away, so the queued lambda reads the field whenever it actually runs.
-					InvokeOnMainThread(() => ConfigItemsList.Remove(_updateButton));
+					// away, so the queued lambda works on a local copy of the button.
+					var button = _updateButton;
+					InvokeOnMainThread(() => ConfigItemsList.Remove(button));
 					_updateButton = null;
 				}
 			}
