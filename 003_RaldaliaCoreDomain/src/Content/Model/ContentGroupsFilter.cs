@@ -56,7 +56,8 @@ namespace Raldalia.Core.Domain.Content.Model
             {
                 //MyMix hack : Make sure MyMix has always only one radio playlist .
                 var temp = content.ToList();
-                temp.RemoveAt(0);
+                var kept = temp.Last(x => x.GroupType == ItemResultType.RadioPlayList);
+                temp.RemoveAll(x => x.GroupType == ItemResultType.RadioPlayList && !ReferenceEquals(x, kept));
                 content = temp;
             }
             // Except also removes duplicate groups from the result.
