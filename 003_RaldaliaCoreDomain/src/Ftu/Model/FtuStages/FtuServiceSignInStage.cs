@@ -241,7 +241,6 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
 
             Logger.Debug($"{_signingInService.Name} sign in succeeded. Now signed in to {_services}");
 
-            Steps.Add(FtuProgressStep.CreateUserStep(string.Format(Strings.Translation.ftu_service_usermsg_signin, _signingInService.Name)));
             var services = await _serviceAccounts.GetServiceAccounts();
             // The name is misleading: this is true when at least one service is still not signed
             // in, which decides whether to offer linking another.
@@ -254,6 +253,7 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
             // the main thread.
             _dispatcher.RequestMainThreadAction(async () =>
             {
+                Steps.Add(FtuProgressStep.CreateUserStep(string.Format(Strings.Translation.ftu_service_usermsg_signin, serviceName)));
                 if( isSignedInToAService )
                 {
                     await Steps.DelayedAdd(
@@ -277,19 +277,24 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
         /// A failure posts a generic error and shows the not-signed-in services again so the user
         /// can retry or skip.
         /// </summary>
-        private async void OnServiceSignInFailed(object sender, AuthenticationFailureEventArgs e)
+        private void OnServiceSignInFailed(object sender, AuthenticationFailureEventArgs e)
         {
             _serviceAccounts.AuthenticationFailure -= OnServiceSignInFailed;
             _serviceAccounts.SignedInAccountsUpdated -= OnServiceSignInSucceeded;
             _serviceAccounts.AuthenticationCancelled -= OnServiceSignInCancelled;
 
             Logger.Debug($"Service sign in failed for {e.ServiceId} {e.ErrorCode}");
-            await Steps.DelayedAdd(
-                    FtuProgressStep.CreateAppStep(Strings.Translation.ftu_service_unknownerror));
+            // The event may arrive off the UI thread, so the chat steps and actions are changed on
+            // the main thread.
+            _dispatcher.RequestMainThreadAction(async () =>
+            {
+                await Steps.DelayedAdd(
+                        FtuProgressStep.CreateAppStep(Strings.Translation.ftu_service_unknownerror));
 
-            var services = await _serviceAccounts.GetServiceAccounts();
-            var actions = CreateActions(services);
-            SetActions(actions);
+                var services = await _serviceAccounts.GetServiceAccounts();
+                var actions = CreateActions(services);
+                SetActions(actions);
+            });
         }
 
         /// <summary>
@@ -303,7 +308,7 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
 
             var services = await _serviceAccounts.GetServiceAccounts();
             var actions = CreateActions(services);
-            SetActions(actions);
+            _dispatcher.RequestMainThreadAction(() => SetActions(actions));
         }
 
         private async void OnLinkAnother()
