@@ -279,11 +279,12 @@ namespace Raldalia.Core.Domain.Ftu.Model
                 _stageIndex = savedState.CurrentStage;
                 // Clamped so that a saved index equal to the array length still points at a valid
                 // stage.
+                _currentStage.StageComplete -= OnStageComplete;
                 _currentStage = _stages[Math.Min(_stageIndex, _stages.Length - 1)];
                 
-                // A saved index on the last stage or beyond means FTU is finished, so no stage is
+                // A saved index beyond the last stage means FTU is finished, so no stage is
                 // set up again.
-                if (HasRemainingSteps)
+                if (_stageIndex < _stages.Length)
                 {
                     // startNext is false, so the restored stage is only initialised; the next
                     // Update call runs it.
