@@ -22,7 +22,7 @@ namespace Raldalia.Core.Domain.Strings
 
                 System.Uri uri;
                 if (System.Uri.TryCreate(match.Groups[1].Value, System.UriKind.Absolute, out uri))
-                    links.Add(match.Groups[1].Value, new int[] { match.Index - end, match.Index - end + match.Groups[2].Value.Length });
+                    links[match.Groups[1].Value] = new int[] { match.Index - end, match.Index - end + match.Groups[2].Value.Length };
 
                 // end sums the characters removed so far, so later match offsets are shifted into
                 // the shortened text. Example: a 30-character anchor with 5 characters of text
