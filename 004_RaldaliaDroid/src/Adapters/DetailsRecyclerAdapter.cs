@@ -244,9 +244,9 @@ namespace Raldalia.Droid.Adapters
                 case ItemResultType.Album:
                 case ItemResultType.Track:
                 case ItemResultType.LastActivity:
-                    // The first item decides the layout for the whole section, so an empty group
-                    // throws here. Albums get the vertical album list.
-                    if (((group.RecentPlays[0] as ServiceContent)).Type == "album")
+                    // The first item decides the layout for the whole section; an empty group
+                    // uses the song list. Albums get the vertical album list.
+                    if (group.RecentPlays.Any() && ((group.RecentPlays[0] as ServiceContent)).Type == "album")
                     {
                         return Resource.Layout.AlbumsRow;
                     }
@@ -263,7 +263,7 @@ namespace Raldalia.Droid.Adapters
 
                 case ItemResultType.Playlist:
                     // Playlist groups whose first entry is of type "album" are shown as albums.
-                    if (((Playlist)group.Playlists[0]).Type == "album")
+                    if (group.Playlists.Any() && ((Playlist)group.Playlists[0]).Type == "album")
                     {
                         return Resource.Layout.AlbumsRow;
                     }
