@@ -46,14 +46,14 @@ namespace Raldalia.Droid.Adapters
 
         /// <summary>
         /// Shifts positions down by one to skip the header. Position 0 maps to the first search
-        /// only so that header binding has a data context; it throws on an empty source.
+        /// only so that header binding has a data context; on an empty source the header gets null.
         /// </summary>
         public override object GetItem(int position)
         {
             int normalnow = position - 1;
             if (normalnow < 0)
             {
-                return ItemsSource.ElementAt(0);
+                return ItemsSource.Count() > 0 ? ItemsSource.ElementAt(0) : null;
             }
 
             return ItemsSource.ElementAt(normalnow);
