@@ -112,9 +112,9 @@ namespace Raldalia.Droid.Adapters
         }
 
         /// <summary>
-        /// Places genres at offsets given by the view model. Each measure takes the next genre's X
-        /// and Y offset, wrapping back to the first after the last one. This assumes items are
-        /// measured in adapter order.
+        /// Places genres at offsets given by the view model. Each item takes the X and Y offset of
+        /// the genre at its adapter position, wrapping back to the first after the last one. Items
+        /// without an adapter position keep their offsets.
         /// </summary>
         private class GenrePositionItemDecoration : RecyclerView.ItemDecoration
         {
@@ -136,12 +136,13 @@ namespace Raldalia.Droid.Adapters
                     return;
                 }
 
-                if (_itemIndex >= _genres.Count)
+                _itemIndex = parent.GetChildAdapterPosition(view);
+                if (_itemIndex < 0)
                 {
-                    _itemIndex = 0;
+                    return;
                 }
+                _itemIndex %= _genres.Count;
                 outRect.Set(_genres[_itemIndex].XOffset, _genres[_itemIndex].YOffset, 0, 0);
-                _itemIndex++;
             }
         }
     }
