@@ -33,7 +33,7 @@ namespace Raldalia.Droid.Bindings
 			
 			// Linkify returns the display text and, per link, its URL with start and end offsets
 			// into that text.
-			var spannable = new SpannableString(StringUtilities.Linkify(value.ToString(), out var links));
+			var spannable = new SpannableString(StringUtilities.Linkify(value?.ToString() ?? string.Empty, out var links));
 
 			foreach(var link in links)
 			{
