@@ -10,7 +10,7 @@ using static Android.Support.V7.Widget.RecyclerView;
 namespace Raldalia.Droid.Controls
 {
     /// <summary>
-    /// Offsets each item by the X/Y values of the genre at a running index, placing items at
+    /// Offsets each item by the X/Y values of the genre at the item's position, placing items at
     /// scattered positions.
     /// </summary>
     public class GenrePositionItemDecoration : ItemDecoration
@@ -28,14 +28,14 @@ namespace Raldalia.Droid.Controls
 
         public override void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state)
         {
-            // The index wraps to 0 after the last genre. Offsets therefore follow call order, not
-            // adapter position, and an empty list cannot be indexed here.
+            // The index wraps past the last genre. Offsets therefore follow layout position, not
+            // call order, and an empty list cannot be indexed here.
+            _itemIndex = parent.GetChildLayoutPosition(view);
             if (_itemIndex >= _genres.Count)
             {
-                _itemIndex = 0;
+                _itemIndex %= _genres.Count;
             }
             outRect.Set(_genres[_itemIndex].XOffset, _genres[_itemIndex].YOffset, 0, 0);
-            _itemIndex++;
         }
     }
 }

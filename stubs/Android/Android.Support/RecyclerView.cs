@@ -80,6 +80,8 @@ namespace Android.Support.V7.Widget
         public void SmoothScrollBy(int dx, int dy) => _layout?.ScrollBy(dx, dy);
         /// <summary>The adapter position of an item view, or NoPosition.</summary>
         public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
+        /// <summary>The layout position of an item view, or NoPosition.</summary>
+        public int GetChildLayoutPosition(View child) => GetChildViewHolder(child)?.LayoutPosition ?? NoPosition;
         /// <summary>The holder of an item view.</summary>
         public ViewHolder GetChildViewHolder(View child) => _holders.FirstOrDefault(h => h.ItemView == child);
         /// <summary>The holder bound to a position.</summary>
