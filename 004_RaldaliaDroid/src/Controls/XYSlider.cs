@@ -75,6 +75,7 @@ namespace Raldalia.Droid.Controls
 
         public XYSlider(Context context) : base(context)
         {
+            CreatePaints();
         }
 
         public XYSlider(Context context, IAttributeSet attrs) : base(context, attrs)
@@ -207,11 +208,10 @@ namespace Raldalia.Droid.Controls
         {
             var prevPos = new PointF(_current.X, _current.Y);
 
-            // Reset puts the handle in the middle of the area, which is the midpoint value when
-            // padding is even.
+            // Reset puts the handle in the middle of the content area, which is the midpoint value.
             _current = new PointF(
-                Clamp(((this.MeasuredWidth - this.PaddingLeft) * (0.5f)) + this.PaddingLeft, this.PaddingLeft, this.MeasuredWidth - this.PaddingRight),
-                Clamp(((this.MeasuredHeight - this.PaddingTop) * (0.5f)) + this.PaddingTop, this.PaddingTop, this.MeasuredHeight - this.PaddingBottom));
+                Clamp(((this.MeasuredWidth - this.PaddingLeft - this.PaddingRight) * (0.5f)) + this.PaddingLeft, this.PaddingLeft, this.MeasuredWidth - this.PaddingRight),
+                Clamp(((this.MeasuredHeight - this.PaddingTop - this.PaddingBottom) * (0.5f)) + this.PaddingTop, this.PaddingTop, this.MeasuredHeight - this.PaddingBottom));
 
             _scroller = new OverScroller(this.Context, new DecelerateInterpolator());
             // The scroller is used only as an interpolator from the old position to the centre.
@@ -236,8 +236,8 @@ namespace Raldalia.Droid.Controls
                 var startXPc = (_xValue - _xMin) / (_xMax - _xMin);
                 var startYPc = 1f - (_yValue - _yMin) / (_yMax - _yMin);
 
-                _current = new PointF(Clamp(((this.MeasuredWidth - this.PaddingLeft) * (startXPc)) + this.PaddingLeft, this.PaddingLeft, this.MeasuredWidth - this.PaddingRight),
-                    Clamp(((this.MeasuredHeight - this.PaddingTop) * (startYPc)) + this.PaddingTop, this.PaddingTop, this.MeasuredHeight - this.PaddingBottom));
+                _current = new PointF(Clamp(((this.MeasuredWidth - this.PaddingLeft - this.PaddingRight) * (startXPc)) + this.PaddingLeft, this.PaddingLeft, this.MeasuredWidth - this.PaddingRight),
+                    Clamp(((this.MeasuredHeight - this.PaddingTop - this.PaddingBottom) * (startYPc)) + this.PaddingTop, this.PaddingTop, this.MeasuredHeight - this.PaddingBottom));
             }
 
             if(_current != null)
@@ -331,11 +331,11 @@ namespace Raldalia.Droid.Controls
 
                 float textXStart = x + _padding;
 
-                // Line 1 is the unit label line of the two-line text. If it would overflow to the
+                // The last line is the unit label line when a unit label is set. If it would overflow to the
                 // right, the text is right-aligned and placed left of the handle. With
                 // AlignOpposite, the negative translation moves the full-width layout so its right
                 // edge sits _padding before x.
-                if (x + layoutY.GetLineWidth(1) > canvas.Width)
+                if (x + layoutY.GetLineWidth(layoutY.LineCount - 1) > canvas.Width)
                 {
                     positionY |= TextPosition.Left;
                     layoutY = new StaticLayout(GetLabelText(_yValue, _yLabel), _yTextPaint, canvas.Width, Android.Text.Layout.Alignment.AlignOpposite, 1, 0, false);
@@ -349,10 +349,10 @@ namespace Raldalia.Droid.Controls
                 float textYStart = y + _padding;
 
                 // The label flips above the handle when there is no room below.
-                if (textYStart + layoutY.GetLineBottom(1) > canvas.Height)
+                if (textYStart + layoutY.GetLineBottom(layoutY.LineCount - 1) > canvas.Height)
                 {
                     positionY |= TextPosition.Top;
-                    textYStart -= (layoutY.GetLineBottom(1) + 2 * _padding);
+                    textYStart -= (layoutY.GetLineBottom(layoutY.LineCount - 1) + 2 * _padding);
                 }
                 else
                 {
@@ -368,7 +368,7 @@ namespace Raldalia.Droid.Controls
 
                 float textXStart = -1 * (canvas.Width - x + _padding);
 
-                float textYStart = y - layoutX.GetLineBottom(1) - _padding;
+                float textYStart = y - layoutX.GetLineBottom(layoutX.LineCount - 1) - _padding;
 
                 if (textYStart < this.PaddingTop)
                 {
@@ -382,7 +382,7 @@ namespace Raldalia.Droid.Controls
 
                 // The X label normally sits left of the handle and flips right when it would run
                 // past the left edge.
-                if (textXStart < -1 * canvas.Width + layoutX.GetLineWidth(1))
+                if (textXStart < -1 * canvas.Width + layoutX.GetLineWidth(layoutX.LineCount - 1))
                 {
                     positionX |= TextPosition.Right;
                     layoutX = new StaticLayout(GetLabelText(_xValue, _xLabel), _xTextPaint, canvas.Width, Android.Text.Layout.Alignment.AlignNormal, 1, 0, false);
@@ -402,11 +402,11 @@ namespace Raldalia.Droid.Controls
             {
                 if (positionY.HasFlag(TextPosition.Top))
                 {
-                    pointY.Y = pointY.Y - layoutY.GetLineBottom(1) - (_padding / 2);
+                    pointY.Y = pointY.Y - layoutY.GetLineBottom(layoutY.LineCount - 1) - (_padding / 2);
                 }
                 else if (positionY.HasFlag(TextPosition.Bottom))
                 {
-                    pointY.Y = pointY.Y + layoutY.GetLineBottom(1) + (_padding / 2);
+                    pointY.Y = pointY.Y + layoutY.GetLineBottom(layoutY.LineCount - 1) + (_padding / 2);
                 }
             }
 
