@@ -16,7 +16,7 @@ namespace Raldalia.Droid.Views.Base
 		private MvxNotifyPropertyChangedEventSubscription _propertyChangedToken;
 		/// <summary>
 		/// Tracks whether the extra bottom padding is currently applied, so padding is added only
-		/// once per show; hiding never subtracts it again.
+		/// once per show and removed only once per hide.
 		/// </summary>
 		private bool _viewResizedForMiniPlayer;
 
@@ -55,9 +55,8 @@ namespace Raldalia.Droid.Views.Base
 				// value is ignored even if the first has not run yet.
 				Activity.RunOnUiThread(() =>
 				{
-					// Padding only ever grows: showing adds the bar height, hiding adds zero, so a
-					// show, hide, show sequence stacks the height twice.
-					View.SetPadding(View.PaddingLeft, View.PaddingTop, View.PaddingRight, View.PaddingBottom + (isVisible ? Dimension.MiniPlayerHeight.DpToPixels() : 0));
+					// Showing adds the bar height and hiding removes it again.
+					View.SetPadding(View.PaddingLeft, View.PaddingTop, View.PaddingRight, View.PaddingBottom + (isVisible ? Dimension.MiniPlayerHeight.DpToPixels() : -Dimension.MiniPlayerHeight.DpToPixels()));
 					View.RequestLayout();
 				});
 				_viewResizedForMiniPlayer = isVisible;
