@@ -89,8 +89,8 @@ namespace Raldalia.Droid.Views.Base
 			// Parks the highlight just below the list until a row position is known.
 			SelectHighlight.TranslationY = Recycler.Height;
 			// Scrolling is turned off when the last fully visible position plus one equals the
-			// attached child count, i.e. all rows are on screen.
-			_lm.ScrollEnabled = !(_lm.FindLastCompletelyVisibleItemPosition() + 1 == _lm.ChildCount);
+			// item count, i.e. all rows are on screen.
+			_lm.ScrollEnabled = !(_lm.FindLastCompletelyVisibleItemPosition() + 1 == _lm.ItemCount);
 		}
 
 		private bool _firstSelect = true;
