@@ -111,7 +111,7 @@ namespace Android.Support.V4.View
     public static class ViewCompat
     {
         /// <summary>Animates a view (values apply at once).</summary>
-        public static ViewPropertyAnimatorCompat Animate(Android.Views.View view) => new ViewPropertyAnimatorCompat(view.Animate());
+        public static ViewPropertyAnimatorCompat Animate(Android.Views.View view) => new ViewPropertyAnimatorCompat(view, view.Animate());
         /// <summary>Sets the horizontal translation.</summary>
         public static void SetTranslationX(Android.Views.View view, float value) => view.TranslationX = value;
     }
@@ -119,16 +119,27 @@ namespace Android.Support.V4.View
     /// <summary>Compat wrapper of ViewPropertyAnimator.</summary>
     public class ViewPropertyAnimatorCompat : Java.Lang.Object
     {
+        private readonly Android.Views.View _view;
         private readonly ViewPropertyAnimator _animator;
-        internal ViewPropertyAnimatorCompat(ViewPropertyAnimator animator) { _animator = animator; }
+        private IViewPropertyAnimatorListener _listener;
+        internal ViewPropertyAnimatorCompat(Android.Views.View view, ViewPropertyAnimator animator) { _view = view; _animator = animator; }
         /// <summary>Sets the horizontal translation.</summary>
         public ViewPropertyAnimatorCompat TranslationX(float value) { _animator.TranslationX(value); return this; }
         /// <summary>Sets the duration.</summary>
         public ViewPropertyAnimatorCompat SetDuration(long value) { _animator.SetDuration(value); return this; }
         /// <summary>Sets the interpolator.</summary>
         public ViewPropertyAnimatorCompat SetInterpolator(IInterpolator value) { _animator.SetInterpolator(value); return this; }
-        /// <summary>Starts.</summary>
-        public void Start() => _animator.Start();
+        /// <summary>Sets the listener told when the animation ends.</summary>
+        public ViewPropertyAnimatorCompat SetListener(IViewPropertyAnimatorListener value) { _listener = value; return this; }
+        /// <summary>Starts; the animation ends at once.</summary>
+        public void Start() { _animator.Start(); _listener?.OnAnimationEnd(_view); }
+    }
+
+    /// <summary>Told when a view property animation ends.</summary>
+    public interface IViewPropertyAnimatorListener : IJavaObject
+    {
+        /// <summary>The animation of a view ended.</summary>
+        void OnAnimationEnd(Android.Views.View view);
     }
 
     /// <summary>Turns touches into gestures for a listener: down, single tap, double tap (within 300 ms), fling.</summary>

@@ -128,6 +128,7 @@ namespace RecyclerViewAnimators.Animators
     {
         private readonly List<RecyclerView.ViewHolder> _adds = new List<RecyclerView.ViewHolder>();
         private readonly List<RecyclerView.ViewHolder> _removes = new List<RecyclerView.ViewHolder>();
+        private readonly List<RecyclerView.ViewHolder> _running = new List<RecyclerView.ViewHolder>();
 
         /// <summary>Creates the animator.</summary>
         protected BaseItemAnimator() { }
@@ -154,8 +155,37 @@ namespace RecyclerViewAnimators.Animators
             var adds = _adds.ToList();
             _removes.Clear();
             _adds.Clear();
+            _running.AddRange(removes.Concat(adds));
             removes.ForEach(AnimateRemoveImpl);
             adds.ForEach(AnimateAddImpl);
+        }
+
+        /// <summary>Whether an add or remove animation has not reported its end.</summary>
+        public bool IsRunning => _running.Count > 0;
+
+        /// <summary>Reports the end of an item's animation to the animator.</summary>
+        protected abstract class VpaListener : Java.Lang.Object, Android.Support.V4.View.IViewPropertyAnimatorListener
+        {
+            private readonly BaseItemAnimator _animator;
+            private readonly RecyclerView.ViewHolder _holder;
+            /// <summary>A listener for one item's animation.</summary>
+            protected VpaListener(BaseItemAnimator animator, RecyclerView.ViewHolder holder) { _animator = animator; _holder = holder; }
+            /// <inheritdoc/>
+            public void OnAnimationEnd(View view) => _animator._running.Remove(_holder);
+        }
+
+        /// <summary>Reports the end of an add animation.</summary>
+        protected class DefaultAddVpaListener : VpaListener
+        {
+            /// <summary>A listener for one item's add animation.</summary>
+            public DefaultAddVpaListener(BaseItemAnimator animator, RecyclerView.ViewHolder holder) : base(animator, holder) { }
+        }
+
+        /// <summary>Reports the end of a remove animation.</summary>
+        protected class DefaultRemoveVpaListener : VpaListener
+        {
+            /// <summary>A listener for one item's remove animation.</summary>
+            public DefaultRemoveVpaListener(BaseItemAnimator animator, RecyclerView.ViewHolder holder) : base(animator, holder) { }
         }
     }
 }

@@ -389,11 +389,11 @@ namespace Raldalia.Droid.Views.FTU
                 {
                     if (ftuHolder.IsUserMessage)
                     {
-                        Android.Support.V4.View.ViewCompat.Animate(ftuHolder.ItemView).TranslationX(0).SetDuration(_animationDuration).SetInterpolator(MInterpolator).Start();
+                        Android.Support.V4.View.ViewCompat.Animate(ftuHolder.ItemView).TranslationX(0).SetDuration(_animationDuration).SetInterpolator(MInterpolator).SetListener(new DefaultAddVpaListener(this, holder)).Start();
                     }
                     else
                     {
-                        Android.Support.V4.View.ViewCompat.Animate(ftuHolder.ItemView).TranslationX(0).SetDuration(_animationDuration).SetInterpolator(MInterpolator).Start();
+                        Android.Support.V4.View.ViewCompat.Animate(ftuHolder.ItemView).TranslationX(0).SetDuration(_animationDuration).SetInterpolator(MInterpolator).SetListener(new DefaultAddVpaListener(this, holder)).Start();
                     }
                 }
             }
@@ -404,11 +404,11 @@ namespace Raldalia.Droid.Views.FTU
                 {
                     if (ftuHolder.IsUserMessage)
                     {
-                        Android.Support.V4.View.ViewCompat.Animate(ftuHolder.ItemView).TranslationX(ftuHolder.ItemView.Width).SetDuration(_animationDuration).SetInterpolator(MInterpolator).Start();
+                        Android.Support.V4.View.ViewCompat.Animate(ftuHolder.ItemView).TranslationX(ftuHolder.ItemView.Width).SetDuration(_animationDuration).SetInterpolator(MInterpolator).SetListener(new DefaultRemoveVpaListener(this, holder)).Start();
                     }
                     else
                     {
-                        Android.Support.V4.View.ViewCompat.Animate(ftuHolder.ItemView).TranslationX(-ftuHolder.ItemView.Width).SetDuration(_animationDuration).SetInterpolator(MInterpolator).Start();
+                        Android.Support.V4.View.ViewCompat.Animate(ftuHolder.ItemView).TranslationX(-ftuHolder.ItemView.Width).SetDuration(_animationDuration).SetInterpolator(MInterpolator).SetListener(new DefaultRemoveVpaListener(this, holder)).Start();
                     }
                 }
             }
