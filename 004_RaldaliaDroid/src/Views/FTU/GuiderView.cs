@@ -74,6 +74,7 @@ namespace Raldalia.Droid.Views.FTU
             {
                 case MotionEventActions.Down://按下view
                     startX = e.GetX();//记录起点坐标
+                    endX = startX;
                     break;
                 case MotionEventActions.Up://释放view
                     endX = e.GetX();//记录终点坐标
