@@ -52,11 +52,13 @@ namespace Raldalia.Droid.Views.Personalisation
 
         /// <summary>
         /// Builds one button for every category each time the collection changes. Views that are
-        /// already in the container are not removed first. The template height comes from
+        /// already in the container are removed first. The template height comes from
         /// MeasuredHeight, so the container must already be measured.
         /// </summary>
         private void OnCategoriesChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            GenresContainer.RemoveAllViews();
+
             LayoutTemplate.Instance.SetLayoutHeight(GenresContainer.MeasuredHeight);
 
             List<LayoutPosition> positions = LayoutTemplate.Instance.GetTemplateForLayout();
