@@ -58,12 +58,13 @@ namespace Raldalia.Droid.Views.Radio
         protected override void OnContentSet(View view)
         {
             base.OnContentSet(view);
-            // The decorator starts with no layout manager and only gets one on the first content
-            // change. GetItemOffsets reads LayoutManager.SpanCount, so it needs that assignment
-            // before items are laid out.
+            // The decorator starts with no layout manager and gets one when the layout manager is
+            // first built below. GetItemOffsets reads LayoutManager.SpanCount, so it needs that
+            // assignment before items are laid out.
             _decorator = new RadioItemDecoration(null);
             Recycler.AddItemDecoration(_decorator);
             Recycler.Adapter = new RadioContentRecyclerAdapter(BindingContext);
+            OnRadioContentCollectionChanged(null, null);
         }
 
         void OnRadioContentCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
