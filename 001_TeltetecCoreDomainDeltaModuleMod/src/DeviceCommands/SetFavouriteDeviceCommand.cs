@@ -3,8 +3,8 @@ using Teltetec.Core.Domain.DeltaModule.Model.Messages;
 namespace Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands
 {
     /// <summary>
-    /// Sends a preset as a hand-built JSON object; the values are joined in as they are, so a quote
-    /// or backslash inside any of them yields malformed JSON.
+    /// Sends a preset as a hand-built JSON object; the values are escaped as they are joined in, so a
+    /// quote or backslash inside any of them stays part of the value.
     /// </summary>
     public class SetFavouriteDeviceCommand : AudioDeviceCommand
     {
@@ -16,17 +16,17 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands
             // sent.
             if (string.IsNullOrEmpty(username) == false)
             {
-                MessageData = "{\"channel_id\":" + favourite + ",\"channel_identity\":\"" + id +
-                              "\",\"channel_name\":\"" + name +
-                              "\",\"channel_type\":\"" + channelType + "\",\"username\":\"" + username +
-                              "\",\"password\":\"" + password + "\"}";
+                MessageData = "{\"channel_id\":" + favourite + ",\"channel_identity\":\"" + EscapeJson(id) +
+                              "\",\"channel_name\":\"" + EscapeJson(name) +
+                              "\",\"channel_type\":\"" + EscapeJson(channelType) + "\",\"username\":\"" + EscapeJson(username) +
+                              "\",\"password\":\"" + EscapeJson(password) + "\"}";
             }
             else
             {
 
-                MessageData = "{\"channel_id\":" + favourite + ",\"channel_identity\":\"" + id +
-                              "\",\"channel_name\":\"" + name +
-                              "\",\"channel_type\":\"" + channelType + "\"}";
+                MessageData = "{\"channel_id\":" + favourite + ",\"channel_identity\":\"" + EscapeJson(id) +
+                              "\",\"channel_name\":\"" + EscapeJson(name) +
+                              "\",\"channel_type\":\"" + EscapeJson(channelType) + "\"}";
             }
         }
     }
