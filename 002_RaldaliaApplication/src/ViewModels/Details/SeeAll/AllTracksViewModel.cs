@@ -122,7 +122,6 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
 
             var tracks = await _api.MakeRequest<TrackListingApiRequest, TrackListing>(req => SetupRequest(req), _cancellation.Token);
 
-            // On a null result IsBusy is never reset here, so the busy state stays set.
             if (tracks != null)
             {
                 _totalNumberTracks = tracks.TotalTrackCount;
@@ -141,6 +140,10 @@ namespace Raldalia.Application.ViewModels.Details.SeeAll
                     }
                     IsBusy = false;
                 });
+            }
+            else
+            {
+                IsBusy = false;
             }
         }
 
