@@ -166,7 +166,7 @@ namespace Raldalia.Application.ViewModels.Personalisation
             var results = new List<ProfileCategoryItem>();
             if (_selectedGenres != null && _selectedGenres.Any())
             {
-                results = await _api.MakeRequest<GetCategoryItemsApiRequest, List<ProfileCategoryItem>>(SetRequestParams);
+                results = await _api.MakeRequest<GetCategoryItemsApiRequest, List<ProfileCategoryItem>>(SetRequestParams) ?? new List<ProfileCategoryItem>();
                 results = results.Select(r => SelectedArtists.FirstOrDefault(s => s.Id != null && s.Id == r.Id) ?? r).ToList();
                 RecommendedArtists.ReplaceWith(Shuffle(results));
             }
@@ -176,7 +176,7 @@ namespace Raldalia.Application.ViewModels.Personalisation
                 {
                     // Uses the same total of 60 as the genre-based path.
                     req.ItemsPerPage = 60;
-                });
+                }) ?? new List<Artist>();
                 foreach (var a in artists)
                 {
                     results.Add(SelectedArtists.FirstOrDefault(s => s.Id != null && s.Id == a.Id) ?? ProfileCategoryItem.FromArtist(a));
