@@ -126,8 +126,14 @@ namespace Raldalia.Application.ViewModels.ChooseSpeaker
             {
                 IsBusy = true;
                 id = contentSelected.Id;
-                HandlePlayabilityResult(await _playability.Play(contentSelected, null, null, null, true, true));
-                IsBusy = false;
+                try
+                {
+                    HandlePlayabilityResult(await _playability.Play(contentSelected, null, null, null, true, true));
+                }
+                finally
+                {
+                    IsBusy = false;
+                }
                 return;
             }
             if (_objectSelected is ServiceContent serviceSelected)
