@@ -100,8 +100,8 @@ namespace Raldalia.Droid.Adapters
         }
 
         /// <summary>
-        /// Gives each genre item its X/Y offset, counting calls in turn and wrapping back to 0
-        /// after the last genre.
+        /// Gives each genre item the X/Y offset of the genre at its adapter position, wrapping back
+        /// to the first after the last genre. Items without an adapter position keep their offsets.
         /// </summary>
         class GenrePositionItemDecoration : RecyclerView.ItemDecoration
         {
@@ -118,15 +118,14 @@ namespace Raldalia.Droid.Adapters
 
             public override void GetItemOffsets(Rect outRect, View view, RecyclerView parent, RecyclerView.State state)
             {
-                // The counter tracks calls rather than adapter positions, so offsets only line up
-                // when items are measured in order.
-                if (_itemIndex >= Genres.Count)
+                _itemIndex = parent.GetChildAdapterPosition(view);
+                if (_itemIndex < 0)
                 {
-                    _itemIndex = 0;
+                    return;
                 }
+                _itemIndex %= Genres.Count;
 
                 outRect.Set(Genres[_itemIndex].XOffset, Genres[_itemIndex].YOffset, 0, 0);
-                _itemIndex++;
             }
         }
     }
