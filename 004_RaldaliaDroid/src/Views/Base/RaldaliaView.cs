@@ -34,6 +34,7 @@ namespace Raldalia.Droid.Views.Base
 	{
 		private MvxNotifyPropertyChangedEventSubscription _propertyChangedToken;
 		private bool _viewResizedForMiniPlayer;
+		private int? _originalPaddingBottom;
 
 		public RaldaliaView(int layoutId) : base(layoutId)
 		{
@@ -118,9 +119,9 @@ namespace Raldalia.Droid.Views.Base
 			RunOnUiThread(() =>
 			{
 				View view = MiniPlayerAdjustingView;
-				// Like the fragment version, hiding adds zero rather than removing the earlier
-				// amount.
-				view?.SetPadding(view.PaddingLeft, view.PaddingTop, view.PaddingRight, view.PaddingBottom + (isVisible ? Styles.Dimension.MiniPlayerHeight.DpToPixels() : 0));
+				// The padding from layout is stored once, so hiding takes the bar height off again.
+				_originalPaddingBottom = _originalPaddingBottom ?? view?.PaddingBottom;
+				view?.SetPadding(view.PaddingLeft, view.PaddingTop, view.PaddingRight, (_originalPaddingBottom ?? 0) + (isVisible ? Styles.Dimension.MiniPlayerHeight.DpToPixels() : 0));
 				view?.RequestLayout();
 			});
 		}
