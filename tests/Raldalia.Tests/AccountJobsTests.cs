@@ -240,6 +240,8 @@ namespace Raldalia.Tests
                 Assert.Equal($"guider_viewpage ViewPager page {page}", app.Do("swipe guider_viewpage").Split('\n').Select(l => l.Trim()).First(l => l.StartsWith("guider_viewpage")));
             }
 
+            // A finger put down on the last page and moved back to the right is no swipe onward.
+            Assert.Contains("== GuiderView", app.Do("slide guider_viewpage 0.3 0"));
             app.Do("swipe guider_viewpage");
             Assert.Contains("== MainContainerView   [stack: MainContainerView]", app.Until(s => s.Contains("== MainContainerView")));
         }

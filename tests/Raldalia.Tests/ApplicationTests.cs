@@ -22,6 +22,7 @@ using Raldalia.Application.Environment;
 using Raldalia.Application.Services;
 using Raldalia.Application.ViewModels;
 using Raldalia.Application.ViewModels.Account;
+using Raldalia.Application.ViewModels.Details.SeeAll;
 using Raldalia.Application.ViewModels.FTU;
 using Raldalia.Application.ViewModels.Player;
 using Raldalia.Application.ViewModels.Profile;
@@ -166,6 +167,17 @@ namespace Raldalia.Tests
                     Assert.True(heard.TryTake(out frame, TimeSpan.FromTicks(Math.Max(0, (deadline - DateTime.UtcNow).Ticks))), "the speaker never heard " + keyword);
                 }
                 while (frame?.MessageType != AudioDeviceMessageType.PlaybackControl || frame.MessageData != keyword);
+            }
+        }
+
+        [Fact]
+        public async Task SeeAllListsLeaveTheBusyStateWhenTheirFirstPageComesBackEmpty()
+        {
+            // No service is named, so each first page is refused before it is sent and comes back empty.
+            foreach (var screen in new ViewModelBase[] { Show<AllPlaylistsViewModel>(), Show<AllAlbumsViewModel>(), Show<AllTracksViewModel>() })
+            {
+                await screen.OnAppearing();
+                Assert.False(screen.IsBusy, screen.GetType().Name + " stays busy");
             }
         }
 

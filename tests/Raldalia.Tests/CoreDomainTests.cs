@@ -92,6 +92,17 @@ namespace Raldalia.Tests
             try
             {
                 await RunSetupChatTwice();
+
+                // A chat saved on its last stage (the speaker stage just finished) still finishes when it comes back.
+                await Mvx.Resolve<IFtuStateRepository>().Save(new FtuProgress(new List<FtuProgressStep>(), 4, 0));
+                Wire();
+                var last = Mvx.Resolve<IFtuState>();
+                var home = new TaskCompletionSource<bool>();
+                last.HomeNavigateAction = () => home.TrySetResult(true);
+                await last.Initialise();
+                await last.Update();
+                await Answer(last, "general_continue");
+                await home.Task.WaitAsync(Patience);
             }
             finally
             {
@@ -189,13 +200,15 @@ namespace Raldalia.Tests
         public async Task HelpDocumentsAreFetchedInThePhoneLanguageAndKeptForWhenTheCloudIsAway()
         {
             const string path = "/v1/support/?lang=de";
-            _cloud.Routes[path] = "{\"Lautsprecher\":[{\"header\":\"Einrichtung\",\"questions\":[{\"question\":\"Wie?\",\"answer\":\"So.\"}]}],\"Konto\":[]}";
+            _cloud.Routes[path] = "{\"Lautsprecher\":[{\"header\":\"Einrichtung\",\"questions\":[{\"question\":\"Wie?\",\"answer\":\"Siehe <a href='https://hilfe.example/agb'>AGB</a> und <a href='https://hilfe.example/agb'>AGB</a>.\"}]}],\"Konto\":[]}";
             var library = Mvx.Resolve<ISupportLibrary>();
 
             var fetched = await library.GetDocumentation(false);
 
             Assert.Equal(new[] { "Lautsprecher", "Konto" }, fetched.Sections.Select(s => s.Name));
-            Assert.Equal("So.", fetched.Sections[0].Items[0].Questions[0].Answer);
+            // An answer that links the same page twice is shown with the link on its last mention.
+            Assert.Equal("Siehe AGB und AGB.", StringUtilities.Linkify(fetched.Sections[0].Items[0].Questions[0].Answer, out var links));
+            Assert.Equal(new[] { 14, 17 }, links["https://hilfe.example/agb"]);
 
             // The cloud's documents change: cache-only reads keep the stored copy, a full read takes the new one.
             _cloud.Routes[path] = "{\"Konto\":[{\"header\":\"Anmelden\",\"questions\":[]}]}";

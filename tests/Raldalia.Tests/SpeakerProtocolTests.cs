@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading.Tasks;
 using MvvmCross.Plugins.Messenger;
+using Newtonsoft.Json.Linq;
 using Teltetec.Core.Domain.DeltaModule.Model;
 using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands;
 using Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands.Raldalia;
@@ -37,6 +38,19 @@ namespace Raldalia.Tests
             {
                 sender.StopEngine();
             }
+        }
+
+        [Fact]
+        public void StationAndPresetNamesWithQuotesAndBackslashesGoOutAsTheirOwnText()
+        {
+            const string name = "Rock \"n\" Roll \\ FM";
+
+            var play = JObject.Parse(PlayChannelDeviceCommand.CreatePlayRadioStationCommand("st-1", name, "channel").MessageData);
+            var preset = JObject.Parse(new SetFavouriteDeviceCommand(2, "st-1", name, "channel", "ann", "pa\"ss").MessageData);
+
+            Assert.Equal(name, (string)play["play_title"]);
+            Assert.Equal(name, (string)preset["channel_name"]);
+            Assert.Equal("pa\"ss", (string)preset["password"]);
         }
 
         [Theory]
