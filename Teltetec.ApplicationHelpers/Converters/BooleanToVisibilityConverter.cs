@@ -1,4 +1,4 @@
-// Replaces the maker's missing Teltetec.ApplicationHelpers.Converters.BooleanToVisibilityConverter (named by 004's
+// Replaces the maker's missing Teltetec.ApplicationHelpers.Converters.BooleanToVisibilityConverter (named by Raldalia.Droid's
 // Setup, which scans this assembly for converters).
 using System;
 using System.Globalization;

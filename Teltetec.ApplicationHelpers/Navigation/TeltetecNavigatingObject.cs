@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.ApplicationHelpers.Navigation.TeltetecNavigatingObject (written from the
-// domain event handlers and FtuExternalActions in 002).
+// domain event handlers and FtuExternalActions in Raldalia.Application).
 using MvvmCross.Core.ViewModels;
 using Teltetec.ApplicationHelpers.ViewModels;
 

@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.ApplicationHelpers.Threading IBackgroundThreading and BackgroundThreading
-// (written from their callers in 002).
+// (written from their callers in Raldalia.Application).
 using System;
 using System.Threading.Tasks;
 using Teltetec.Core.Infrastructure.Logging;

@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.ApplicationHelpers.ViewModels LayoutTemplate and LayoutPosition (written
-// from the genre selection screen in 002/004, which lays genre bubbles out in a repeating template).
+// from the genre selection screen in Raldalia.Application/Raldalia.Droid, which lays genre bubbles out in a repeating template).
 using System.Collections.Generic;
 using System.Linq;
 

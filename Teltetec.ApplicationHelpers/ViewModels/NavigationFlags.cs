@@ -1,4 +1,4 @@
-// Replaces the maker's missing Teltetec.ApplicationHelpers NavigationFlags (written from its callers in 002).
+// Replaces the maker's missing Teltetec.ApplicationHelpers NavigationFlags (written from its callers in Raldalia.Application).
 using System;
 using System.Collections.Generic;
 using MvvmCross.Core.ViewModels;

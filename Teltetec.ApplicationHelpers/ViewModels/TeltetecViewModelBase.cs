@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.ApplicationHelpers.ViewModels.TeltetecViewModelBase (written from the view
-// models in 002 that derive from it and the Droid views that drive it).
+// models in Raldalia.Application that derive from it and the Droid views that drive it).
 using System.Threading.Tasks;
 using MvvmCross.Core.ViewModels;
 using MvvmCross.Platform;

@@ -1,5 +1,5 @@
 // Stand-in for the maker's Wi-Fi speaker (a device that cannot be had here): the answers to each Get
-// and Set that 001's speaker domain sends, with the payloads its MessageFactory parses
+// and Set that Teltetec.Core.Domain.DeltaModule's speaker domain sends, with the payloads its MessageFactory parses
 // (reference/A_deltamodule.md §2, §9.4-9.8). Called with the device lock held.
 using System;
 using System.Linq;

@@ -48,9 +48,9 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// The rules of 002's jobs, run through its view models as its own App and DependencyRegister wire them, with
+    /// The rules of Raldalia.Application's jobs, run through its view models as its own App and DependencyRegister wire them, with
     /// MvvmCross's request → loader → locator path behind a view dispatcher that records each screen it is asked
-    /// for. Stood in for: the phone (what 004's Setup registers), the cloud (stubs/CloudApi on a free loopback
+    /// for. Stood in for: the phone (what Raldalia.Droid's Setup registers), the cloud (stubs/CloudApi on a free loopback
     /// port) and, for the player, a speaker (a UDP socket on its own 127.0.0.x address).
     /// </summary>
     [Collection("Mvx")]
@@ -203,7 +203,7 @@ namespace Raldalia.Tests
             }
         }
 
-        /// <summary>A new container wired as the app is: MvvmCross's services, the phone's, then 002's App.</summary>
+        /// <summary>A new container wired as the app is: MvvmCross's services, the phone's, then Raldalia.Application's App.</summary>
         private void Wire()
         {
             Mvx.IocProvider = new MvxSimpleIoCContainer();
@@ -211,7 +211,7 @@ namespace Raldalia.Tests
             Mvx.RegisterSingleton<IMvxViewModelLoader>(new MvxViewModelLoader());
             Mvx.RegisterSingleton<IMvxViewDispatcher>(_screens);
 
-            // What 004's Setup (and MvvmCross's Android plugins) register for the phone.
+            // What Raldalia.Droid's Setup (and MvvmCross's Android plugins) register for the phone.
             Mvx.RegisterSingleton<IApiConstants>(new Constants());
             Mvx.RegisterSingleton(Phone<IHttpClientFactory>.With(name => new HttpClient()));
             Mvx.RegisterSingleton(Phone<IStringLoader>.With(name => "{0}"));
@@ -274,7 +274,7 @@ namespace Raldalia.Tests
             return (cloud, listening.Task.Result);
         }
 
-        /// <summary>The app's cloud settings, with the address from RALDALIA_API_URL as 002's base reads it.</summary>
+        /// <summary>The app's cloud settings, with the address from RALDALIA_API_URL as Raldalia.Application's base reads it.</summary>
         private sealed class Constants : ApiConstantsBase
         {
             public override string ClientId => "raldalia-tests";
@@ -284,7 +284,7 @@ namespace Raldalia.Tests
 
         /// <summary>
         /// The view dispatcher: records each request and builds its view model through MvvmCross's loader (and so
-        /// 002's locator), as the presenter does; closes and other hints are recorded too.
+        /// Raldalia.Application's locator), as the presenter does; closes and other hints are recorded too.
         /// </summary>
         private sealed class Screens : IMvxViewDispatcher
         {
@@ -318,7 +318,7 @@ namespace Raldalia.Tests
         }
     }
 
-    /// <summary>A phone service behind interface <typeparamref name="T"/> (as 004 registers): each call is answered by name; events are accepted.</summary>
+    /// <summary>A phone service behind interface <typeparamref name="T"/> (as Raldalia.Droid registers): each call is answered by name; events are accepted.</summary>
     public class Phone<T> : DispatchProxy where T : class
     {
         private Func<string, object> _answer;

@@ -1,4 +1,4 @@
-// Tests of 003 (Raldalia.Core.Domain). LocalCloud stands in for the maker's cloud, Outside<T> for the other outside
+// Tests of Raldalia.Core.Domain. LocalCloud stands in for the maker's cloud, Outside<T> for the other outside
 // parties (speakers, phone, screens).
 using System;
 using System.Collections.Concurrent;
@@ -47,7 +47,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// The rules 003's jobs rest on, run through 003's own classes wired in Mvx as 002's DependencyRegister
+    /// The rules Raldalia.Core.Domain's jobs rest on, run through Raldalia.Core.Domain's own classes wired in Mvx as Raldalia.Application's DependencyRegister
     /// wires them. Only outside parties are stood in for: the cloud (an HTTP server on 127.0.0.1), the speakers
     /// (answering the app's commands with the messages their replies become), the phone and its screens.
     /// </summary>
@@ -219,7 +219,7 @@ namespace Raldalia.Tests
             Assert.Equal("Anmelden", (await library.GetDocumentation(false)).Sections[0].Items[0].Header);
         }
 
-        /// <summary>A fresh container, registered as 002's DependencyRegister does, with the outside parties.</summary>
+        /// <summary>A fresh container, registered as Raldalia.Application's DependencyRegister does, with the outside parties.</summary>
         private void Wire()
         {
             Mvx.IocProvider = new MvxSimpleIoCContainer();

@@ -15,7 +15,7 @@ namespace Raldalia.Tests
 {
     /// <summary>
     /// The rules of the maker's Api that every cloud job rests on, through first-commit request classes sent by the
-    /// Api as 002's DependencyRegister wires it, to a local HTTP server standing in for the cloud.
+    /// Api as Raldalia.Application's DependencyRegister wires it, to a local HTTP server standing in for the cloud.
     /// </summary>
     [Collection("Mvx")]
     public sealed class InfrastructureTests : IDisposable

@@ -24,7 +24,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// The speaker jobs (find, lose, volume, a Raldalia tone setting, grouping) through 001's classes, wired as
+    /// The speaker jobs (find, lose, volume, a Raldalia tone setting, grouping) through Teltetec.Core.Domain.DeltaModule's classes, wired as
     /// DependencyRegister wires them, against stand-in speakers on 127.0.0.x. Each test uses its own addresses.
     /// </summary>
     [Collection("Speaker")]

@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.Core.Domain.SearchBrowse.IContentSearch and ContentSearch (written from
-// the search, choose-service, see-all and favourites screens in 002/004).
+// the search, choose-service, see-all and favourites screens in Raldalia.Application/Raldalia.Droid).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Replaces the maker's missing repositories of Teltetec.Core.Domain.SearchBrowse registered in 002
+// Replaces the maker's missing repositories of Teltetec.Core.Domain.SearchBrowse registered in Raldalia.Application
 // DependencyRegister: recent searches (used by the search screen), and the home content, recent activity
 // and recommendations stores (registered only).
 using System.Collections.Generic;

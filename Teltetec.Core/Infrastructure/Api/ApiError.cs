@@ -1,4 +1,4 @@
-// Replaces the maker's missing Teltetec.Core.Infrastructure.Api.ApiError (members as switched on in 001/002).
+// Replaces the maker's missing Teltetec.Core.Infrastructure.Api.ApiError (members as switched on in Teltetec.Core.Domain.DeltaModule/Raldalia.Application).
 namespace Teltetec.Core.Infrastructure.Api
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// Replaces the maker's missing Teltetec.Core.Infrastructure.Api.ApiRequestBase (written from its subclasses in 001/003).
+// Replaces the maker's missing Teltetec.Core.Infrastructure.Api.ApiRequestBase (written from its subclasses in Teltetec.Core.Domain.DeltaModule/Raldalia.Core.Domain).
 using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;

@@ -1,4 +1,4 @@
-// Replaces the maker's missing Teltetec.Core.Infrastructure.Api.IApi (call shapes from 001/002/003).
+// Replaces the maker's missing Teltetec.Core.Infrastructure.Api.IApi (call shapes from Teltetec.Core.Domain.DeltaModule/Raldalia.Application/Raldalia.Core.Domain).
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,4 +1,4 @@
-// Replaces the maker's missing Teltetec.Core.Infrastructure.Api.IApiConstants (implemented by 002 ApiConstantsBase).
+// Replaces the maker's missing Teltetec.Core.Infrastructure.Api.IApiConstants (implemented by Raldalia.Application ApiConstantsBase).
 namespace Teltetec.Core.Infrastructure.Api
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// Replaces the maker's missing Teltetec.Core.Infrastructure.EventBus.EventBus (calls in 002 App.cs).
+// Replaces the maker's missing Teltetec.Core.Infrastructure.EventBus.EventBus (calls in Raldalia.Application App.cs).
 using System;
 using System.Collections.Generic;
 using System.Linq;

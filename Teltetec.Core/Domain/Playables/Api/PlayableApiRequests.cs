@@ -1,5 +1,5 @@
 // Replaces the maker's missing request classes of Teltetec.Core.Domain.Playables.Api: CreatePlayableApiRequest,
-// CreateServicePlayableApiRequest and RemotePlaybackApiRequest (written from 002 PlayabilityService).
+// CreateServicePlayableApiRequest and RemotePlaybackApiRequest (written from Raldalia.Application PlayabilityService).
 using System.Net.Http;
 using Newtonsoft.Json;
 using Teltetec.Core.Domain.Playables.Model;

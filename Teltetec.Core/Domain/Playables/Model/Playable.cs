@@ -1,6 +1,6 @@
 // Replaces the maker's missing Teltetec.Core.Domain.Playables.Model types: Playable, Parameters, Filters,
-// ServicePlayable and PlayableError (written from 002 PlayabilityService, PlayerViewModel, PlayerMenuViewModel
-// and 003 PresetCache/PresetInfo).
+// ServicePlayable and PlayableError (written from Raldalia.Application PlayabilityService, PlayerViewModel, PlayerMenuViewModel
+// and Raldalia.Core.Domain PresetCache/PresetInfo).
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;

@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.Core.Domain.SearchBrowse.Model.IBrowsableContentServices,
-// BrowsableContentServices, BrowsableContentService and Recommendations (written from 002 RadioViewModel).
+// BrowsableContentServices, BrowsableContentService and Recommendations (written from Raldalia.Application RadioViewModel).
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.Core.Domain.SearchBrowse.Model.ContentGroup, ContentGroupHolder and
-// BrowsableGroup (written from their callers in 002/003/004: Home, ArtistDetails, HomeViewModel, the adapters).
+// BrowsableGroup (written from their callers in Raldalia.Application/Raldalia.Core.Domain/Raldalia.Droid: Home, ArtistDetails, HomeViewModel, the adapters).
 using System;
 using System.Collections.Generic;
 using System.Linq;

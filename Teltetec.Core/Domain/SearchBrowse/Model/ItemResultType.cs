@@ -1,4 +1,4 @@
-// Replaces the maker's missing Teltetec.Core.Domain.SearchBrowse.Model.ItemResultType (members from the callers in 002/003/004).
+// Replaces the maker's missing Teltetec.Core.Domain.SearchBrowse.Model.ItemResultType (members from the callers in Raldalia.Application/Raldalia.Core.Domain/Raldalia.Droid).
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
 

@@ -1,6 +1,6 @@
 // Replaces the maker's missing Teltetec.Core.Domain.SearchBrowse.Model.SearchResult, SearchResultGroup,
 // ServiceFilter, CategoryFilter and their SearchFilter (written from the search, choose-service,
-// favourites and artist-selection screens in 002/004).
+// favourites and artist-selection screens in Raldalia.Application/Raldalia.Droid).
 using System.Collections.Generic;
 using MvvmCross.Core.ViewModels;
 using Newtonsoft.Json;

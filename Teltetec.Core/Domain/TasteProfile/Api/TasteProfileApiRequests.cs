@@ -1,4 +1,4 @@
-// Replaces the maker's missing request classes of Teltetec.Core.Domain.TasteProfile.Api (written from 002
+// Replaces the maker's missing request classes of Teltetec.Core.Domain.TasteProfile.Api (written from Raldalia.Application
 // FavouritesViewModel, ArtistSelectionViewModel, GenreSelectionViewModel and the Tasty service).
 using System.Collections.Generic;
 using System.Linq;

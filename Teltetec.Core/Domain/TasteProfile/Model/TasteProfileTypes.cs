@@ -1,6 +1,6 @@
 // Replaces the maker's missing Teltetec.Core.Domain.TasteProfile.Model data types: UserTasteProfile,
 // TasteProfileItem, ProfileCategoryItem, ProfileCategory and TrackProfileStatus (written from the favourites,
-// personalisation, details, player and profile screens in 002 and 003 FtuProfileSetupStage).
+// personalisation, details, player and profile screens in Raldalia.Application and Raldalia.Core.Domain FtuProfileSetupStage).
 using System;
 using System.Collections.Generic;
 using System.Linq;

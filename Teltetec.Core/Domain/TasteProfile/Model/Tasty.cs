@@ -1,6 +1,6 @@
 // Replaces the maker's missing Teltetec.Core.Domain.TasteProfile.Model.ITasty/Tasty and
-// ILocalChangeTracker/LocalChangeTracker (registered in 002 DependencyRegister; callers in 002 details,
-// player, favourites and profile screens, 002 App and 003 FtuProfileSetupStage).
+// ILocalChangeTracker/LocalChangeTracker (registered in Raldalia.Application DependencyRegister; callers in Raldalia.Application details,
+// player, favourites and profile screens, Raldalia.Application App and Raldalia.Core.Domain FtuProfileSetupStage).
 using System;
 using System.Collections.Generic;
 using System.Linq;

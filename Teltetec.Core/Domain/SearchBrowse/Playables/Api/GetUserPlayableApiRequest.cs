@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.Core.Domain.SearchBrowse.Playables.Api.GetUserPlayableApiRequest
-// (written from 002 PlayerViewModel/PlayerMenuViewModel and 003 PresetCache).
+// (written from Raldalia.Application PlayerViewModel/PlayerMenuViewModel and Raldalia.Core.Domain PresetCache).
 using Teltetec.Core.Domain.Playables.Model;
 using Teltetec.Core.Domain.SearchBrowse.Api;
 using Teltetec.Core.Infrastructure.Api;

@@ -1,5 +1,5 @@
 // Replaces the maker's missing Teltetec.Core.Domain.SearchBrowse.SearchBrowse.Model types: TrackListing,
-// PlaylistListing and RemoteDevice (written from the see-all, details and speaker-choice screens in 002).
+// PlaylistListing and RemoteDevice (written from the see-all, details and speaker-choice screens in Raldalia.Application).
 using System.Collections.Generic;
 using Newtonsoft.Json;
 using Teltetec.Core.Infrastructure.CoreTypes;
