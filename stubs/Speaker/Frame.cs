@@ -1,6 +1,6 @@
 // Stand-in for the maker's Wi-Fi speaker (a device that cannot be had here): the frame layout of its
 // UDP protocol, as Teltetec.Core.Domain.DeltaModule's AudioDeviceCommandSender.BuildAndSend writes it and AudioDeviceCommand.Parse
-// reads it (reference/A_deltamodule.md §1.4-1.5).
+// reads it.
 using System;
 using System.Linq;
 using System.Text;

@@ -2,7 +2,7 @@
 // One process is one speaker on its own loopback address (127.0.0.2, 127.0.0.3, ...). It keeps its own
 // state, announces itself to the app with heartbeats, answers the app's Gets and Sets, pushes state
 // changes, links/unlinks groups, joins/leaves stereo pairs, runs firmware updates and, in setup mode,
-// takes ConfigureNetwork and reappears at its own address (reference/A_deltamodule.md §9).
+// takes ConfigureNetwork and reappears at its own address.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,6 +1,6 @@
 // Stand-in for the maker's Wi-Fi speaker (a device that cannot be had here): the answers to each Get
-// and Set that Teltetec.Core.Domain.DeltaModule's speaker domain sends, with the payloads its MessageFactory parses
-// (reference/A_deltamodule.md §2, §9.4-9.8). Called with the device lock held.
+// and Set that Teltetec.Core.Domain.DeltaModule's speaker domain sends, with the payloads its MessageFactory parses.
+// Called with the device lock held.
 using System;
 using System.Linq;
 using System.Net.Http;

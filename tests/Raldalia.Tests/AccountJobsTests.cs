@@ -11,7 +11,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// Area A jobs (start, sign-in and account; reference/E_jobs.md §4) run through the program as a user would:
+    /// Start, sign-up, sign-in and account jobs, run through the program as a user would:
     /// stubs/Android.Host against the cloud stand-in (a cloud placed in "cn" for the mobile-number jobs).
     /// </summary>
     [Collection("App")]
@@ -25,7 +25,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A1_AnInterruptedSetupChatReopensWhenTheAppStartsAgain()
+        public void AnInterruptedSetupChatReopensWhenTheAppStartsAgain()
         {
             var data = Directory.CreateTempSubdirectory("raldalia-a1").FullName;
             var settings = new Dictionary<string, string> { ["RALDALIA_DATA_DIR"] = data };
@@ -47,7 +47,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A2_SigningUpWithEmailCreatesTheAccountAndStartsTheSetupChat()
+        public void SigningUpWithEmailCreatesTheAccountAndStartsTheSetupChat()
         {
             string email = CloudServer.NewEmail("a2");
             using var app = AppSession.Start(_cloud);
@@ -65,7 +65,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A2_SigningUpWithAnAddressAlreadyRegisteredIsRefused()
+        public void SigningUpWithAnAddressAlreadyRegisteredIsRefused()
         {
             string email = CloudServer.NewEmail("a2taken");
             _cloud.Register(email);
@@ -80,7 +80,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A3_AWrongPasswordIsRefusedWithADialog()
+        public void AWrongPasswordIsRefusedWithADialog()
         {
             string email = CloudServer.NewEmail("a3");
             _cloud.Register(email);
@@ -93,7 +93,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A4_AResetPasswordIsSentAndSignsIn()
+        public void AResetPasswordIsSentAndSignsIn()
         {
             string email = CloudServer.NewEmail("a4");
             _cloud.Register(email);
@@ -118,7 +118,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A5_GoogleSignInOfANewAddressMakesTheAccountAndStartsTheSetupChat()
+        public void GoogleSignInOfANewAddressMakesTheAccountAndStartsTheSetupChat()
         {
             string email = CloudServer.NewEmail("a5");
             using var app = AppSession.Start(_cloud);
@@ -133,7 +133,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A5_FacebookSignInOfAnAddressRegisteredWithAPasswordSaysTheAccountExists()
+        public void FacebookSignInOfAnAddressRegisteredWithAPasswordSaysTheAccountExists()
         {
             string email = CloudServer.NewEmail("a5taken");
             _cloud.Register(email);
@@ -148,7 +148,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A6_SigningUpWithAMobileNumberVerifiesTheSmsCodeAndStartsTheSetupChat()
+        public void SigningUpWithAMobileNumberVerifiesTheSmsCodeAndStartsTheSetupChat()
         {
             using var cloud = CloudServer.StartWith("--country", "cn");
             string number = NewNumber();
@@ -169,7 +169,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A6_SigningUpWithANumberAlreadyRegisteredIsRefused()
+        public void SigningUpWithANumberAlreadyRegisteredIsRefused()
         {
             using var cloud = CloudServer.StartWith("--country", "cn");
             string number = NewNumber();
@@ -188,7 +188,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A7_SigningInWithAMobileNumberVerifiesTheSmsCodeAndShowsHome()
+        public void SigningInWithAMobileNumberVerifiesTheSmsCodeAndShowsHome()
         {
             using var cloud = CloudServer.StartWith("--country", "cn");
             string number = NewNumber();
@@ -207,7 +207,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A7_AWrongSmsCodeIsRefused()
+        public void AWrongSmsCodeIsRefused()
         {
             using var cloud = CloudServer.StartWith("--country", "cn");
             string number = NewNumber();
@@ -226,7 +226,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A8_InChineseTheGuideFollowsSignInAndItsLastPageLeadsHome()
+        public void InChineseTheGuideFollowsSignInAndItsLastPageLeadsHome()
         {
             string email = CloudServer.NewEmail("a8");
             _cloud.Register(email);
@@ -247,7 +247,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A9_ThePickedDiallingCodeIsTheOneTheNumberIsSentWith()
+        public void ThePickedDiallingCodeIsTheOneTheNumberIsSentWith()
         {
             using var cloud = CloudServer.StartWith("--country", "cn");
             using var app = AppSession.Start(cloud);
@@ -266,7 +266,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A10_SigningOutEndsTheSessionAndTheNextUserSeesOnlyTheirOwnProfile()
+        public void SigningOutEndsTheSessionAndTheNextUserSeesOnlyTheirOwnProfile()
         {
             string first = CloudServer.NewEmail("a10"), second = CloudServer.NewEmail("a10next");
             _cloud.Register(first);
@@ -286,7 +286,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void A11_ARevokedSessionIsSignedOutWhenTheAppStartsAgain()
+        public void ARevokedSessionIsSignedOutWhenTheAppStartsAgain()
         {
             string email = CloudServer.NewEmail("a11");
             _cloud.Register(email);

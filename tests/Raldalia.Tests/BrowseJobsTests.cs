@@ -8,7 +8,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// Area C jobs through the running program: home, radio browse, search and its service filter, the artist,
+    /// Browse and search jobs through the running program: home, radio browse, search and its service filter, the artist,
     /// playlist, album, radio station and Play Me pages, the "see all" lists and liking from a page, against the
     /// cloud stand-in's catalogue (services melodia and airwaves).
     /// </summary>
@@ -23,7 +23,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C1_HomeShowsTheUsersArtistRadioAndBrowseGroups()
+        public void HomeShowsTheUsersArtistRadioAndBrowseGroups()
         {
             using var app = SignedIn(likeAnArtist: true);
 
@@ -37,7 +37,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C2_RadioBrowseDrillsIntoACategoryBackUpAndSearchesRadio()
+        public void RadioBrowseDrillsIntoACategoryBackUpAndSearchesRadio()
         {
             using var app = SignedIn();
             app.Until(s => s.Contains("BROWSE ALL"));
@@ -61,7 +61,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C3_SearchListsGroupedResultsAndOpensTheChosenAlbum()
+        public void SearchListsGroupedResultsAndOpensTheChosenAlbum()
         {
             using var app = SignedIn(linkMelodia: true);
             app.Do("tap search_button");
@@ -82,7 +82,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C4_ChoosingAServiceFiltersTheSearch()
+        public void ChoosingAServiceFiltersTheSearch()
         {
             using var app = SignedIn(linkMelodia: true);
             app.Do("tap search_button");
@@ -97,7 +97,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C5_TheArtistPageListsBiographySongsAlbumsAndRelatedArtists()
+        public void TheArtistPageListsBiographySongsAlbumsAndRelatedArtists()
         {
             using var app = SignedIn(likeAnArtist: true);
             app.Until(s => s.Contains("rvArtists"));
@@ -112,7 +112,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C6_ThePlaylistPageListsItsTracks()
+        public void ThePlaylistPageListsItsTracks()
         {
             using var app = SignedIn(linkMelodia: true);
             app.Until(s => s.Contains("rvPlaylists"));
@@ -126,7 +126,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C7_AnAlbumOpensFromTheArtistPageWithItsTracks()
+        public void AnAlbumOpensFromTheArtistPageWithItsTracks()
         {
             using var app = OnArtistPage();
 
@@ -138,7 +138,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C8_ARadioStationPageShowsItsDescription()
+        public void ARadioStationPageShowsItsDescription()
         {
             using var app = SignedIn();
             app.Until(s => s.Contains("rvRadio"));
@@ -151,7 +151,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C9_APlayMeMixOpensWithItsDescription()
+        public void APlayMeMixOpensWithItsDescription()
         {
             string email = Account(linkMelodia: true);
             _cloud.Send(email, HttpMethod.Post, "/v1/user/tasteprofile/items", "{\"liked_artists\":[{\"id\":\"ar-lanterns\"},{\"id\":\"ar-miravel\"}]}");
@@ -166,7 +166,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C10_SeeAllListsEveryLikedArtistAndOpensOne()
+        public void SeeAllListsEveryLikedArtistAndOpensOne()
         {
             string email = Account();
             string liked = string.Join(",", new[] { "lanterns", "miravel", "ironfern", "quartz", "ottoline", "bluecanal" }.Select(id => $"{{\"id\":\"ar-{id}\"}}"));
@@ -183,7 +183,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C11_LikingAnAlbumFromItsPageAddsItToTheTasteProfile()
+        public void LikingAnAlbumFromItsPageAddsItToTheTasteProfile()
         {
             using var app = OnArtistPage();
             app.Do("item SeeAllAlbumsRecyclerView 0");
@@ -201,7 +201,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void C12_WhereSpotifyIsLinkOnlyHomeShowsItsTileThatOpensTheSpotifyApp()
+        public void WhereSpotifyIsLinkOnlyHomeShowsItsTileThatOpensTheSpotifyApp()
         {
             using var cloud = CloudServer.StartWith("--country", "de");
             string email = CloudServer.NewEmail("browse");

@@ -14,7 +14,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// The rules of the maker's Api that every cloud job rests on, through first-commit request classes sent by the
+    /// The rules of the maker's Api that every cloud job rests on, through the maker's request classes sent by the
     /// Api as Raldalia.Application's DependencyRegister wires it, to a local HTTP server standing in for the cloud.
     /// </summary>
     [Collection("Mvx")]

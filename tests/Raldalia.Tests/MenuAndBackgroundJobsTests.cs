@@ -7,7 +7,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// Area G (main menu, help, about, vendor site, speaker registration) and area H (background jobs: speakers
+    /// The menu jobs (main menu, help, about, vendor site, speaker registration) and the background jobs (speakers
     /// registered with the cloud, firmware prompt, last speaker at launch, language change, analytics, suspend/resume), run through the program as it runs; background jobs are judged by what reaches
     /// the cloud stand-in.
     /// </summary>

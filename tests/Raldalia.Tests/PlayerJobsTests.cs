@@ -9,7 +9,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// The player jobs (area D: play on a speaker, choose a speaker, remote speakers, now playing, play/pause,
+    /// The player jobs (play on a speaker, choose a speaker, remote speakers, now playing, play/pause,
     /// volume, presets, favourites) through the running program, against stand-in speakers on 127.0.0.47-59.
     /// </summary>
     [Collection("App")]
@@ -211,7 +211,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void D11_AddingASpotifyPlaylistToAPresetShowsHowToDoItFromTheSpotifyApp()
+        public void AddingASpotifyPlaylistToAPresetShowsHowToDoItFromTheSpotifyApp()
         {
             using var cloud = CloudServer.StartWith("--country", "se");
             string email = CloudServer.NewEmail();
@@ -228,7 +228,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void D13_ASpeakerOnSpotifyConnectShowsSpotifyInThePlayerAndItsButtonOpensTheSpotifyApp()
+        public void ASpeakerOnSpotifyConnectShowsSpotifyInThePlayerAndItsButtonOpensTheSpotifyApp()
         {
             using var speaker = SpeakerProcess.Start("127.0.0.47", "Snug_0903147", "--spotify", "Says");
             string email = CloudServer.NewEmail();
@@ -248,7 +248,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void D7_LikeAndDislikeOfThePlayingTrackReachTheTasteProfileAndDislikeSkipsToTheNextTrack()
+        public void LikeAndDislikeOfThePlayingTrackReachTheTasteProfileAndDislikeSkipsToTheNextTrack()
         {
             using var speaker = SpeakerProcess.Start("127.0.0.58", "Kitchen_0903158", "--api-url", _cloud.Url);
             using var app = PlayingSundayRecords(speaker);
@@ -263,7 +263,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void D8_ThePlayerMenuFavouritesThePlayingTracksArtistWhoThenShowsInFavourites()
+        public void ThePlayerMenuFavouritesThePlayingTracksArtistWhoThenShowsInFavourites()
         {
             using var speaker = SpeakerProcess.Start("127.0.0.59", "Lounge_0903159", "--api-url", _cloud.Url);
             using var app = PlayingSundayRecords(speaker);
@@ -281,7 +281,7 @@ namespace Raldalia.Tests
         }
 
         [Fact]
-        public void D10_AMelodiaPlaylistSavedToAPresetIsStoredOnTheSpeaker()
+        public void AMelodiaPlaylistSavedToAPresetIsStoredOnTheSpeaker()
         {
             using var speaker = SpeakerProcess.Start("127.0.0.49", "Study_0903149", "--api-url", _cloud.Url);
             using var app = SignedInWithSpeakers(speaker);

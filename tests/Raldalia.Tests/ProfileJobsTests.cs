@@ -10,7 +10,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// Area F, run through the program: the profile screen (details, e-mail, mobile number, photo, services), the music
+    /// Profile jobs, run through the program: the profile screen (details, e-mail, mobile number, photo, services), the music
     /// profile (artists and genres) and the Play Me personas. Accounts, tastes, linked services and personas that a
     /// job only reads are set up on the cloud beforehand, as another phone would have done.
     /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// Area B, first-time setup: the setup chat (FtuHomeView) a new account gets and the speaker Wi-Fi jobs, run through
+    /// First-time setup: the setup chat (FtuHomeView) a new account gets and the speaker Wi-Fi jobs, run through
     /// stubs/Android.Host against the cloud stand-in and stand-in speakers on 127.0.0.30-39.
     /// </summary>
     [Collection("App")]

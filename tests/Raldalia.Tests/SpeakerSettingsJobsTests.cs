@@ -6,7 +6,7 @@ using Xunit;
 namespace Raldalia.Tests
 {
     /// <summary>
-    /// Area E, speaker settings, through the program as it runs: signed in, Menu → Speakers, against stand-in speakers
+    /// Speaker settings, through the program as it runs: signed in, Menu → Speakers, against stand-in speakers
     /// on 127.0.0.60-69. Each job's result is read from the speaker's log (its state changes) and the screen.
     /// </summary>
     [Collection("App")]

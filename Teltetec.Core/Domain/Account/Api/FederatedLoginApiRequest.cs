@@ -1,4 +1,4 @@
-// The request the maker's FederatedLoginFlow needs (no first-commit caller names it).
+// The request the maker's FederatedLoginFlow needs.
 using System.Net;
 using System.Net.Http;
 using Newtonsoft.Json;

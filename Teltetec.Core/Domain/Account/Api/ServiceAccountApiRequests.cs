@@ -1,4 +1,4 @@
-// The requests the maker's ServiceAccounts needs (no first-commit caller names them):
+// The requests the maker's ServiceAccounts needs:
 // GetServiceAccountsApiRequest, RemoveServiceApiRequest and AuthorizeServiceApiRequest.
 using System;
 using System.Collections.Generic;
