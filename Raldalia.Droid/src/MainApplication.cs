@@ -34,8 +34,8 @@ namespace Raldalia.Droid
         /// This constructor is required for the runtime to create the managed wrapper around the
         /// Java application object.
         /// </summary>
-        public MainApplication(IntPtr handle, JniHandleOwnership transer)
-          : base(handle, transer)
+        public MainApplication(IntPtr handle, JniHandleOwnership transfer)
+          : base(handle, transfer)
         {
         }
 

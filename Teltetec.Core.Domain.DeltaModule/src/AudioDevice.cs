@@ -464,9 +464,9 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 			_currentRoomId = id;
 			if (AvailableRoomSettings != null)
 			{
-				RoomSetting rs = AvailableRoomSettings.FirstOrDefault(r => r.ID.Equals(id, StringComparison.OrdinalIgnoreCase));
-				if (rs != null)
-					RoomSetting = rs;
+				RoomSetting roomSetting = AvailableRoomSettings.FirstOrDefault(r => r.ID.Equals(id, StringComparison.OrdinalIgnoreCase));
+				if (roomSetting != null)
+					RoomSetting = roomSetting;
 				else
 					Logger.Warning($"SetCurrentRoom: available room settings does not contain specified setting {id}");
 			}

@@ -494,7 +494,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
         private bool IsAutoSwitchEnabled()
         {
-            ContentResolver cr = Application.Context.ContentResolver;
+            ContentResolver resolver = Application.Context.ContentResolver;
             int enabled;
 
             // API 17 moved this setting from Secure to Global. Below API 15 the check is skipped
@@ -502,13 +502,13 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             if ((int)Build.VERSION.SdkInt >= 17)
             {
                 enabled = Android.Provider.Settings.Global.GetInt(
-                           cr, "wifi_watchdog_poor_network_test_enabled", -1);
+                           resolver, "wifi_watchdog_poor_network_test_enabled", -1);
             }
 #pragma warning disable 618
             else if ((int)Build.VERSION.SdkInt >= 15)
             {
                 enabled = Android.Provider.Settings.Secure.GetInt(
-                           cr, "wifi_watchdog_poor_network_test_enabled", -1);
+                           resolver, "wifi_watchdog_poor_network_test_enabled", -1);
             }
 #pragma warning restore 618
             else
@@ -564,7 +564,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
 
         private bool IsAirplaneModeEnabled()
         {
-            ContentResolver cr = Application.Context.ContentResolver;
+            ContentResolver resolver = Application.Context.ContentResolver;
             int airplaneModeSettings = -1;
 
             // From API 17 airplane mode is stored in Global settings, and before that in System
@@ -572,12 +572,12 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             if ((int)Build.VERSION.SdkInt >= 17)
             {
                 airplaneModeSettings = Android.Provider.Settings.Global.GetInt(
-                           cr, "airplane_mode_on", -1);
+                           resolver, "airplane_mode_on", -1);
             }
             else
             {
                 airplaneModeSettings = Android.Provider.Settings.System.GetInt(
-                           cr, "airplane_mode_on", -1);
+                           resolver, "airplane_mode_on", -1);
             }
 
             return (airplaneModeSettings == 1);

@@ -49,9 +49,9 @@ namespace Raldalia.Application.ViewModels
             _playability = playability;
             _dialog = dialog;
 
-            foreach (var sf in this.Content.Services)
+            foreach (var service in this.Content.Services)
             {
-                Logger.Debug("SearchResutsViewModel Content.SericeFilter:" + sf.DisplayName + "--" + sf.Filter.Id);
+                Logger.Debug("SearchResutsViewModel Content.SericeFilter:" + service.DisplayName + "--" + service.Filter.Id);
             }
         }
 

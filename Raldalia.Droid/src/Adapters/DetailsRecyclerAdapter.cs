@@ -171,10 +171,10 @@ namespace Raldalia.Droid.Adapters
             else
             {
                 ContentGroup group     = _contentGroups[(position - 1) / 2];
-                ArtistDetailsContentGroup artistsNow = group as ArtistDetailsContentGroup;
-                if (artistsNow != null)
+                ArtistDetailsContentGroup artistGroup = group as ArtistDetailsContentGroup;
+                if (artistGroup != null)
                 {
-                    return artistsNow;
+                    return artistGroup;
                 }
 
                 PlayMeDescriptionContentGroup playMeContentGroup = group as PlayMeDescriptionContentGroup;
@@ -263,7 +263,7 @@ namespace Raldalia.Droid.Adapters
 
                 case ItemResultType.Playlist:
                     // Playlist groups whose first entry is of type "album" are shown as albums.
-                    if (group.Playlists.Any() && ((Playlist)group.Playlists[0]).Type == "album")
+                    if (group.Playlists.Any() && group.Playlists[0].Type == "album")
                     {
                         return Resource.Layout.AlbumsRow;
                     }
@@ -345,9 +345,7 @@ namespace Raldalia.Droid.Adapters
                     parent,
                     false);
 
-                var holder = new MvxRecyclerViewHolder(root, bindingContext);
-
-                return holder;
+                return new MvxRecyclerViewHolder(root, bindingContext);
             }
 
             public override void OnBindViewHolder(RecyclerView.ViewHolder holder, int position)

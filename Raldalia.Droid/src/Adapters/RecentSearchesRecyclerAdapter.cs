@@ -50,13 +50,13 @@ namespace Raldalia.Droid.Adapters
         /// </summary>
         public override object GetItem(int position)
         {
-            int normalnow = position - 1;
-            if (normalnow < 0)
+            int itemIndex = position - 1;
+            if (itemIndex < 0)
             {
                 return ItemsSource.Count() > 0 ? ItemsSource.ElementAt(0) : null;
             }
 
-            return ItemsSource.ElementAt(normalnow);
+            return ItemsSource.ElementAt(itemIndex);
         }
 
         /// <summary>

@@ -53,35 +53,35 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands
         {
             try
             {
-                AudioDeviceCommand adc = new AudioDeviceCommand();
+                AudioDeviceCommand command = new AudioDeviceCommand();
 
                 // Enum.Parse on a numeric string also accepts values the enum does not define.
-                adc.CommandType = (AudioDeviceCommandType)Enum.Parse(typeof(AudioDeviceCommandType), data[2].ToString());
+                command.CommandType = (AudioDeviceCommandType)Enum.Parse(typeof(AudioDeviceCommandType), data[2].ToString());
 
                 var msbMessageType = data[3];
                 var lsbMessageType = data[4];
                 // Example: bytes 0x01 and 0x2C give message type 0x012C, which is 300.
                 var messageType = (msbMessageType << 8) | lsbMessageType;
-                adc.MessageType = (AudioDeviceMessageType)Enum.Parse(typeof(AudioDeviceMessageType), messageType.ToString());
+                command.MessageType = (AudioDeviceMessageType)Enum.Parse(typeof(AudioDeviceMessageType), messageType.ToString());
 
-                adc.CommandStatus = (AudioDeviceCommandStatus)data[5];
+                command.CommandStatus = (AudioDeviceCommandStatus)data[5];
                 // The ten header bytes are excluded. A frame of exactly 10 bytes leaves
                 // RawMessageData null.
-                adc.DataLength = data.Length - 10;
+                command.DataLength = data.Length - 10;
 
-                if (adc.DataLength > 0)
+                if (command.DataLength > 0)
                 {
-                    adc.RawMessageData = new byte[adc.DataLength];
-                    Array.Copy(data, 10, adc.RawMessageData, 0, adc.DataLength);
+                    command.RawMessageData = new byte[command.DataLength];
+                    Array.Copy(data, 10, command.RawMessageData, 0, command.DataLength);
                 }
 
-                if (adc.MessageType == AudioDeviceMessageType.SourceInfo && data.Length > 10)
+                if (command.MessageType == AudioDeviceMessageType.SourceInfo && data.Length > 10)
                 {
                     // SourceInfo keeps only the first payload byte, as a decimal string.
-                    adc.MessageData = data[10].ToString();
+                    command.MessageData = data[10].ToString();
                 }
-                else if (adc.MessageType == AudioDeviceMessageType.TransparentToMCU ||
-                         adc.MessageType == AudioDeviceMessageType.TransparentFromMCU)
+                else if (command.MessageType == AudioDeviceMessageType.TransparentToMCU ||
+                         command.MessageType == AudioDeviceMessageType.TransparentFromMCU)
                 {
                     // Transparent frames carry a sub-command in bytes 10–11 and a one-byte value
                     // in byte 12. A frame shorter than 12 bytes throws here, and Parse returns
@@ -89,20 +89,20 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.DeviceCommands
                     var msbSubCommandType = data[10];
                     var lsbSubCommandType = data[11];
                     var subCommandType = (msbSubCommandType << 8) | lsbSubCommandType;
-                    adc.SubCommand = (AudioDeviceSubCommandType)Enum.Parse(typeof(AudioDeviceSubCommandType), subCommandType.ToString());
+                    command.SubCommand = (AudioDeviceSubCommandType)Enum.Parse(typeof(AudioDeviceSubCommandType), subCommandType.ToString());
 					
                     if (data.Length >= 13)
                     {
-                        adc.MessageData = data[12].ToString();
+                        command.MessageData = data[12].ToString();
                     }
                 }
                 else
                 {
                     // All other message types are decoded as UTF-8 text.
-                    adc.MessageData = Encoding.UTF8.GetString(data, 10, adc.DataLength);
+                    command.MessageData = Encoding.UTF8.GetString(data, 10, command.DataLength);
                 }
 
-                return adc;
+                return command;
             }
             catch (Exception ex)
             {

@@ -38,10 +38,10 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messages
         {
             get 
             {
-                var gs = Model.GroupState.Free;
+                var groupState = Model.GroupState.Free;
                 // TryParse also accepts numeric text, so "0" parses to a value.
-                if (Enum.TryParse(Status, true, out gs))
-                    return gs;
+                if (Enum.TryParse(Status, true, out groupState))
+                    return groupState;
                 else
                     return null;
                    

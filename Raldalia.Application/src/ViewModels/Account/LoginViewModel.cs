@@ -518,10 +518,10 @@ namespace Raldalia.Application.ViewModels.Account
             // non-empty country. This field must be set before SetupRegisterRequest runs, because
             // that method copies it into the request.
             _countryCode = "gb";
-            var sss = await _api.MakeRequest<IpMapApiRequest, IpLookupInfo>();
-            if (sss != null && !string.IsNullOrEmpty(sss.Country))
+            var ipLookup = await _api.MakeRequest<IpMapApiRequest, IpLookupInfo>();
+            if (ipLookup != null && !string.IsNullOrEmpty(ipLookup.Country))
             {
-                _countryCode = sss.Country;
+                _countryCode = ipLookup.Country;
             }
 
             // Mobile registration makes no API call here. The request is serialized to JSON and
@@ -529,7 +529,7 @@ namespace Raldalia.Application.ViewModels.Account
             // IsBusy is then cleared below, since no return follows.
             if (IsMobileLogin)
             {
-                var o = new RegisterRequest
+                var request = new RegisterRequest
                 {
                     MobileNumber = $"{CountryDialingCode}{PhoneNumber}",
                     CountryCode = _countryCode,
@@ -539,7 +539,7 @@ namespace Raldalia.Application.ViewModels.Account
 
                 ShowViewModel<ConfirmMobileNumberViewModel>(new
                 {
-                    registerRequest = JsonConvert.SerializeObject(o)
+                    registerRequest = JsonConvert.SerializeObject(request)
                 });
             }
             else

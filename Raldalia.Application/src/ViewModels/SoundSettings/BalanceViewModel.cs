@@ -50,9 +50,9 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 // 2.6 rounds to 3, sending L=14 and R=20, and LeftValue and RightValue become -3
                 // and +3.
                 SetProperty(ref _balance, value);
-                var l = (int)Math.Round(value);
-                var leftValue = MidpointValue - l;
-                var rightValue = MidpointValue + l;
+                var roundedBalance = (int)Math.Round(value);
+                var leftValue = MidpointValue - roundedBalance;
+                var rightValue = MidpointValue + roundedBalance;
                 LeftValue = leftValue - MidpointValue;
                 RightValue = rightValue - MidpointValue;
 

@@ -305,16 +305,16 @@ namespace Raldalia.Application.ViewModels.SoundSettings
             var devicesToConnect = new List<AudioDevice>();
             foreach (var device in devicesExceptMain)
             {
-                var gwdevice = nativeDevices.FirstOrDefault(d => d.Id == device.DeviceId);
+                var audioDevice = nativeDevices.FirstOrDefault(d => d.Id == device.DeviceId);
                 // Any single missing slave aborts the whole creation, before createAction runs.
-                if (gwdevice == null)
+                if (audioDevice == null)
                 {
                     Dialog.Show(Translation.groupspeakers_speakerlost_title, string.Format(Translation.groupspeakers_speakerlost_body,
                         device.DeviceDisplayName), Translation.general_ok);
                     IsBusy = false;
                     return;
                 }
-                devicesToConnect.Add(gwdevice);
+                devicesToConnect.Add(audioDevice);
             }
             Logger.Debug(
                 $"Creating Soundspace: Master={masterDevice.DisplayName} [{masterDevice.ChannelState}] Slaves={string.Join(", ", devicesExceptMain.Select(d => d.ToString()))}");

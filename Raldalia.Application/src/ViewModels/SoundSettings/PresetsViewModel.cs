@@ -366,34 +366,34 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 }
             }
 
-            if (selected is RaldaliaAudioSourceInfo selectedSource2)
+            if (selected is RaldaliaAudioSourceInfo sourceInfo)
             {
                 // Presets
-                if (selectedSource2.Source.ToString().Contains("Preset") || selectedSource2.Preset != null)
+                if (sourceInfo.Source.ToString().Contains("Preset") || sourceInfo.Preset != null)
                 {
                     if (_objectSelected == null)
                     {
-                        if (selectedSource2.Preset != null)
+                        if (sourceInfo.Preset != null)
                         {
                             AudioDeviceManager.SendCommand(
-                                new SetSourceCommand(selectedSource2.Source),
+                                new SetSourceCommand(sourceInfo.Source),
                                 _audioDevice
                             );
 
                             AudioDeviceManager.SendCommand(
-                            PlayChannelDeviceCommand.CreatePlayPresetCommand(selectedSource2.Preset.PresetId),
+                            PlayChannelDeviceCommand.CreatePlayPresetCommand(sourceInfo.Preset.PresetId),
                             _audioDevice
                             );
                         }
                         else
                         {
                             AudioDeviceManager.SendCommand(
-                                new SetSourceCommand(selectedSource2.Source),
+                                new SetSourceCommand(sourceInfo.Source),
                                 _audioDevice
                             );
 
                             AudioDeviceManager.SendCommand(
-                                PlayChannelDeviceCommand.CreatePlayPresetCommand(selectedSource2.SourceId),
+                                PlayChannelDeviceCommand.CreatePlayPresetCommand(sourceInfo.SourceId),
                                 _audioDevice
                             );
                         }
@@ -407,24 +407,24 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                     {
                         IsBusy = true;
 
-                        await SetPresetOn(_audioDevice, selectedSource2.SourceId, _userProfileId);
+                        await SetPresetOn(_audioDevice, sourceInfo.SourceId, _userProfileId);
                         AudioDeviceManager.SendCommand(new GetPresetsDeviceCommand(), _audioDevice);
                         _objectSelected = null;
                         ViewTitle = Translation.presets_header;
                         _pendingUpdate = true;
                     }
                 }
-                else if (selectedSource2.Connected)
+                else if (sourceInfo.Connected)
                 {
-                    Logger.Debug($"Changing source to {selectedSource2.Source}");
+                    Logger.Debug($"Changing source to {sourceInfo.Source}");
 
                     AudioDeviceManager.SendCommand(
-                        new SetSourceCommand(selectedSource2.Source),
+                        new SetSourceCommand(sourceInfo.Source),
                         _audioDevice
                     );
 
                     AudioDeviceManager.SendCommand(
-                        PlayChannelDeviceCommand.CreatePlayPresetCommand(selectedSource2.SourceId),
+                        PlayChannelDeviceCommand.CreatePlayPresetCommand(sourceInfo.SourceId),
                         _audioDevice
                     );
 
@@ -435,7 +435,7 @@ namespace Raldalia.Application.ViewModels.SoundSettings
                 }
                 else
                 {
-                    Logger.Debug($"{selectedSource2.Source} source was selected, but it's not connected - ignoring");
+                    Logger.Debug($"{sourceInfo.Source} source was selected, but it's not connected - ignoring");
                 }
             }
         }
@@ -598,9 +598,9 @@ namespace Raldalia.Application.ViewModels.SoundSettings
 
         private void UpdateSelectedState(AudioDeviceBase speaker)
         {
-            foreach (var lspeaker in AudioDeviceManager.Devices)
+            foreach (var device in AudioDeviceManager.Devices)
             {
-                lspeaker.IsSelected = false;
+                device.IsSelected = false;
             }
 
             if (speaker != null)

@@ -71,13 +71,13 @@ namespace Raldalia.Core.Domain.Views.Model
                 .OrderBy(c => rand.NextDouble())
                 .FirstOrDefault();
 
-            var contentGroup1 = home.Content
+            var tastesGroup = home.Content
                 .FirstOrDefault(c => c.GroupType == ItemResultType.TASTES);
-            if (contentGroup1 != null)
+            if (tastesGroup != null)
             {
-                if (contentGroup1.MyMixes?.Count > 0 && artist != null)
+                if (tastesGroup.MyMixes?.Count > 0 && artist != null)
                 {
-                    contentGroup1.MyMixes[0].ImageUrl = artist.ImageUrl;
+                    tastesGroup.MyMixes[0].ImageUrl = artist.ImageUrl;
                 }
             }
 

@@ -91,10 +91,10 @@ namespace Raldalia.Droid.Views.FTU
             int detaX = (int)(startX - endX);
             if (pos == guiderSize - 1 && detaX > width / 10)
             {
-                vp.RemoveOnPageChangeListener(this);
-                vp.SetOnTouchListener(null);
-                vp.Adapter = null;
-                vp = null;
+                viewPager.RemoveOnPageChangeListener(this);
+                viewPager.SetOnTouchListener(null);
+                viewPager.Adapter = null;
+                viewPager = null;
                 adapter = null;
                 indicators = null;
                 ViewModel.StepIntoNextViewCommand.ExecuteAsync();
@@ -105,13 +105,13 @@ namespace Raldalia.Droid.Views.FTU
 
         #endregion
 
-        private ViewPager vp;
+        private ViewPager viewPager;
         private GuideStepAdapter adapter;
         private LinearLayout indicators;
         private int radius = 20;
         private int guiderSize = 5;
         private int pos;
-        private int curLanPos;
+        private int languagePosition;
         private bool isScreenLarge;
 
 
@@ -126,13 +126,13 @@ namespace Raldalia.Droid.Views.FTU
         {
             base.OnCreate(bundle);
 
-            vp = FindViewById<ViewPager>(Resource.Id.guider_viewpage);
+            viewPager = FindViewById<ViewPager>(Resource.Id.guider_viewpage);
             indicators = FindViewById<LinearLayout>(Resource.Id.indicators);
             InitLanguageAndScreenParam();
-            adapter = new GuideStepAdapter(SupportFragmentManager, curLanPos, isScreenLarge);
-            vp.Adapter = adapter;
-            vp.AddOnPageChangeListener(this);
-            vp.SetOnTouchListener(this);
+            adapter = new GuideStepAdapter(SupportFragmentManager, languagePosition, isScreenLarge);
+            viewPager.Adapter = adapter;
+            viewPager.AddOnPageChangeListener(this);
+            viewPager.SetOnTouchListener(this);
             InitIndicator();
             // The first indicator dot is turned on to match the first page, which the pager shows
             // at start.
@@ -141,8 +141,8 @@ namespace Raldalia.Droid.Views.FTU
 
 
         /// <summary>
-        /// Picks the guide language from the device locale. Any other language keeps curLanPos at
-        /// 0, which matches EnglishPos.
+        /// Picks the guide language from the device locale. Any other language keeps
+        /// languagePosition at 0, which matches EnglishPos.
         /// </summary>
         private void InitLanguageAndScreenParam()
         {
@@ -151,23 +151,23 @@ namespace Raldalia.Droid.Views.FTU
             //set current language
             if (currentLang.Equals("en"))
             {
-                curLanPos = EnglishPos;
+                languagePosition = EnglishPos;
             }
             else if (currentLang.Equals("zh"))
             {
-                curLanPos = ChinaPos;
+                languagePosition = ChinaPos;
             }
             else if (currentLang.Equals("ru"))
             {
-                curLanPos = RussiaPos;
+                languagePosition = RussiaPos;
             }
             else if (currentLang.Equals("de"))
             {
-                curLanPos = DeutschPos;
+                languagePosition = DeutschPos;
             }
             else if (currentLang.Equals("pl"))
             {
-                curLanPos = PolskaPos;
+                languagePosition = PolskaPos;
             }
             //set screen size
             Android.Graphics.Point size = new Android.Graphics.Point();

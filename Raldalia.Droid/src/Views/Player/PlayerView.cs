@@ -68,18 +68,17 @@ namespace Raldalia.Droid.Views.Player
 					// Zero means no dominant swatch was found, so the app colour is used.
 					if ((int)dominantColor == 0)
 						dominantColor = new Android.Graphics.Color(ContextCompat.GetColor(Context, Resource.Color.app));
-					float[] hsl = new float[3];
-					// The array holds HSV despite its name; saturation is scaled by 1.5, and
-					// values over 1 are left as they are.
-					Color.ColorToHSV(dominantColor, hsl);
-					hsl[1] *= 1.5f;
+					float[] hsv = new float[3];
+					// Saturation is scaled by 1.5, and values over 1 are left as they are.
+					Color.ColorToHSV(dominantColor, hsv);
+					hsv[1] *= 1.5f;
 					// Value 0.2 becomes 0.4 and 0.9 becomes 0.675, keeping the bar readable on
 					// very dark or bright art.
-					if (hsl[2] < 0.25)
-						hsl[2] *= 2; // very dark, lighten it
-					if (hsl[2] > 0.8)
-						hsl[2] *= 0.75f; // very bright, darken it some
-					dominantColor = Color.HSVToColor(hsl);
+					if (hsv[2] < 0.25)
+						hsv[2] *= 2; // very dark, lighten it
+					if (hsv[2] > 0.8)
+						hsv[2] *= 0.75f; // very bright, darken it some
+					dominantColor = Color.HSVToColor(hsv);
 					View.FindViewById(Resource.Id.progressBarBackground).SetBackgroundColor(dominantColor);
 				}
 			}

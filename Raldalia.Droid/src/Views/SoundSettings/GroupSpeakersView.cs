@@ -303,16 +303,16 @@ namespace Raldalia.Droid.Views.SoundSettings
             }
 
             /// <summary>
-            /// A row with a device (txt non-null) reacts only to a drag of its own device; an empty
-            /// row ignores drags whose Start is null.
+            /// A row with a device (deviceId non-null) reacts only to a drag of its own device; an
+            /// empty row ignores drags whose Start is null.
             /// </summary>
             private void OnDropTargetDrag(object sender, View.DragEventArgs e)
             {
                 var dragData = e.Event.LocalState as DragData;
-                var txt = ((SoundspaceDeviceState)DataContext).DeviceId;
-                if (dragData.Start == "row" && !string.Equals(txt, dragData.DeviceId)) return;
+                var deviceId = ((SoundspaceDeviceState)DataContext).DeviceId;
+                if (dragData.Start == "row" && !string.Equals(deviceId, dragData.DeviceId)) return;
                 // A drag with a null Start is ignored by rows that already hold a device.
-                if (dragData.Start == null && txt != null) return;
+                if (dragData.Start == null && deviceId != null) return;
 
                 var target = sender as DropTarget;
                 var channelType = SoundspaceChannelType.Center;
@@ -341,12 +341,12 @@ namespace Raldalia.Droid.Views.SoundSettings
                         _targetDual.CurrentState = DropTarget.State.Unavailable;
 
                         device = new SoundspaceDeviceState { ChannelType = channelType, DeviceId = dragData.DeviceId };
-                        if(txt == null) _addDeviceCommand.Execute(device);
+                        if(deviceId == null) _addDeviceCommand.Execute(device);
                         break;
                     case DragAction.Ended:
                         // An occupied row ends the drag showing Over, and an empty one goes back
                         // to Default.
-                        target.CurrentState = txt == null ? DropTarget.State.Default : DropTarget.State.Over;
+                        target.CurrentState = deviceId == null ? DropTarget.State.Default : DropTarget.State.Over;
                         e.Handled = true;
                         break;
                 }

@@ -242,9 +242,8 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
             Logger.Debug($"{_signingInService.Name} sign in succeeded. Now signed in to {_services}");
 
             var services = await _serviceAccounts.GetServiceAccounts();
-            // The name is misleading: this is true when at least one service is still not signed
-            // in, which decides whether to offer linking another.
-            var isSignedInToAService = services.Any(s => !s.IsSignedIn);
+            // True when at least one service is still not signed in, so linking another is offered.
+            var canLinkAnother = services.Any(s => !s.IsSignedIn);
             // The name is copied before _signingInService is cleared below, because the dispatched
             // action may run after that.
             var serviceName = _signingInService.Name;
@@ -254,7 +253,7 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
             _dispatcher.RequestMainThreadAction(async () =>
             {
                 Steps.Add(FtuProgressStep.CreateUserStep(string.Format(Strings.Translation.ftu_service_usermsg_signin, serviceName)));
-                if( isSignedInToAService )
+                if( canLinkAnother )
                 {
                     await Steps.DelayedAdd(
                             FtuProgressStep.CreateAppStep(string.Format(Strings.Translation.ftu_service_success,

@@ -64,8 +64,8 @@ namespace Raldalia.Droid.Views.Details.SeeAll
 
                 // This expects the binding context's data context to be an AllPlayMeViewModel; any
                 // other type would leave it null here.
-                var templating = BindingContext.DataContext as AllPlayMeViewModel;
-                holder.Click = templating.PersonaSelectedCommand;
+                var viewModel = BindingContext.DataContext as AllPlayMeViewModel;
+                holder.Click = viewModel.PersonaSelectedCommand;
                 return holder;
             }
 
