@@ -99,8 +99,7 @@ namespace Raldalia.Droid
             // everything after it.
             Timer.StartTimer(TimerKey.AndroidApplicationStart);
 
-            var app = new Raldalia.Application.App();
-            return app;
+            return new Raldalia.Application.App();
         }
 
         protected override IEnumerable<Assembly> GetViewModelAssemblies()
@@ -127,8 +126,8 @@ namespace Raldalia.Droid
             registry.RegisterFactory(new MvxCustomBindingFactory<View>(GenreCircleFontSizeBinding.BindingName, v => new GenreCircleFontSizeBinding(v) ));
             // The scale and duration values are fixed here for every BounceSelect binding in the
             // app.
-            registry.RegisterFactory(new MvxCustomBindingFactory<View>("BounceSelect", v => new BounceSelectBinding(v, 0.1f, 500)));
-            registry.RegisterFactory(new MvxCustomBindingFactory<View>("BackgroundDrawable", v => new BackgroundDrawableBinding(v)));
+            registry.RegisterFactory(new MvxCustomBindingFactory<View>(BounceSelectBinding.BindingName, v => new BounceSelectBinding(v, 0.1f, 500)));
+            registry.RegisterFactory(new MvxCustomBindingFactory<View>(BackgroundDrawableBinding.BindingName, v => new BackgroundDrawableBinding(v)));
             registry.RegisterFactory(new MvxCustomBindingFactory<View>("FadeVisibility", v => new FadeVisibilityBinding(v)));
             registry.RegisterFactory(new MvxCustomBindingFactory<Raldalia.Droid.Controls.XYSlider>(XYSliderXValueBinding.BindingName, v => new XYSliderXValueBinding(v)));
             registry.RegisterFactory(new MvxCustomBindingFactory<Raldalia.Droid.Controls.XYSlider>(XYSliderYValueBinding.BindingName, v => new XYSliderYValueBinding(v)));

@@ -160,8 +160,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model
             // lookup is tried again on the next device.
             if (_ipLookupInfo == null)
             {
-                var response = await _api.MakeRequest<IpMapApiRequest, IpLookupInfo>();
-                _ipLookupInfo = response;
+                _ipLookupInfo = await _api.MakeRequest<IpMapApiRequest, IpLookupInfo>();
 
                 Logger.Debug($"Territory lookup: {_ipLookupInfo?.Country}");
             }

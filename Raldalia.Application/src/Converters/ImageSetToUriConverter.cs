@@ -19,9 +19,7 @@ namespace Raldalia.Application.Converters
 
             // Only the first thumbnail set is used; an empty list yields null just like a null
             // list.
-            var set = value.FirstOrDefault();
-
-            return set?.Biggest;
+            return value.FirstOrDefault()?.Biggest;
         }
     }
 }

@@ -50,8 +50,7 @@ namespace Raldalia.Application.Converters
         {
             // Parses with the current thread culture, not the culture argument, and throws on text
             // that is not a number, including a leading "+".
-            float floatVal = Single.Parse(value);
-            return floatVal;
+            return Single.Parse(value);
         }
     }
 }

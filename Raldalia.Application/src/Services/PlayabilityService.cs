@@ -20,6 +20,7 @@ using Teltetec.Core.Infrastructure.Utilities;
 using MvvmCross.Core.ViewModels;
 using Teltetec.Core.Domain.DeltaModule.Model.Radio;
 using Raldalia.Core.Domain.Details.Model;
+using Raldalia.Core.Domain.Presets.Model;
 using Raldalia.Core.Domain.Strings;
 using MvvmCross.Plugins.Messenger;
 using Teltetec.Core.Domain.SearchBrowse.SearchBrowse.Api;
@@ -563,7 +564,7 @@ namespace Raldalia.Application.Services
                     {
                         _sourceChanged?.Dispose();
                         _sourceChanged = null;
-                        _deviceManager.SendCommand(PlayChannelDeviceCommand.CreatePlayRadioStationCommand(playable.Id, playable.Name, "teltetec", string.Empty, startIndex), audioDevice);
+                        _deviceManager.SendCommand(PlayChannelDeviceCommand.CreatePlayRadioStationCommand(playable.Id, playable.Name, PresetInfo.DefaultChannelType, string.Empty, startIndex), audioDevice);
                         _radioPlayer.SetCurrentDevice(audioDevice, true);
                     }
                 }, MvxReference.Weak);
@@ -574,7 +575,7 @@ namespace Raldalia.Application.Services
             }
             else
             {
-                _deviceManager.SendCommand(PlayChannelDeviceCommand.CreatePlayRadioStationCommand(playable.Id, playable.Name, "teltetec", string.Empty, startIndex), audioDevice);
+                _deviceManager.SendCommand(PlayChannelDeviceCommand.CreatePlayRadioStationCommand(playable.Id, playable.Name, PresetInfo.DefaultChannelType, string.Empty, startIndex), audioDevice);
                 _radioPlayer.SetCurrentDevice(audioDevice, true);
             }
             return new PlayabilityResult(PlayabilityResult.ResultOutcome.Ok, serviceAccount);
@@ -593,7 +594,7 @@ namespace Raldalia.Application.Services
                 return new PlayabilityResult(result.Outcome, serviceAccount, result.Error);
             }
 
-            _deviceManager.SendCommand(new SetFavouriteDeviceCommand(presetNumber, playable.Id, playable.Name, "teltetec",null, null), audioDevice);
+            _deviceManager.SendCommand(new SetFavouriteDeviceCommand(presetNumber, playable.Id, playable.Name, PresetInfo.DefaultChannelType, null, null), audioDevice);
             return new PlayabilityResult(PlayabilityResult.ResultOutcome.Ok, serviceAccount);
         }
 

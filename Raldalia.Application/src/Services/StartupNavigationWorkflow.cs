@@ -158,7 +158,7 @@ namespace Raldalia.Application.Services
         {
             // Runs in the background and is not awaited, so the next screen is not delayed by
             // deleting the status.
-            var t = Task.Run(()=> _ftuInProgressStatusRepo.Delete()); //discard result
+            _ = Task.Run(()=> _ftuInProgressStatusRepo.Delete());
 
             // The home screen type comes from the app config, so the config must be loaded before
             // this is called.

@@ -67,7 +67,7 @@ namespace Raldalia.Application.ViewModels
             // two filters are never applied together.
             if (_hideAllOption)
             {
-                Services.ReplaceWith(Content.Services.Where(s => s.Filter.Id != "all"));
+                Services.ReplaceWith(Content.Services.Where(s => s.Filter.Id != ContentSearch.AllServicesId));
             }
             else
             {

@@ -232,9 +232,7 @@ namespace Raldalia.Droid.Adapters
             {
                 var viewBindingContext = new MvxAndroidBindingContext(parent.Context, BindingContext.LayoutInflaterHolder);
                 var view = viewBindingContext.BindingInflate(viewType, parent, false);
-                var holder = new MvxRecyclerViewHolder(view, viewBindingContext);
-
-                return holder;
+                return new MvxRecyclerViewHolder(view, viewBindingContext);
             }
 
             public override void OnBindViewHolder(ViewHolder holder, int position)

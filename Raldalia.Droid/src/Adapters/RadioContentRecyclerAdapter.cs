@@ -84,7 +84,7 @@ namespace Raldalia.Droid.Adapters
         public override void OnViewRecycled(Java.Lang.Object holder)
         {
             EnhancedImageView imageView =
-                ((MvxRecyclerViewHolder) holder as MvxRecyclerViewHolder)?.ItemView.FindViewById<EnhancedImageView>(
+                ((MvxRecyclerViewHolder)holder)?.ItemView.FindViewById<EnhancedImageView>(
                     Resource.Id.IvwImage);
 
             if (imageView != null)

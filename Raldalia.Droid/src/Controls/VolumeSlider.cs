@@ -215,8 +215,7 @@ namespace Raldalia.Droid.Controls
             var viewHeight = ((float)ContainerHeightMinusOffset / (float)NumberOfSteps) * (volume);
             // The inverse of VolumeFromViewHeight: a value of 100 puts the edge at TopOffset, and
             // a value of 0 puts it at the bottom limit.
-            var posY = ContainerHeightMinusOffset - viewHeight + TopOffset;
-            _posY = posY;
+            _posY = ContainerHeightMinusOffset - viewHeight + TopOffset;
             VolumeSliderView.Animate().SetDuration(0).TranslationY(_posY);
             VolumeHandle.Animate().SetDuration(0).TranslationY(_posY - VolumeHandle.Height/2);
             VolumeTextView.Animate().SetDuration(0).TranslationY(_posY - VolumeTextView.Height);

@@ -2,6 +2,7 @@ using MvvmCross.Platform.Converters;
 using System;
 using MvvmCross.Platform;
 using Teltetec.Core.Infrastructure.Api;
+using Teltetec.Core.Domain.SearchBrowse;
 using System.Globalization;
 
 namespace Raldalia.Droid.Converters
@@ -27,7 +28,7 @@ namespace Raldalia.Droid.Converters
 			var param = parameter as string;
 			
 			// If selecting "All"
-			if(value == "all")
+			if(value == ContentSearch.AllServicesId)
 			{
 				// If param is hideall and showing "All"
 				if(param == "hideall")

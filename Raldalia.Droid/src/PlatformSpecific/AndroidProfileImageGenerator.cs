@@ -19,7 +19,7 @@ namespace Raldalia.Droid.PlatformSpecific
                 return new List<UserTasteGenreAffinity>();
             }
 
-            var windowManager = global::Android.App.Application.Context.GetSystemService("window").JavaCast<IWindowManager>();
+            var windowManager = global::Android.App.Application.Context.GetSystemService(global::Android.Content.Context.WindowService).JavaCast<IWindowManager>();
             var lPoint = new Point();
             windowManager.DefaultDisplay.GetSize(lPoint);
 

@@ -70,8 +70,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Configuration
                 {
                     // Values are clamped at 0, so after a cut and a restore quiet devices do not
                     // return to their old level.
-                    int volume = Math.Max(0, dev.Volume + volDiff);
-                    dev.Volume = volume;
+                    dev.Volume = Math.Max(0, dev.Volume + volDiff);
                     _deviceVolumeUpdate(dev);
                 }
             }

@@ -28,8 +28,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.FirmwareUpdate
             // exception.
             try
             {
-                var response = await _cacheManager.Cache.GetObject<FirmwareCheckResponse>(CreateKey(device.Id));
-                return response;
+                return await _cacheManager.Cache.GetObject<FirmwareCheckResponse>(CreateKey(device.Id));
             }
             catch
             {

@@ -27,7 +27,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
         /// State-change confirmations go to this port. They are not logged when queued and never
         /// wait for acknowledgement.
         /// </summary>
-        private const int TargetChangePort = 3334;
+        internal const int TargetChangePort = 3334;
 
         private readonly IAudioDeviceRepository _deviceRepository;
         private readonly IUdpClientProvider _udpClientProvider;

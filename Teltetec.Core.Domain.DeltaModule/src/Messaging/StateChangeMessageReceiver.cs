@@ -49,7 +49,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Messaging
             command.MessageData = string.Empty;
             command.DataLength = 0;
             command.CommandStatus = AudioDeviceCommandStatus.Success;
-            Mvx.Resolve<IAudioDeviceCommandSender>().SendCommand(device.Ip, 3334, command);
+            Mvx.Resolve<IAudioDeviceCommandSender>().SendCommand(device.Ip, AudioDeviceCommandSender.TargetChangePort, command);
         }
     }
 }

@@ -388,9 +388,7 @@ namespace Teltetec.Core.Domain.DeltaModule.Model.Radio
 
                         Task.Run(async () =>
                         {
-                            var playable = await GetPlayContextForAnalyticsAction(playData.Id);
-
-                            return _currentPlayable = playable;
+                            return _currentPlayable = await GetPlayContextForAnalyticsAction(playData.Id);
                         });
                     }
                 }

@@ -249,9 +249,7 @@ namespace Raldalia.Application.ViewModels.Favourites
         /// </summary>
         private string GetServiceFromId(string serviceId)
         {
-            var service = _accounts?.FirstOrDefault(x => x.ServiceId == serviceId);
-
-            return service?.Name;
+            return _accounts?.FirstOrDefault(x => x.ServiceId == serviceId)?.Name;
         }
 
         /// <summary>

@@ -21,27 +21,24 @@ namespace Raldalia.Application.ViewModels.Personas
         /// <summary>
         /// Reads _persona, so binding before Init has run throws.
         /// </summary>
-        public string TitleText => string.Format((string) Translation.persona_add_to_preset_title, new object[1]
-        {
-            (object) this._persona.FullName
-        });
+        public string TitleText => string.Format(Translation.persona_add_to_preset_title, _persona.FullName);
 
-        public MvxCommand SetPersonaAsPresetCommand => this._navigateToPresetsCommand ?? (this._navigateToPresetsCommand = new MvxCommand(new System.Action(this.DoSetPersonaAsPresetCommand)));
+        public MvxCommand SetPersonaAsPresetCommand => _navigateToPresetsCommand ?? (_navigateToPresetsCommand = new MvxCommand(DoSetPersonaAsPresetCommand));
 
-        public MvxCommand NavigateToPlayMePageCommand => this._navigateToPlayMePageCommand ?? (this._navigateToPlayMePageCommand = new MvxCommand(new System.Action(this.DoNavigateToPlayMePageCommand)));
+        public MvxCommand NavigateToPlayMePageCommand => _navigateToPlayMePageCommand ?? (_navigateToPlayMePageCommand = new MvxCommand(DoNavigateToPlayMePageCommand));
 
         public void Init(string profileJson)
         {
-            this._profileJson = profileJson;
-            this._persona = JsonConvert.DeserializeObject<Persona>(profileJson);
+            _profileJson = profileJson;
+            _persona = JsonConvert.DeserializeObject<Persona>(profileJson);
         }
 
         /// <summary>
         /// Opens presets for the mix content as part of creating the persona, scoped to this profile's user id.
         /// </summary>
         private void DoSetPersonaAsPresetCommand() =>
-            this.ShowViewModel<PresetsViewModel>(PresetsViewModel.GetParameters(null, new MyMix(), userProfileId: this._persona.ProfileUserId, asPartOfCreatingPersona: true));
+            ShowViewModel<PresetsViewModel>(PresetsViewModel.GetParameters(null, new MyMix(), userProfileId: _persona.ProfileUserId, asPartOfCreatingPersona: true));
 
-        private void DoNavigateToPlayMePageCommand() => this.ShowViewModel<AllPlayMeViewModel>();
+        private void DoNavigateToPlayMePageCommand() => ShowViewModel<AllPlayMeViewModel>();
     }
 }

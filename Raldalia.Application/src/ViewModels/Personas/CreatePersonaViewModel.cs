@@ -1,4 +1,3 @@
-using System;
 using System.Threading;
 using Teltetec.Core.Domain.Account.Api;
 using Teltetec.Core.Domain.Account.Model;
@@ -24,32 +23,29 @@ namespace Raldalia.Application.ViewModels.Personas
 
         public CreatePersonaViewModel(IApi api)
         {
-            this._api = api;
+            _api = api;
         }
 
-        public MvxAsyncCommand CreateProfileCommand => this._createProfileCommand ?? (this._createProfileCommand = new MvxAsyncCommand((Func<System.Threading.Tasks.Task>) (async () =>
+        public MvxAsyncCommand CreateProfileCommand => _createProfileCommand ?? (_createProfileCommand = new MvxAsyncCommand(async () =>
         {
-            this.IsBusy = true;
+            IsBusy = true;
             // A fresh token source is made per call and never cancelled, so the request runs until
             // the API returns.
-            Persona persona = await this._api.MakeRequest<CreateUserProfileApiRequest, Persona>((Action<CreateUserProfileApiRequest>) (req =>
-            {
-                this.SetupRequest(req);
-            }), new CancellationTokenSource().Token);
-            this.IsBusy = false;
+            Persona persona = await _api.MakeRequest<CreateUserProfileApiRequest, Persona>(SetupRequest, new CancellationTokenSource().Token);
+            IsBusy = false;
             // A null result is treated as failure and shows the error dialog instead of
             // navigating.
             if (persona != null)
-                this.ShowViewModel<ArtistSelectionViewModel>((object) new
+                ShowViewModel<ArtistSelectionViewModel>(new
                 {
                     // The profile is passed as JSON because navigation parameters here are simple
                     // values; the next page deserializes it.
-                    profileJson = JsonConvert.SerializeObject((object) persona),
+                    profileJson = JsonConvert.SerializeObject(persona),
                     isCreatingProfile = true
                 });
             else
-                this.Dialog.Show((string) Translation.persona_create_error_title, (string) Translation.persona_create_error_body, (string) Translation.general_ok);
-        })));
+                Dialog.Show(Translation.persona_create_error_title, Translation.persona_create_error_body, Translation.general_ok);
+        }));
 
         public override bool SupportsMiniPlayer => false;
 
@@ -58,9 +54,9 @@ namespace Raldalia.Application.ViewModels.Personas
         /// <summary>
         /// Init must run before the command executes, or FirstName is sent as null.
         /// </summary>
-        public void Init(string defaultName) => this._defaultName = defaultName;
+        public void Init(string defaultName) => _defaultName = defaultName;
 
-        private void SetupRequest(CreateUserProfileApiRequest req) => req.FirstName = this._defaultName;
+        private void SetupRequest(CreateUserProfileApiRequest req) => req.FirstName = _defaultName;
     }
 
 }

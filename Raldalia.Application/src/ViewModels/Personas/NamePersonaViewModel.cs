@@ -28,65 +28,65 @@ namespace Raldalia.Application.ViewModels.Personas
         private MvxAsyncCommand _renamePersonaCommand;
         public NamePersonaViewModel(IApi api, IPlayabilityService playabilityService)
         {
-            this._api = api;
-            this._playabilityService = playabilityService;
+            _api = api;
+            _playabilityService = playabilityService;
         }
 
-        public MvxAsyncCommand UpdateProfileCommand => this._updatePersonaCommand ?? (this._updatePersonaCommand = new MvxAsyncCommand((Func<System.Threading.Tasks.Task>) (async () =>
+        public MvxAsyncCommand UpdateProfileCommand => _updatePersonaCommand ?? (_updatePersonaCommand = new MvxAsyncCommand(async () =>
         {
-            this.IsBusy = true;
+            IsBusy = true;
             // The profile is changed before the request, so a failed update still leaves the
             // edited names in memory.
-            this._profile.FirstName = NameUtils.GetFirstNameFromName(this.Name);
-            this._profile.LastName = NameUtils.GetLastNameFromName(this.Name);
-            bool flag = await this._api.MakeRequest<Teltetec.Core.Domain.Account.Api.UpdateUserProfileApiRequest, bool>((Action<Teltetec.Core.Domain.Account.Api.UpdateUserProfileApiRequest>) (req => this.SetupRequest(req)), new CancellationTokenSource().Token);
-            this.IsBusy = false;
+            _profile.FirstName = NameUtils.GetFirstNameFromName(Name);
+            _profile.LastName = NameUtils.GetLastNameFromName(Name);
+            bool flag = await _api.MakeRequest<UpdateUserProfileApiRequest, bool>(SetupRequest, new CancellationTokenSource().Token);
+            IsBusy = false;
             if (flag)
             {
                 // CanPlay may return null; the null-conditional makes that case fall through to
                 // the preset page.
-                Teltetec.Core.Domain.Account.Model.ServiceAccount serviceAccount = this._playabilityService.CanPlay((DynamicContent) new MyMix())?.ServiceAccount;
+                ServiceAccount serviceAccount = _playabilityService.CanPlay(new MyMix())?.ServiceAccount;
                 // Launcher or remote playback services go straight to the mix page; any other case
                 // offers attaching the profile to a preset.
                 if (serviceAccount != null && (serviceAccount.PlaybackUsesLauncher || serviceAccount.RemotePlaybackSupported))
                 {
-                    this.ShowViewModel<AllPlayMeViewModel>();
+                    ShowViewModel<AllPlayMeViewModel>();
                     // This page is closed only on the mix page path; on the preset path it stays
                     // on the back stack.
-                    this.Close((IMvxViewModel)this);
+                    Close(this);
                 }
                 else
-                    this.ShowViewModel<AddPersonaToPresetViewModel>((object) new
+                    ShowViewModel<AddPersonaToPresetViewModel>(new
                     {
                         // The updated profile, including the new names, is what the preset page
                         // receives.
-                        profileJson = JsonConvert.SerializeObject((object) this._profile)
+                        profileJson = JsonConvert.SerializeObject(_profile)
                     });
             }
             else
-                this.Dialog.Show((string) Translation.persona_update_error_title, (string) Translation.persona_update_error_body, (string) Translation.general_ok);
-        })));
+                Dialog.Show(Translation.persona_update_error_title, Translation.persona_update_error_body, Translation.general_ok);
+        }));
 
-        public MvxAsyncCommand RenamePersonaCommand => this._renamePersonaCommand ?? (this._renamePersonaCommand = new MvxAsyncCommand((Func<System.Threading.Tasks.Task>) (async () =>
+        public MvxAsyncCommand RenamePersonaCommand => _renamePersonaCommand ?? (_renamePersonaCommand = new MvxAsyncCommand(async () =>
         {
             try
             {
                 // Empty or null input keeps the current name; cancelling the dialog is swallowed
                 // the same way.
-                string result = await this.Dialog.GetInput((string) Translation.persona_name_dialog_title, (string) Translation.persona_name_dialog_body, (string) Translation.general_ok, (string) Translation.general_cancel);
+                string result = await Dialog.GetInput(Translation.persona_name_dialog_title, Translation.persona_name_dialog_body, Translation.general_ok, Translation.general_cancel);
                 if (string.IsNullOrEmpty(result))
                     return;
-                this.Name = result;
+                Name = result;
             }
             catch (OperationCanceledException)
             {
             }
-        })));
+        }));
 
         public string Name
         {
-            get => this._name;
-            set => this.SetProperty<string>(ref this._name, value, nameof (Name));
+            get => _name;
+            set => SetProperty(ref _name, value);
         }
 
         /// <summary>
@@ -94,18 +94,18 @@ namespace Raldalia.Application.ViewModels.Personas
         /// </summary>
         public void Init(string profileJson)
         {
-            this._profileJson = profileJson;
-            this._profile = JsonConvert.DeserializeObject<Persona>(profileJson);
-            this.Name = NameUtils.GetNameFromFirstLastNames(this._profile.FirstName, this._profile.LastName);
+            _profileJson = profileJson;
+            _profile = JsonConvert.DeserializeObject<Persona>(profileJson);
+            Name = NameUtils.GetNameFromFirstLastNames(_profile.FirstName, _profile.LastName);
         }
 
-        private void SetupRequest(Teltetec.Core.Domain.Account.Api.UpdateUserProfileApiRequest req)
+        private void SetupRequest(UpdateUserProfileApiRequest req)
         {
             // Sends the names already split into first and last by the update command, not Name
             // itself.
-            req.ProfileId = this._profile.ProfileUserId;
-            req.FirstName = this._profile.FirstName;
-            req.LastName = this._profile.LastName;
+            req.ProfileId = _profile.ProfileUserId;
+            req.FirstName = _profile.FirstName;
+            req.LastName = _profile.LastName;
         }
     }
 }

@@ -34,14 +34,14 @@ namespace Raldalia.Application.ViewModels.Player
         /// ticks per second = 50,000,000.
         /// </summary>
         private const int NumberSecondsToIgnoreMessagesAfterVolumeChange = 5;
-        private const int TicksToWaitAfterVolumeChange = 50000000;
+        private const long TicksToWaitAfterVolumeChange = NumberSecondsToIgnoreMessagesAfterVolumeChange * TimeSpan.TicksPerSecond;
         /// <summary>
         /// After this many seconds with no further volume change in the app, the last volume is
         /// sent again once. TicksToResetAfterVolumeChange is the same span in ticks: 1 s ×
         /// 10,000,000 = 10,000,000.
         /// </summary>
         private const int NumberSecondsToResetVolumeAfterChange = 1;
-        private const int TicksToResetAfterVolumeChange = 10000000;
+        private const long TicksToResetAfterVolumeChange = NumberSecondsToResetVolumeAfterChange * TimeSpan.TicksPerSecond;
         private static object _timerLock = new object();
         private readonly IAudioDeviceManager _audioDeviceManager;
         private readonly IMvxMessenger _messenger;

@@ -254,22 +254,23 @@ namespace Raldalia.Application.ViewModels.Radio
             InvokeOnMainThread(() => RadioContent.ReplaceWith(list));
         }
         /// <summary>
-        /// Produces: optional header1, content1, a separator row, optional header2, content2. The
-        /// separator is always present, even when content1 is empty.
+        /// Produces: an optional firstTitle header, firstContent, a separator row, an optional
+        /// secondTitle header, secondContent. The separator is always present, even when
+        /// firstContent is empty.
         /// </summary>
-        private void SetContent(string title1, IEnumerable<RadioContent> content1, string title2, IEnumerable<RadioContent> content2)
+        private void SetContent(string firstTitle, IEnumerable<RadioContent> firstContent, string secondTitle, IEnumerable<RadioContent> secondContent)
         {
-            var list = content1.ToList();
-            if (title1 != null)
+            var list = firstContent.ToList();
+            if (firstTitle != null)
             {
-                list.Insert(0, new RadioContent(title1));
+                list.Insert(0, new RadioContent(firstTitle));
             }
-            list.Add(new RadioContent(Raldalia.Application.ViewModels.Radio.RadioContent.ContentType.Separator, (RadioStationGroup)null));
-            if (title2 != null)
+            list.Add(new RadioContent(Raldalia.Application.ViewModels.Radio.RadioContent.ContentType.Separator, null));
+            if (secondTitle != null)
             {
-                list.Add(new RadioContent(title2));
+                list.Add(new RadioContent(secondTitle));
             }
-            list.AddRange(content2);
+            list.AddRange(secondContent);
 
             InvokeOnMainThread(() => RadioContent.ReplaceWith(list));
         }

@@ -105,8 +105,7 @@ namespace Raldalia.Core.Domain.Support.Model
 
         private async System.Threading.Tasks.Task<SupportDocumentation> FetchSupportDocumentation()
         {
-            var supportDocumentation = await _api.MakeRequest<Api.GetSupportApiRequest, SupportDocumentation>(SetupRequest);
-            return supportDocumentation;
+            return await _api.MakeRequest<Api.GetSupportApiRequest, SupportDocumentation>(SetupRequest);
         }
 
         private void SetupRequest(Api.GetSupportApiRequest request)
