@@ -175,6 +175,8 @@ namespace Raldalia.Tests
 
             app.Do("tap genres_button");
             string genres = app.Until(s => s.Contains("== GenreSelectionView") && s.Contains("\"Jazz\""));
+            // Back from the background, the screen still shows each genre once.
+            Assert.Single(app.Do("background 1").Split('\n'), l => l.Contains("PersonalisationGenreButton") && l.Contains("\"Jazz\""));
             var buttons = genres.Split('\n').Where(l => l.Contains("PersonalisationGenreButton")).ToList();
             app.Do("item layout_personalisation_genre_container " + buttons.FindIndex(l => l.Contains("\"Jazz\"")));
             app.Do("back");
