@@ -148,7 +148,7 @@ namespace Teltetec.DroidHelpers.Controls
                 try
                 {
                     var bytes = await downloader.DownloadAsync(uri).ConfigureAwait(false);
-                    var bitmap = bytes == null || bytes.Length == 0 ? null : Decode(bytes);
+                    var bitmap = bytes == null || bytes.Length == 0 ? null : BitmapFactory.DecodeByteArray(bytes, 0, bytes.Length);
                     if (bitmap == null)
                     {
                         Logger.Warning($"EnhancedImageView: no picture at {url}");
@@ -170,41 +170,6 @@ namespace Teltetec.DroidHelpers.Controls
                     Logger.Warning($"EnhancedImageView: loading {url} failed: {e.Message}");
                 }
             });
-        }
-
-        /// <summary>
-        /// A bitmap of the picture's size (PNG, GIF or JPEG), blank: the stand-in Android has no image decoder yet
-        /// (BitmapFactory.DecodeByteArray on a phone); null when the data is no picture.
-        /// </summary>
-        private static Bitmap Decode(byte[] data)
-        {
-            int Big(int at) => data[at] << 8 | data[at + 1];
-            if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
-            {
-                return new Bitmap(Big(16) << 16 | Big(18), Big(20) << 16 | Big(22));
-            }
-
-            if (data.Length >= 10 && data[0] == 'G' && data[1] == 'I' && data[2] == 'F')
-            {
-                return new Bitmap(data[6] | data[7] << 8, data[8] | data[9] << 8);
-            }
-
-            // JPEG: walk the segments to the frame header (SOF0..SOF15 but DHT, JPG and DAC).
-            for (int at = 2; data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8 && at + 9 < data.Length; at += 2 + Big(at + 2))
-            {
-                if (data[at] != 0xFF)
-                {
-                    break;
-                }
-
-                int marker = data[at + 1];
-                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
-                {
-                    return new Bitmap(Big(at + 7), Big(at + 5));
-                }
-            }
-
-            return null;
         }
 
         private void Show(Bitmap bitmap, int version)

@@ -71,7 +71,7 @@ namespace Android.Graphics
     public class Bitmap : Java.Lang.Object
     {
         /// <summary>A transparent bitmap.</summary>
-        public Bitmap(int width, int height) { Width = width; Height = height; Pixels = new int[Math.Max(0, width * height)]; }
+        internal Bitmap(int width, int height) { Width = width; Height = height; Pixels = new int[Math.Max(0, width * height)]; }
 
         /// <summary>Width in pixels.</summary>
         public int Width { get; }
@@ -93,6 +93,43 @@ namespace Android.Graphics
         public enum Config
         {
             Argb8888
+        }
+    }
+
+    /// <summary>Makes bitmaps from encoded pictures: a blank bitmap of the picture's size (PNG, GIF or JPEG), null when the data is no picture.</summary>
+    public class BitmapFactory : Java.Lang.Object
+    {
+        /// <summary>Decodes <paramref name="length"/> bytes of <paramref name="data"/> from <paramref name="offset"/>.</summary>
+        public static Bitmap DecodeByteArray(byte[] data, int offset, int length)
+        {
+            data = new ArraySegment<byte>(data, offset, length).ToArray();
+            int ReadBigEndian(int at) => data[at] << 8 | data[at + 1];
+            if (data.Length >= 24 && data[0] == 0x89 && data[1] == 'P' && data[2] == 'N' && data[3] == 'G')
+            {
+                return new Bitmap(ReadBigEndian(16) << 16 | ReadBigEndian(18), ReadBigEndian(20) << 16 | ReadBigEndian(22));
+            }
+
+            if (data.Length >= 10 && data[0] == 'G' && data[1] == 'I' && data[2] == 'F')
+            {
+                return new Bitmap(data[6] | data[7] << 8, data[8] | data[9] << 8);
+            }
+
+            // JPEG: walk the segments to the frame header (SOF0..SOF15 but DHT, JPG and DAC).
+            for (int at = 2; data.Length > 4 && data[0] == 0xFF && data[1] == 0xD8 && at + 9 < data.Length; at += 2 + ReadBigEndian(at + 2))
+            {
+                if (data[at] != 0xFF)
+                {
+                    break;
+                }
+
+                int marker = data[at + 1];
+                if (marker >= 0xC0 && marker <= 0xCF && marker != 0xC4 && marker != 0xC8 && marker != 0xCC)
+                {
+                    return new Bitmap(ReadBigEndian(at + 7), ReadBigEndian(at + 5));
+                }
+            }
+
+            return null;
         }
     }
 
