@@ -104,6 +104,28 @@ namespace Raldalia.Tests
         }
 
         [Fact]
+        public void WithAirplaneModeOnTheSearchWaitsUntilTheUserGoesOnWithoutFixingIt()
+        {
+            using var app = NewUser(out _, new Dictionary<string, string>
+            {
+                ["RALDALIA_SETTING_airplane_mode_on"] = "1",
+                ["RALDALIA_WIFI_NETWORKS"] = "HomeNet:WPA2:-50;Den_0903134:OPEN:-40:2C:4D:79:00:01:34",
+                ["RALDALIA_WIFI_CURRENT"] = "HomeNet",
+            });
+            ToProfileStage(app);
+            app.Do("back");
+            app.Do("tap negative");
+            Answer(app, "YES");
+            Answer(app, "More info");
+            app.Until(s => s.Contains("air playmode") && Actions(s).Contains("Skip to new user screens"));
+            app.Do("wait 2");
+            Assert.DoesNotContain("Searching ...", app.Screen);
+
+            Answer(app, "Skip to new user screens");
+            app.Until(s => s.Contains("title TextView \"HomeNet\""), 40);
+        }
+
+        [Fact]
         public void AWrongWifiPasswordLeavesTheSpeakerInSetupModeAndOffersARetry()
         {
             var (app, speaker) = NewSpeakerJoinsHomeNet("127.0.0.33", "wrongpw");

@@ -159,12 +159,12 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
             return OnSearch();
         }
 
-        private async Task OnSearch()
+        private async Task OnSearch(bool checkForProblems = true)
         {
             Actions.Clear();
             // Rechecked on every search, so a setting the user has fixed in the meantime is
-            // cleared.
-            _problem = _wifiDiscovery.CheckForProblems(false);
+            // cleared; going on without fixing it searches without the check.
+            _problem = checkForProblems ? _wifiDiscovery.CheckForProblems(false) : ConfigurationProblem.None;
             // Problems other than airplane mode and the smart Wi-Fi switch fall through and the
             // search goes ahead without a prompt.
             if (_problem != ConfigurationProblem.None)
@@ -174,30 +174,32 @@ namespace Raldalia.Core.Domain.Ftu.Model.FtuStages
                     await Steps.DelayedAdd(FtuProgressStep.CreateAppStep(Translation.ftu_speaker_airplanemode));
                     SetActions(
                         FtuAction.PrimaryAsync(Translation.general_continue, OnContinueSetup),
-                        FtuAction.SecondaryAsync(Translation.ftu_speaker_choice_continuewithoutfixing, OnSearch));
+                        FtuAction.SecondaryAsync(Translation.ftu_speaker_choice_continuewithoutfixing, () => OnSearch(false)));
 
                     if (_wifiDiscovery.CanResolveProblem(_problem))
                     {
                         // Put at index 0 so the fix option is shown ahead of Continue.
                         Actions.Insert(0, FtuAction.Primary(Translation.ftu_speaker_fixthis, OnResolveProblem));
                     }
+
+                    return;
                 }
                 else if (_problem == ConfigurationProblem.AvoidPoorNetworks)
                 {
                     await Steps.DelayedAdd(FtuProgressStep.CreateAppStep(Translation.ftu_speaker_smartwifiswitch));
                     SetActions(
                         FtuAction.PrimaryAsync(Translation.general_continue, OnContinueSetup),
-                        FtuAction.SecondaryAsync(Translation.ftu_speaker_choice_continuewithoutfixing, OnSearch));
+                        FtuAction.SecondaryAsync(Translation.ftu_speaker_choice_continuewithoutfixing, () => OnSearch(false)));
 
                     if (_wifiDiscovery.CanResolveProblem(_problem))
                     {
                         Actions.Insert(0, FtuAction.Primary(Translation.ftu_speaker_fixthis, OnResolveProblem));
                     }
+
+                    return;
                 }
             }
 
-            // This runs even when a problem prompt was just shown, so the search starts while
-            // those choices are still on screen.
             await Steps.DelayedAdd(FtuProgressStep.CreateAppStep(Translation.ftu_speaker_searching));
             await SearchCore();
         }
