@@ -15,6 +15,7 @@ using MvvmCross.Core.Views;
 using MvvmCross.Platform;
 using MvvmCross.Platform.Core;
 using MvvmCross.Platform.IoC;
+using MvvmCross.Plugins.Messenger;
 using MvvmCross.Plugins.WebBrowser;
 using Newtonsoft.Json.Linq;
 using Raldalia.Application;
@@ -168,6 +169,23 @@ namespace Raldalia.Tests
                 }
                 while (frame?.MessageType != AudioDeviceMessageType.PlaybackControl || frame.MessageData != keyword);
             }
+        }
+
+        [Fact]
+        public async Task ThePlayerTellsItsViewToHideTheArtworkWhenTheSpeakerTurnsBusy()
+        {
+            var device = new AudioDevice("Kitchen_0903123", "2c4d79aa0078", "127.0.0." + Random.Shared.Next(100, 250), 7777);
+            Mvx.Resolve<IRaldaliaPlayer>().SetCurrentDevice(device, true);
+            var player = Show<PlayerViewModel>();
+            await player.OnAppearing();
+            var changed = new ConcurrentQueue<string>();
+            player.PropertyChanged += (sender, e) => changed.Enqueue(e.PropertyName);
+
+            // The speaker reports state 3: buffering.
+            Mvx.Resolve<IMvxMessenger>().Publish(new PlayStateChangedMessage(this, device, 3));
+
+            Assert.True(player.IsBusy);
+            Assert.Contains(nameof(player.ShowArtwork), changed);
         }
 
         [Fact]

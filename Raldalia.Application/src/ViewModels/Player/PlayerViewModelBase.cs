@@ -390,10 +390,8 @@ namespace Raldalia.Application.ViewModels.Player {
 
 			RaisePlayerPropertyChanged().IgnoreResult();
 
-			// Artwork stays hidden while busy, so there is no need to notify it then.
-			if (!IsBusy) {
-				RaisePropertyChanged("ShowArtwork");
-			}
+			// Raised busy or not, so the artwork hides while busy and shows again after.
+			RaisePropertyChanged("ShowArtwork");
 		}
 
 		/// <summary>
