@@ -129,7 +129,7 @@ namespace Raldalia.Droid.Views.Base
 		protected override void AddFragmentContainersIfMissing()
 		{
 			// A player container is only needed on screens that also host the mini player.
-			if (FindViewById(Resource.Id.miniPlayerContainer) != null)
+			if (FindViewById(Resource.Id.miniPlayerContainer) != null && FindViewById(Resource.Id.playerContainer) == null)
 			{
 				var playerContainer = FindViewById<FrameLayout>(Resource.Id.playerContainer);
 				if (playerContainer != null)
