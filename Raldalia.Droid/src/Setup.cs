@@ -67,11 +67,10 @@ namespace Raldalia.Droid
             // Hooked before any service is registered, so exceptions raised during the remaining
             // setup are also routed through the handler.
             AndroidExceptionHandler.RegisterForExceptions();
-            // These are compiled resource ids passed as raw numbers; they must be kept in step
-            // with the generated Resource class whenever resources change.
+            // The service sign-in screen's layout, toolbar, progress view (none), back icon and web view.
             ServiceAuthenticator.SetResourceIds(
-                2130968722,
-                2131558597, 0, 2130837688, 2131558598);
+                Resource.Layout.layout_auth,
+                Resource.Id.toolbar, 0, Resource.Drawable.ic_arrow_back_24dp, Resource.Id.webview);
             Mvx.RegisterType<IClientInformation>(() => new AndroidClientInformation("Raldalia"));
             Mvx.RegisterType<IApiConstants, ApiConstants>();
             Mvx.RegisterType<IServiceAuthenticator, ServiceAuthenticator>();

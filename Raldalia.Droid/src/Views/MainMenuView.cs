@@ -32,7 +32,7 @@ namespace Raldalia.Droid.Views
 
         public override int ContainerId
         {
-            get { return 2131558634; }
+            get { return Resource.Id.menuContainer; }
         }
 
         public override int? EntryAnimation

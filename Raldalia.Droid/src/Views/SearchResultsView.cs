@@ -43,7 +43,7 @@ namespace Raldalia.Droid.Views
 
         public override int ContainerId
         {
-            get { return 2131558633; }
+            get { return Resource.Id.searchContainer; }
         }
 
         public override bool AddToBackStack

@@ -19,7 +19,7 @@ namespace Raldalia.Droid.Views.Account
 
         public override int ContainerId
         {
-            get { return 2131558635; }
+            get { return Resource.Id.popupOverlay; }
         }
 
         public override bool AddToBackStack
