@@ -186,7 +186,9 @@ namespace Raldalia.Tests
             // Back from the Spotify app with no speaker chosen.
             player.Resume();
 
-            await Until(() => player.CurrentDevice?.Id == lounge.Id && player.PlayerState == PlayerState.Playing, "the player to take up the Lounge speaker");
+            // The speaker's play data may come with the take-up or with the player's own query after it.
+            await Until(() => player.CurrentDevice?.Id == lounge.Id && player.PlayerState == PlayerState.Playing && player.Artwork != null,
+                "the player to take up the Lounge speaker and its artwork");
             Assert.Equal("http://127.0.0.1/says.jpg", player.Artwork);
             Assert.Equal("Says", player.GetCurrentPlayingTrack().Name);
 
